@@ -1,0 +1,74 @@
+using System;
+using System.Windows;
+using System.Windows.Threading;
+using Syncfusion.UI.Xaml.Grid;
+using Common;
+using System.Net.NetworkInformation;
+using System.Windows.Controls;
+using Syncfusion.UI.Xaml.ScrollAxis;
+using Newtonsoft.Json;
+using static AlarmeMesh.com;
+
+namespace AlarmeMesh
+{
+    /// <summary>
+    /// Lógica interna para MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+
+
+        public void UpdateRadiosRepetidos(int parameter)
+        {
+            try
+            {
+                lsbIdRadiosRep.Items.Clear();
+                lsbContasRep.Items.Clear();
+                lsbUniqueIDRep.Items.Clear();
+
+                dynamic stuff = JsonConvert.DeserializeObject(com.JsonStrRadiosRepeditos);
+
+                foreach (var ConMat in stuff["idradio"])
+                {
+                    lsbIdRadiosRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                }
+
+                foreach (var ConMat in stuff["account"])
+                {
+                    lsbContasRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                }
+
+                foreach (var ConMat in stuff["uniqueid"])
+                {
+                    lsbUniqueIDRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                }
+
+                if (lsbIdRadiosRep.Items.Count == 0)
+                {
+                    lsbIdRadiosRep.Items.Add("Não foram encontrados eventos com IDs repetidos");
+                }
+
+                if (lsbContasRep.Items.Count == 0)
+                {
+                    lsbContasRep.Items.Add("Não foram encontrados eventos com Contas repetidas");
+                }
+
+                if (lsbUniqueIDRep.Items.Count == 0)
+                {
+                    lsbUniqueIDRep.Items.Add("Não foram encontrados eventos com o mesmo Número serial");
+                }
+
+
+            }
+            catch
+            {
+
+            }
+        }
+
+
+    }
+
+
+
+}

@@ -1,0 +1,6 @@
+namespace Common.CommunicationEngServerCloud
+{
+    public partial class ConnectionCloud
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.Xml.Serialization;
+
+namespace Common.DBSupport
+{
+    [Serializable]
+    public abstract class Entities : GenericEntity<long> { }
+}

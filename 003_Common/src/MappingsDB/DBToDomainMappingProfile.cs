@@ -1,0 +1,8 @@
+using AutoMapper;
+
+namespace Common.MappingsDB
+{
+    class DBToDomainMappingProfile : Profile
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using AutoMapper;
+
+namespace Common.MappingsDBDTO
+{
+    class DTOToDBMappingProfile : Profile
+    {
+    }
+}

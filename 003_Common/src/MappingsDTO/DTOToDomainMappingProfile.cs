@@ -1,0 +1,8 @@
+using AutoMapper;
+
+namespace Common.MappingsDTO
+{
+    class DTOToDomainMappingProfile : Profile
+    {
+    }
+}

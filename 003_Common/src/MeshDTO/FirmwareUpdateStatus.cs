@@ -1,0 +1,9 @@
+namespace Common.MeshDTO
+{
+    public enum FirmwareUpdateStatus : int
+    {
+        OK = 0,
+        Sending = 1,
+        Receiving = 2
+    }
+}

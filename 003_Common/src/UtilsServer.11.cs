@@ -1,0 +1,60 @@
+using Common.Logs;
+using Common.Mesh;
+using Common.Mesh.Commands;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Net.NetworkInformation;
+
+namespace Common
+{
+    public static class UtilsServer
+    {
+        public static CommunicationEngServerCloud.ConnectionCloud comCloud { get; set; }
+        public static void enviaRespEmergenciasCloud(Mesh.Radio radio, byte[] data)
+        {
+            try
+            {
+                if (comCloud == null)
+                    return;
+                dynamic stateConnectCloud = comCloud.GetConnectCloud();
+                if (stateConnectCloud.state == "connected")
+                {
+                    dynamic resp = new JObject();
+                    int indexByte = 8;
+
+                    if (data[indexByte] != 0)
+                    {
+                        resp.cmd = "wrong command";
+                        if (data[indexByte] == 2)
+                            resp.error = "wrong password";
+                        else
+                            resp.error = "no permission";
+                    }
+                    else
+                    {
+                        resp.result = "ok";
+                        if (data[6] == 0)
+                            resp.cmd = "audible_panic";
+                        else if (data[6] == 1)
+                            resp.cmd = "silent_panic";
+                        else if (data[6] == 2)
+                            resp.cmd = "cancel_siren";
+                        else if (data[6] == 3)
+                            resp.cmd = "medic";
+                    }
+                    dynamic respNetworkMact = new JObject();
+                    respNetworkMact.cmd = "respNM";
+                    respNetworkMact.mac_addr = stateConnectCloud.macControladora;
+                    respNetworkMact.radioID = radio.RadioID;
+                    respNetworkMact.resultNM = resp;
+                    string assasRespEmer = JsonConvert.SerializeObject(respNetworkMact);
+                    comCloud.SendCloud(assasRespEmer);
+                }
+            }
+            catch
+            {
+                AppEventSource.Log.CommunicationError("Falha: UtilsServer.cs - enviaRespTroubleCloud(Mesh.Radio radio, byte[] data)");
+            }
+        }
+    }
+}
