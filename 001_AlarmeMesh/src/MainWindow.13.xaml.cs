@@ -12,18 +12,13 @@ using System.Xml.Serialization;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
 using Microsoft.Win32;
-using System.Windows.Interactivity;
 using System.Timers;
 
 using System.Diagnostics.Eventing;
 using System.Text.RegularExpressions;
 
-using Syncfusion.Grid;
 using Common.Mesh;
-using Common.BaseStation;
-using MeshNetwork;
 using Common.Communication;
-using Common.Log;
 using Common;
 using System.Windows.Threading;
 using System.Globalization;

@@ -1,13 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using Syncfusion.UI.Xaml.Grid;
 using Common;
 using System.Net.NetworkInformation;
 using System.Windows.Controls;
-using Syncfusion.UI.Xaml.ScrollAxis;
 using Newtonsoft.Json;
-using static AlarmeMesh.com;
 
 namespace AlarmeMesh
 {

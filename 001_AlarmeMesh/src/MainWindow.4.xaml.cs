@@ -1,13 +1,10 @@
 using AlarmeMesh.Properties;
 using Common;
 using Common.CommunicationEng;
-using Common.Eng;
-using Common.Entities;
 using Common.Maps;
 using Common.Mesh;
 using Microsoft.Maps.MapControl.WPF;
 using Microsoft.Win32;
-using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.Charts;
 using System;
 using System.Collections.Generic;
@@ -17,14 +14,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using TTC;
 using Newtonsoft.Json;
 using Common.Communication;
-using TTC.Conventional;
-using TTC.Ip;
-using Common.Models;
-using TTC.MeshRadioenge;
-using Common.Utilities;
 
 namespace AlarmeMesh {
     /// <summary>

@@ -14,7 +14,6 @@ using Common.Mesh;
 using Common.Maps;
 using Common.CommunicationEng;
 using Common.Communication;
-using Common.Events;
 
 using Microsoft.Maps.MapControl.WPF;
 using System.IO;

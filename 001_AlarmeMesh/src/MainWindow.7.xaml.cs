@@ -1,16 +1,10 @@
 using Common;
-using Common.Events;
 using Common.Logs;
 using Common.Mesh;
 using Microsoft.Maps.MapControl.WPF;
 using Microsoft.Maps.MapControl.WPF.Core;
 using Microsoft.Win32;
 using Svg2Xaml;
-using Syncfusion.UI.Xaml.Grid.Helpers;
-using Syncfusion.Windows.Chart;
-using Syncfusion.Windows.Controls.Cells;
-using Syncfusion.Windows.Controls.Gauges;
-using Syncfusion.Windows.Controls.Input;
 using Syncfusion.Windows.Shared;
 using System;
 using System.Collections.Generic;

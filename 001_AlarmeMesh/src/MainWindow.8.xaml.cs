@@ -10,10 +10,6 @@ using Common.Communication;
 using Common.Mesh;
 using Microsoft.Maps.MapControl.WPF;
 using System.Collections.Concurrent;
-using IntelbrasRadio;
-using JFLMultiplexConfig;
-using Syncfusion.Data.Extensions;
-using Syncfusion.UI.Xaml.Grid;
 namespace AlarmeMesh
 {
 	/// <summary>

@@ -14,19 +14,14 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Interop;
 using Syncfusion.Windows.Shared;
-using Syncfusion.UI.Xaml.ScrollAxis;
 using Svg2Xaml.Svg;
 using Newtonsoft.Json;
-using Common.Database;
-using Common.PortManager;
+using Common;
 using Common.Communication;
-using Common.Remote;
 using Common.Logs;
-using Common.Remote.Server;
 using Common.Mesh;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Formatters;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
-using Syncfusion.UI.Xaml.Grid;
 
 namespace AlarmeMesh
 {

@@ -1,5 +1,3 @@
-using Common.Dao;
-using Common.Entities;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -9,7 +7,7 @@ using System.Windows;
 
 namespace Common
 {
-    public static class UtilsServer
+    public static partial class UtilsServer
     {
         public static ConnectionCloud comCloud { get; set; } = null;
         public struct ProductParams_t
@@ -17,17 +15,18 @@ namespace Common
             public char[] model_id;
             public char[] model_id_old;
             public string model_string;
+            public int zones;
+            public int partitions;
+            public int users;
+            public int pgms;
+            public Modelo modelo;
+            public int BellsNumber;
+            public int WireZonesNumber;
+            public int KeypadsNumber;
+            public int WireKeypadsNumber;
+            public bool GprsSupported;
+            public bool OnboardKeypad;
         }
-        public static ProductParams_t[] ProductParams = new ProductParams_t[]
-        {
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x01}, model_id_old =new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x01}, model_string="IMPTAI_EACD40" },
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x02}, model_id_old =new char[]{(char)0x01,(char)0x04,(char)0x02,(char)0x02}, model_string="IMPTAI_EACD60" },
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x03}, model_id_old = null, model_string="WEMS_IMPACT_D" },
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x04}, model_id_old = null, model_string="IMPTAI_EACD31"},//new edition (charger without BLT)
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x05}, model_id_old = null, model_string="IMPTAI_EACD31HD_V1.0"},//new edition (charger without BLT)
-            new ProductParams_t() { model_id = new char[]{(char)0x01,(char)0x02,(char)0x02,(char)0x06}, model_id_old = null, model_string="IMPTAI_EACD31HD_V2.0"},//new edition (with I.A.)
-
-        };
 
         public static void enviaRespCentralInfoCloud(Mesh.Radio radio, byte[] data)
         {

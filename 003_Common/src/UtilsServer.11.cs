@@ -1,15 +1,13 @@
 using Common.Logs;
 using Common.Mesh;
-using Common.Mesh.Commands;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.NetworkInformation;
 
 namespace Common
 {
-    public static class UtilsServer
+    public static partial class UtilsServer
     {
-        public static CommunicationEngServerCloud.ConnectionCloud comCloud { get; set; }
         public static void enviaRespEmergenciasCloud(Mesh.Radio radio, byte[] data)
         {
             try

@@ -2,25 +2,14 @@ using AutoMapper;
 using Common.CommunicationEngServerCloud;
 using Common.Logs;
 using Common.Mesh;
-using Common.PendingNotificationEntitiesService;
-using Common.PendingNotificationService;
 using Common.Properties;
-using Common.Server.Maps;
-using Common.Server.Maps.Entities;
-using Common.ServerLogEntitiesService;
-using Common.ServerService;
-using Common.TransmiterCameraEntitiesService;
-using Common.VideoEngServer;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OnvifIP.Camera;
 using System;
 using System.Data.SQLite;
 using System.IO.Compression;
 using System.Net.NetworkInformation;
-using VideoEngServerCloud;
-using System.Management;
 
 namespace Common
 {

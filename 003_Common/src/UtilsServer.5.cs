@@ -1,6 +1,5 @@
 namespace Common
 {
-	using Common.Tcp;
 	using Common.Logs;
     using System;
 	using System.Text;

@@ -1,22 +1,12 @@
-using Common.Enums;
 using Common.Logs;
-using Common.Mensagens;
-using Common.Models;
 using Common.Properties;
-using Common.Radio;
-using Common.RedeMalha;
-using Common.Utilidades;
-using Common.Webservice_Bralevo;
 using Microsoft.Win32;
 using System.Data.SQLite;
 using System.IO.Ports;
-using System.Management;
 using System.Net.NetworkInformation;
 using System.Timers;
-using System.Windows.Forms;
 using System.Windows.Threading;
 
-using static Common.Mensagem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Common.Mesh;

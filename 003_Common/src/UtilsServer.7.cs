@@ -1,29 +1,14 @@
-using Common.Configuration;
-using Common.Conversions;
 using Common.Logs;
 using Common.Mesh;
-using Common.Objects;
-using Common.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Configuration;
 using System.Data.SQLite;
 
-using static Common.Conversoes;
-using Common.Utils.Logs;
 
 using Common.Communication;
-using Common.Maps;
-using Common.Objects.Wsn;
 
-using static Common.Configuration.Constants.FieldDefinitions;
-using static Common.Conversions.Conversions;
-using static Common.FaultCodes.FaultCode.MessageError;
-using static Common.Layers.Sequences;
-using Common.Utils.InfoUtils;
-using Common.Layers;
-using Common.Configuration.Constants;
 using Common.CommunicationEngServerCloud;
 
 namespace Common

@@ -9,10 +9,8 @@ using Common.Communication;
 
 namespace Common
 {
-    public static class UtilsServer
+    public static partial class UtilsServer
     {
-        public static ConnectionCloud comCloud { get; set; }
-
         public static void enviaRespPGMsSetCloud(Common.Mesh.Radio radio, byte[] data, string ms)
         {
             try

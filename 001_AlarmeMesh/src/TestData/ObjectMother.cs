@@ -9,7 +9,7 @@ using System;
 using System.Text;
 using Common.MeshDB;
 using AlarmeMesh.Properties;
-using Common.Communication.Definitions;
+using static Common.Communication.Definitions;
 
 namespace AlarmeMesh.TestData
 {

@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using AutoMapper;
 using System.Globalization;
 using NHibernate.Linq;
-using Microsoft.Maps.MapControl.WPF;
 
 namespace Common.Communication
 {
@@ -444,7 +443,7 @@ namespace Common.Communication
         public static byte[] NewMastersMessage(List<Mesh.MasterRadio> masters)
         {
             return (Encoding.ASCII.GetBytes(MessageHeader)
-                    .Concat(TypeUsers)
+                    .Concat(TypeMaster)
                     .Concat(Utils.Serialize(masters))).ToArray();
         }
 

@@ -1026,7 +1026,7 @@ namespace Common.Communication
                             // A radio reporting firmware newer than the lastVersion recorded on
                             // its MasterRd resets lastVersion and lastRevision there to -1.
                             if (baseRadio is Radio)
-                                if (baseRadio.VersionFW > ((Radio)baseRadio).MasterRd.lastVersion || (baseRadio.VersionFW > ((Radio)baseRadio).MasterRd.lastVersion && baseRadio.RevisionFW != ((Radio)baseRadio).MasterRd.lastRevision))
+                                if (baseRadio.VersionFW > ((Radio)baseRadio).MasterRd.lastVersion || (baseRadio.VersionFW == ((Radio)baseRadio).MasterRd.lastVersion && baseRadio.RevisionFW != ((Radio)baseRadio).MasterRd.lastRevision))
                                 {
                                     ((Radio)baseRadio).MasterRd.lastRevision = -1;
                                     ((Radio)baseRadio).MasterRd.lastVersion = -1;

@@ -65,7 +65,7 @@ namespace Common.Communication
         private static int CalculaLorrevioCRC(byte[] inbuf, int tam)
         {
             int tmp, index, crc, bit;
-            crc = 0xC161;
+            crc = 0xC181;
             for (index = 0; index < tam; index++)
             {
                 crc = crc ^ (inbuf[index] & 0xFF);
@@ -363,7 +363,7 @@ namespace Common.Communication
                 }
                 else if (subarray.Length >= 5)
                 {
-                    if ((ulong)LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0xC161) == (ulong)(subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8)))
+                    if ((ulong)LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0xC181) == (ulong)(subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8)))
                     {
                         start += subarray.Length;
 
@@ -506,12 +506,14 @@ namespace Common.Communication
                         if (newEvent.EventCode == "E886")
                         {
                             Radio foundRadio = master.Radios.FirstOrDefault(x => (int)x.RadioID == newEvent.Zone);
-                            foundRadio.lastE886 = DateTime.Now;
+                            if (foundRadio != null)
+                                foundRadio.lastE886 = DateTime.Now;
                         }
                         if (newEvent.EventCode == "E882")
                         {
                             Radio foundRadio = master.Radios.FirstOrDefault(x => (int)x.RadioID == newEvent.Zone);
-                            foundRadio.lastE882 = DateTime.Now;
+                            if (foundRadio != null)
+                                foundRadio.lastE882 = DateTime.Now;
                         }
                         master.Events.Add(newEvent);
                         return result;
@@ -1099,6 +1101,7 @@ namespace Common.Communication
                                 }
                                 if (msgRed == "") msgRed = Resources.LorrevioReturnParticaoSemPermissao;
 
+                                UtilsServer.enviaRespPartSetCloud(radio, msg[8], msgRed);
                                 radio.LorrevioCentral.LastMessage = msgRed;
                                 return int.Parse(radioID + "");
                             }
@@ -1147,6 +1150,7 @@ namespace Common.Communication
                                 {
                                     radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnZonaFalhaIndefinida;
                                 }
+                                UtilsServer.enviaRespBypassSetCloud(radio, msg, radio.LorrevioCentral.LastMessage);
                                 return int.Parse(radioID + "");
                             }
                             else if ((msg[8] != 0x00 && msg[5] == 0x0A) || (msg[8] == 0x00 && msg[5] == 0x0A && msg[6] == 0x01))    // PGM On / Off
@@ -1176,6 +1180,7 @@ namespace Common.Communication
                                 {
                                     radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnPgmFalhaIndefinida;
                                 }
+                                UtilsServer.enviaRespPGMsSetCloud(radio, msg, radio.LorrevioCentral.LastMessage);
                                 return int.Parse(radioID + "");
                             }
                             int size = 3 + msg[7];
@@ -1261,6 +1266,7 @@ namespace Common.Communication
                                         }
                                     }
                                 }
+                                UtilsServer.enviaRespPartitionsCloud(radio, paniq);
 
                             }
                             else if (msg[5] == 0x01 && (msg[6] == 0x02 || msg[6] == 0x03 || msg[6] == 0x00))    // Get All Zones Status
@@ -1419,6 +1425,8 @@ namespace Common.Communication
                                 {
                                     sendLorrevioCommand(radio, 0x01, 0x03);
                                 }
+                                if (msg[6] == 0x03 || msg[6] == 0x00)
+                                    UtilsServer.enviaRespZonasCloud(radio, end);
                             }
                             else if (msg[5] == 0x0A && msg[6] == 0x02)   // Get PGM Status
                             {
@@ -1442,24 +1450,34 @@ namespace Common.Communication
                                         radio.LorrevioCentral.PGMs[i].Status = PGMStatus.NotReaded;
                                     }
                                 }
+                                UtilsServer.enviaRespPGMsCloud(radio, paniq);
                             }
                             else if ((msg[5] == 0x02 && msg[6] == 0x01)) // Arme Stay
                             {
                                 // This information is at 9
+                                UtilsServer.enviaRespPartitionGetCloud(radio, msg);
                             }
                             else if ((msg[5] == 0x01 && msg[6] == 0x01)) // Arme Stay zona
                             {
                                 // This information is at 9
+                                UtilsServer.enviaRespZonaGetCloud(radio, msg);
                             }
                             else if ((msg[5] == 0x0C && msg[6] == 0x00) ||
                                 (msg[5] == 0x00 && msg[6] == 0x01) ||
                                 (msg[5] == 0x0D && (msg[6] == 0x00 || msg[6] == 0x01 || msg[6] == 0x02 || msg[6] == 0x03)))    // Reset Master
                             {
                                 // This information is at 9
+                                if (msg[5] == 0x0C)
+                                    UtilsServer.enviaRespTroubleCloud(radio, msg);
+                                else if (msg[5] == 0x00)
+                                    UtilsServer.enviaRespCentralInfoCloud(radio, msg);
+                                else
+                                    UtilsServer.enviaRespEmergenciasCloud(radio, msg);
                             }
                             else if (msg[5] == 0x0E && (msg[6] == 0x00 || msg[6] == 0x01))    // Read Controller Version
                             {
                                 // This information is at 9
+                                UtilsServer.enviaRespSireneCloud(radio, msg);
                             }
                         }
                     }

@@ -4,13 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Net.Sockets;
-using AnyEther.TransportEth;
-using AnyEther.TCP_Cliente_UDP;
-using Common.CommunicationEng;
-using Common.CommunicationEngClient;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Common.Logs;
-using Common.Communication.LorrevioProtocol;
+using static Common.LorrevioProtocol;
 using Common.Communication;
 
 namespace Common.CommunicationEngServerCloud
@@ -29,7 +25,7 @@ namespace Common.CommunicationEngServerCloud
 
             try
             {             
-                com = Utils.com;
+                com = UtilsServer.com;
                 if(com == null)
                 {
                     AppEventSource.Log.ServerCommunication("CommunicationEngineServerCloud - referência - UtilsServer.com: null");

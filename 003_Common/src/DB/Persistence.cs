@@ -287,7 +287,7 @@ namespace Common.DB
             {
                 try
                 {
-                    NHibernate.Cfg.Configuration configuration = new NHibernate.Cfg.Configuration();
+                    NHibernate.Cfg.Configuration configuration = PersistenceConfigurationContext.Current?.GetConfiguration("") ?? new SessionConfiguration("").ConfigureFromNamedNode();
                     var connectionString = configuration.GetProperty("connection.connection_string");
                     //example "data source=MESHNetworkSQLite.db;Version=3;New=True;";
                     string databaseDir = connectionString.Split('=')[1];

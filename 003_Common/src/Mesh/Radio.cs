@@ -492,6 +492,7 @@ namespace Common.Mesh
         public virtual DateTime ParadoxUltimoLogin { get; set; }
         public virtual AlarmCentral JFLCentral { get; set; }
         public virtual AlarmCentral CompatecCentral { get; set; }
+        public virtual AlarmCentral LorrevioCentral { get; set; }
 
 
 

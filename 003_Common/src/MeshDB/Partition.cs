@@ -1,6 +1,4 @@
 using Common.Properties;
-using Syncfusion.Windows.Controls;
-using Syncfusion.Windows.Controls.Input;
 using System.Windows.Media;
 
 namespace Common.MeshDB

@@ -446,6 +446,7 @@ namespace Common.MeshDB
         virtual public DateTime ParadoxUltimoLogin { get; set; }
         virtual public AlarmCentral JFLCentral { get; set; }
         virtual public AlarmCentral CompatecCentral { get; set; }
+        virtual public AlarmCentral LorrevioCentral { get; set; }
 
         virtual public FirmwareUpdateStatus firmwareUpdateStatus { get; set; }
  

@@ -3,6 +3,7 @@ namespace Common.MeshDB
     public enum ZoneStatus : int
     {
         NotReaded = 0,
+        NotRead = 0,
         Opened = 1,
         Closed = 2,
         Triggered = 3,

@@ -1,9 +1,11 @@
-namespace Common.MeshDTO
+namespace Common
 {
     public enum CommunicationSource : int
     {
         Unknown = 0,
         Serial = 1,
-        Ethernet = 2
+        Ethernet = 2,
+        GPRS = 3,
+        Extended = 4
     }
 }

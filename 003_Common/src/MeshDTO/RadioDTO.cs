@@ -80,6 +80,8 @@ namespace Common.MeshDTO
 
         public virtual AlarmCentralDTO CompatecCentral { get; set; }
 
+        public virtual AlarmCentralDTO LorrevioCentral { get; set; }
+
         public virtual FirmwareUpdateStatus firmwareUpdateStatus { get; set; }
 
         public virtual RadioDTO firmwareToFromID { get; set; }

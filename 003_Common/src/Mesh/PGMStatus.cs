@@ -1,0 +1,10 @@
+namespace Common.Mesh
+{
+    public enum PGMStatus : int
+    {
+        NotReaded = 0,
+        NotRead = 0,
+        On = 1,
+        Off = 2
+    }
+}

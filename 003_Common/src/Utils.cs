@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
+using Common.Communication;
+
+namespace Common
+{
+    /// <summary>
+    /// Shared state and helpers of the client side (and of the model classes on both sides).
+    /// </summary>
+    public static class Utils
+    {
+        /// <summary>Guards the mesh model against concurrent decoding and reading.</summary>
+        public static object _locker = new object();
+
+        /// <summary>The client's link to NMServer (set by the client's MainWindow).</summary>
+        public static CommunicationEng.CommunicationEngine com;
+
+        public static SystemConfigSection systemSettings;
+
+        /// <summary>Where Setup installs the client's configuration.</summary>
+        public static string clientConfigFile = @"C:\Lorrevio\Net Manager\NetManager.config";
+
+        /// <summary>Four bytes from index, low byte first.</summary>
+        public static int ArrayToInt(byte[] data, int index)
+        {
+            return data[index] | (data[index + 1] << 8) | (data[index + 2] << 16) | (data[index + 3] << 24);
+        }
+
+        /// <summary>The 32-character hash a client sends with its mesh request (MD5, hex).</summary>
+        public static string GetAuthenticationHash(string text)
+        {
+            using (var md5 = MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? ""));
+                var sb = new StringBuilder(32);
+                foreach (byte b in hash)
+                    sb.Append(b.ToString("x2"));
+                return sb.ToString();
+            }
+        }
+
+        public static bool IsAuthenticationHashValid(string hash, string text)
+        {
+            return string.Equals(hash, GetAuthenticationHash(text), StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static double GetLatNewRadio()
+        {
+            return systemSettings.NewRadioSettings.NewRadioLat;
+        }
+
+        public static double GetLonNewRadio()
+        {
+            return systemSettings.NewRadioSettings.NewRadioLon;
+        }
+
+        public static byte[] Serialize(object obj)
+        {
+            using (var ms = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(ms, obj);
+                return ms.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Serialize, then gzip. The reader (ClientServerProtocol.IsCompressedMesh) takes only
+        /// payloads over MinimumCompressedMeshSize as compressed, so a smaller result is sent plain.
+        /// </summary>
+        public static byte[] SerializeAndCompress(object obj)
+        {
+            byte[] plain = Serialize(obj);
+            using (var ms = new MemoryStream())
+            {
+                using (var gz = new GZipStream(ms, CompressionMode.Compress))
+                    gz.Write(plain, 0, plain.Length);
+                byte[] compressed = ms.ToArray();
+                return compressed.Length > ClientServerProtocol.MinimumCompressedMeshSize ? compressed : plain;
+            }
+        }
+
+        /// <summary>Reverse of Serialize and SerializeAndCompress.</summary>
+        public static object Deserialize(byte[] data)
+        {
+            using (var ms = new MemoryStream(data))
+            {
+                if (!ClientServerProtocol.IsCompressedMesh(data))
+                    return new BinaryFormatter().Deserialize(ms);
+                using (var gz = new GZipStream(ms, CompressionMode.Decompress))
+                    return new BinaryFormatter().Deserialize(gz);
+            }
+        }
+
+        /// <summary>For uptimes and reset times: "2d 03:04:05".</summary>
+        public static string TimeSpanAsText(TimeSpan ts)
+        {
+            return (int)ts.TotalDays + "d " + ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+        }
+    }
+}

@@ -1,0 +1,450 @@
+using Common;
+using Common.Communication;
+using Common.CommunicationEngServer;
+using Common.DB;
+using Common.DBSupport;
+using Common.MappingsDTO;
+using Common.MeshDB;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+namespace NetManager.Tests
+{
+    /// <summary>
+    /// NMServer's GUI-client server joined as Program.OnStart joins it: the network and users,
+    /// comSC.Start, then the master link with its events on comSC. A TcpListener plays the master radio.
+    /// </summary>
+    public class ServerClientFixture : IDisposable
+    {
+        public const string User = "operador";
+        public const string Password = "e10adc3949ba59abbe56e057f20f883e"; // as stored in UserAccount
+        public readonly MeshNetwork Mesh = new MeshNetwork();
+        public readonly CommunicationEngineServerClient ComSC = new CommunicationEngineServerClient();
+        public readonly CommunicationEngine Com;
+        public readonly NetworkStream Master;
+        public readonly int Port;
+        private readonly TcpListener masterListener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly List<byte> masterReceived = new List<byte>();
+
+        public ServerClientFixture()
+        {
+            Utils.systemSettings = SystemConfigSection.Open(Path.Combine(Path.GetTempPath(), "ServerClientTests-" + Guid.NewGuid() + ".config"), true);
+            try { AutoMapperConfig.RegisterMappings(); } catch (InvalidOperationException) { } // once per process
+            CommonInfoAssembly.VersionNMServerCommon = "2.14.0.0";
+
+            masterListener.Start();
+            Mesh.AddMasterRadio(0, "Master", "127.0.0.1:" + ((IPEndPoint)masterListener.LocalEndpoint).Port);
+            var master = Mesh.MasterRadios.First();
+            master.AddRadio(5, "Radio 5");
+            master.AddRadio(6, "Radio 6");
+            var users = new List<UserAccount> { new UserAccount(User, Password, 0) };
+
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var comList = new List<CommunicationEngine>();
+            ComSC.Start(Port, Mesh, users, comList);
+
+            Com = new CommunicationEngine(Mesh);
+            Com.ControllerErrorMessageReceived += ComSC.ForwardMessagesToClients;
+            Com.ControllerMessageReceived += ComSC.ForwardMessagesToClients;
+            Com.MessageSentToController += ComSC.UpdateClientsQueue;
+            Com.ControllerConnectedDisconnected += ComSC.UpdateClientsControllerConnection;
+            comList.Add(Com);
+            Com.Connect(master);
+            Master = masterListener.AcceptTcpClient().GetStream();
+            Master.ReadTimeout = 10000;
+        }
+
+        public Radio Radio(uint id) => Mesh.MasterRadios.First().Radios.FirstOrDefault(x => x.RadioID == id);
+
+        /// <summary>True once the master radio has received frame (within 10 s).</summary>
+        public bool MasterReceives(byte[] frame)
+        {
+            var buffer = new byte[1024];
+            try
+            {
+                while (true)
+                {
+                    var text = BitConverter.ToString(masterReceived.ToArray());
+                    int at = text.IndexOf(BitConverter.ToString(frame));
+                    if (at >= 0)
+                    {
+                        masterReceived.RemoveRange(0, at / 3 + frame.Length);
+                        return true;
+                    }
+                    int read = Master.Read(buffer, 0, buffer.Length);
+                    if (read <= 0)
+                        return false;
+                    masterReceived.AddRange(buffer.Take(read));
+                }
+            }
+            catch (IOException) { return false; }
+        }
+
+        public void Dispose()
+        {
+            Com.Disconnect("test end");
+            masterListener.Stop();
+        }
+    }
+
+    /// <summary>An AlarmeMesh client as seen on the wire.</summary>
+    public class GuiClient : IDisposable
+    {
+        private readonly TcpClient tcp;
+        private readonly NetworkStream stream;
+
+        public GuiClient(int port)
+        {
+            tcp = new TcpClient("127.0.0.1", port);
+            stream = tcp.GetStream();
+            stream.ReadTimeout = 5000;
+        }
+
+        public static GuiClient LoggedIn(ServerClientFixture f)
+        {
+            var client = new GuiClient(f.Port);
+            client.Send(ClientServerProtocol.GetMesh(false, ServerClientFixture.Password, ServerClientFixture.User));
+            Assert.NotNull(client.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion));
+            return client;
+        }
+
+        public void Send(byte[] msg) => MessageFraming.Write(stream, msg);
+
+        public byte[] Next()
+        {
+            try { return MessageFraming.Read(stream); }
+            catch (IOException) { return null; }
+        }
+
+        /// <summary>The next message that matches, skipping the others; null after 5 s without one.</summary>
+        public byte[] WaitFor(Func<byte[], bool> match)
+        {
+            byte[] msg;
+            while ((msg = Next()) != null)
+                if (match(msg))
+                    return msg;
+            return null;
+        }
+
+        public byte[] WaitFor(byte[] type) => WaitFor(m => ClientServerProtocol.IsMessageOfType(m, type));
+
+        public void Dispose() => tcp.Close();
+    }
+
+    [Collection("ServerClient")]
+    public class ServerClientTests : IClassFixture<ServerClientFixture>
+    {
+        private readonly ServerClientFixture f;
+
+        public ServerClientTests(ServerClientFixture fixture)
+        {
+            f = fixture;
+        }
+
+        private static object Payload(byte[] msg) => Utils.Deserialize(ClientServerProtocol.GetPayloadFromMessage(msg));
+
+        [Fact]
+        public void Login_gets_users_then_network_then_start_up_pushes()
+        {
+            using (var c = new GuiClient(f.Port))
+            {
+                c.Send(ClientServerProtocol.GetMesh(false, ServerClientFixture.Password, ServerClientFixture.User));
+
+                var users = (List<Common.Mesh.UserAccount>)Payload(c.Next());
+                Assert.Contains(users, u => u.Name == ServerClientFixture.User);
+                var mesh = c.Next();
+                Assert.True(ClientServerProtocol.IsMessageOfType(mesh, ClientServerProtocol.TypeMesh));
+                var dto = (Common.MeshDTO.MeshNetworkDTO)Payload(mesh);
+                Assert.Contains(dto.MasterRadios.Single().Radios, r => r.RadioID == 5);
+
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerMapStartPosition));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerNewRadioPositionPinStatus));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoDBCleanupConfig));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoControllerOnline));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoCloudOffline));
+                Assert.Equal("2.14.0.0", Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
+            }
+        }
+
+        [Fact]
+        public void Small_network_comes_without_history()
+        {
+            lock (Utils._locker)
+                f.Radio(6).RSSI.Add(new RSSIInfo(f.Radio(6)) { RSSIGo = 40, RSSIBack = 42, Received = DateTime.Now });
+            using (var c = new GuiClient(f.Port))
+            {
+                c.Send(ClientServerProtocol.GetMesh(true, ServerClientFixture.Password, ServerClientFixture.User));
+
+                var dto = (Common.MeshDTO.MeshNetworkDTO)Payload(c.WaitFor(ClientServerProtocol.TypeMesh));
+                var radio = dto.MasterRadios.Single().Radios.Single(r => r.RadioID == 6);
+                Assert.Empty(radio.RSSI);
+            }
+        }
+
+        [Fact]
+        public void Login_with_a_wrong_password_gets_nothing()
+        {
+            using (var c = new GuiClient(f.Port))
+            {
+                c.Send(ClientServerProtocol.GetMesh(false, "wrong", ServerClientFixture.User));
+                f.ComSC.UpdateClientsGeneric(ClientServerProtocol.NewSimpleMessage("broadcast"));
+                c.Send(ClientServerProtocol.NewClientPing());
+
+                Assert.True(ClientServerProtocol.IsMessageOfType(c.Next(), ClientServerProtocol.TypeServerPong));
+            }
+        }
+
+        [Fact]
+        public void Queued_packet_reaches_the_master_and_its_answer_both_clients()
+        {
+            using (var c1 = GuiClient.LoggedIn(f))
+            using (var c2 = GuiClient.LoggedIn(f))
+            {
+                var queue = new ConcurrentQueue<packet>();
+                queue.Enqueue(new packet { RadioID = 5, Packet = LorrevioProtocol.RSSI.Clone(), Queued = DateTime.Now });
+                c1.Send(ClientServerProtocol.NewQueueMessage(queue));
+
+                Assert.True(f.MasterReceives(LorrevioMessage.createMessage(5, LorrevioProtocol.RSSI)));
+                var answer = LorrevioMessage.createMessage(5, new PacketType("RSSI", new byte[] { 0x10, 0, 0, 40, 42 }));
+                f.Master.Write(answer, 0, answer.Length);
+                Assert.NotNull(c1.WaitFor(m => m.SequenceEqual(answer)));
+                Assert.NotNull(c2.WaitFor(m => m.SequenceEqual(answer)));
+            }
+        }
+
+        [Fact]
+        public void Controller_error_goes_to_clients_as_its_text()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                var error = new byte[24];
+                error[0] = 0xFA; error[1] = 0xFF; error[3] = 0x02; error[4] = (byte)'b';
+                f.Master.Write(error, 0, error.Length);
+
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeControllerErrorMessage));
+            }
+        }
+
+        [Fact]
+        public void Cleanup_empties_the_queue_and_tells_the_clients()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                for (uint id = 5; id <= 7; id++)
+                    f.Com.sendMessage(id, LorrevioProtocol.Noise.Clone());
+                c.Send(ClientServerProtocol.ActionCleanupQueueMessage());
+
+                Assert.NotNull(c.WaitFor(m => ClientServerProtocol.IsMessageOfType(m, ClientServerProtocol.TypeQueue) && ((List<packet>)Payload(m)).Count == 0));
+                Assert.True(f.Com.queue.IsEmpty);
+            }
+        }
+
+        [Fact]
+        public void Radio_name_edit_is_applied_and_reaches_the_other_client()
+        {
+            using (var c1 = GuiClient.LoggedIn(f))
+            using (var c2 = GuiClient.LoggedIn(f))
+            {
+                c1.Send(ClientServerProtocol.NewTypeRadioNameChanged(6, "Portaria"));
+
+                var msg = c2.WaitFor(ClientServerProtocol.TypeRadioNameChanged);
+                Assert.Equal("Portaria", Encoding.UTF8.GetString(ClientServerProtocol.GetPayloadFromRadioTypeMessage(msg)));
+                Assert.Equal("Portaria", f.Radio(6).Name);
+                Assert.True(f.Mesh.LastUpdate > DateTime.Now.AddMinutes(-1));
+            }
+        }
+
+        [Fact]
+        public void Radio_position_and_antenna_edits_are_applied()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.NewTypeRadioPositionChanged(5, -23.5, -46.6));
+                c.Send(ClientServerProtocol.NewTypeRadioAntennaChanged(5, 2));
+
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioAntennaChanged));
+                Assert.Equal(-23.5, f.Radio(5).Lat);
+                Assert.Equal(-46.6, f.Radio(5).Lon);
+                Assert.Equal(2, f.Radio(5).AntennaType);
+            }
+        }
+
+        [Fact]
+        public void Radio_added_renumbered_and_removed()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.NewTypeRadioAdded(20));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioAdded));
+                Assert.NotNull(f.Radio(20));
+
+                c.Send(ClientServerProtocol.NewTypeRadioIDChanged(20, 21));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioIDChanged));
+                Assert.Null(f.Radio(20));
+
+                c.Send(ClientServerProtocol.NewTypeRadioRemoved(21, "NULL", ""));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioRemoved));
+                Assert.Null(f.Radio(21));
+            }
+        }
+
+        [Fact]
+        public void Users_sent_by_a_client_replace_the_list_and_reach_the_others()
+        {
+            using (var c1 = GuiClient.LoggedIn(f))
+            using (var c2 = GuiClient.LoggedIn(f))
+            {
+                var users = new List<Common.Mesh.UserAccount>
+                {
+                    new Common.Mesh.UserAccount(ServerClientFixture.User, ServerClientFixture.Password, 0),
+                    new Common.Mesh.UserAccount("novo", "c4ca4238a0b923820dcc509a6f75849b", 1)
+                };
+                c1.Send(ClientServerProtocol.NewUsersMessage(users));
+
+                var received = (List<Common.Mesh.UserAccount>)Payload(c2.WaitFor(ClientServerProtocol.TypeUsers));
+                Assert.Contains(received, u => u.Name == "novo");
+                Assert.Contains(f.ComSC.users, u => u.Name == "novo");
+            }
+        }
+
+        [Fact]
+        public void Inter_message_interval_is_applied_and_rebroadcast()
+        {
+            var master = f.Mesh.MasterRadios.First();
+            int before = master.InterMessageInterval;
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.NewTypeMasterInterMessageInterval(1500));
+
+                var msg = c.WaitFor(ClientServerProtocol.TypeMasterInterMessageInterval);
+                Assert.Equal(1500, ClientServerProtocol.GetInterMessageIntervalTypeMessage(msg));
+                Assert.Equal(1500, master.InterMessageInterval);
+            }
+            master.InterMessageInterval = before;
+        }
+
+        [Fact]
+        public void Automation_setup_and_disable_are_kept_in_the_settings_and_pushed()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.ActionAutomationSetup("60000;1;0;1;0;1;06:00-12:00,12:01-23:59"));
+                var msg = c.WaitFor(ClientServerProtocol.TypeSetupAutomation);
+                Assert.Equal("60000;1;0;1;0;1;06:00-12:00,12:01-23:59", Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(msg)));
+                var cs = Utils.systemSettings.ControllerSettings;
+                Assert.Equal(60000, cs.AutomInterMessageInterval);
+                Assert.True(cs.AutomRSSI && cs.AutomDiagnostic && cs.AutomEnabled && !cs.AutomNoise);
+
+                c.Send(ClientServerProtocol.NewAutomationEnableMessage(false));
+                Assert.EndsWith(";0;06:00-12:00,12:01-23:59", Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(c.WaitFor(ClientServerProtocol.TypeSetupAutomation))));
+                Assert.False(cs.AutomEnabled);
+            }
+        }
+
+        [Fact]
+        public void Server_time_version_and_ping_are_answered()
+        {
+            using (var c = new GuiClient(f.Port))
+            {
+                c.Send(ClientServerProtocol.NewGetServerTimeInfo());
+                var time = Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(c.WaitFor(ClientServerProtocol.TypeServerTimeInfo)));
+                Assert.True(Math.Abs((DateTime.ParseExact(time, "yyyy-MM-dd HH:mm:ss,fff", null) - DateTime.Now).TotalSeconds) < 5);
+
+                c.Send(ClientServerProtocol.NewNMServerVersionInfo());
+                Assert.Equal("2.14.0.0", Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
+
+                c.Send(ClientServerProtocol.NewClientPing());
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerPong));
+            }
+        }
+
+        [Fact]
+        public void Repeated_radio_list_names_radios_sharing_an_id()
+        {
+            lock (Utils._locker)
+            {
+                var master = f.Mesh.MasterRadios.First();
+                foreach (var uid in new[] { "000000000011", "000000000012" })
+                    master.Events.Add(new Event { Source = CommunicationSource.Extended, IDRadio = "0007", Account = "1234", Partition = 1, UniqueID = uid, EventCode = "E881", Received = DateTime.Now });
+            }
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.NewNMServerRadiosRepet());
+
+                var json = JObject.Parse((string)Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerRadiosRepet)));
+                Assert.Equal(2, json["idradio"].Count());
+                Assert.Empty(json["uniqueid"]);
+            }
+        }
+
+        [Fact]
+        public void Status_pushes_reach_logged_in_clients()
+        {
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                f.ComSC.UpdateClientsControllerConnection(null, null);
+                f.ComSC.UpdateClientsCloudConnection(null, null);
+                f.ComSC.UpdateClientsLastDBSave(new DateTime(2024, 5, 6, 7, 8, 9));
+
+                Assert.Equal("Master", Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(c.WaitFor(ClientServerProtocol.TypeInfoControllerOnline))));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoCloudOffline));
+                Assert.Equal("2024-05-06 07:08:09,000", Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(c.WaitFor(ClientServerProtocol.TypeInfoDBLastSave))));
+            }
+        }
+    }
+
+    [Collection("ServerClient")]
+    public class ServerClientSaveTests : IClassFixture<ServerClientFixture>
+    {
+        private readonly ServerClientFixture f;
+
+        public ServerClientSaveTests(ServerClientFixture fixture)
+        {
+            f = fixture;
+        }
+
+        // Needs Persistence.SaveNetwork to complete on SQLite under Mono (now it waits out its transaction, holding
+        // Utils._locker) and the native SQLite.Interop.dll beside the tests (xunit.runner.json "shadowCopy": false)
+        [Fact(Skip = "Persistence.SaveNetwork does not complete on SQLite here yet")]
+        public void Radio_edit_is_in_the_database_after_the_save()
+        {
+            // NMServer's database: here a new SQLite file, unless the process has one already
+            if (Providers.GetExistingSessionFactory("") == null)
+            {
+                var db = PersistenceConfigurationContext.Data;
+                db.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, "NHibernate.Driver.SQLite20Driver");
+                db.SetProperty(NHibernate.Cfg.Environment.ConnectionString, "data source=" + Path.Combine(Path.GetTempPath(), "ServerClientTests-" + Guid.NewGuid() + ".db") + ";Version=3;");
+                db.SetProperty(NHibernate.Cfg.Environment.Dialect, "NHibernate.Dialect.SQLiteDialect");
+                db.SetProperty(NHibernate.Cfg.Environment.QuerySubstitutions, "true 1, false 0");
+                db.AddAssembly(typeof(MeshNetwork).Assembly);
+                db.SchemaExport();
+            }
+            Persistence.SaveNetwork(f.Mesh, Utils.systemSettings, f.ComSC.users);
+
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                c.Send(ClientServerProtocol.NewTypeRadioNameChanged(5, "Garagem"));
+                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioNameChanged));
+            }
+
+            bool saved = false;
+            for (int i = 0; i < 50 && !saved; i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                saved = Persistence.LoadNetwork("").MasterRadios.SelectMany(m => m.Radios).Any(r => r.RadioID == 5 && r.Name == "Garagem");
+            }
+            Assert.True(saved);
+        }
+    }
+}
