@@ -1,7 +1,6 @@
 using AutoMapper;
 using Common;
 using Common.Communication;
-using Common.MappingsDTO;
 using System.Linq;
 using Xunit;
 
@@ -43,7 +42,7 @@ namespace NetManager.Tests
         public void ServerNetworkMapsToTheClientModelAndBack()
         {
             TestConfig.Open(TestConfig.NewFolder());
-            AutoMapperConfig.RegisterMappings();
+            TestConfig.RegisterMappings();
 
             var mesh = new Common.MeshDB.MeshNetwork();
             mesh.AddMasterRadio(0, "Master", "127.0.0.1:4001");

@@ -2,10 +2,11 @@ using Common;
 using Common.Communication;
 using Common.CommunicationEngServer;
 using Common.DB;
-using Common.DBSupport;
 using Common.MappingsDTO;
 using Common.MeshDB;
+using MasterRadioDevice;
 using Newtonsoft.Json.Linq;
+using NMServer.DB;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,47 +14,45 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using Xunit;
 
 namespace NetManager.Tests
 {
     /// <summary>
-    /// NMServer's GUI-client server joined as Program.OnStart joins it: the network and users,
-    /// comSC.Start, then the master link with its events on comSC. A TcpListener plays the master radio.
+    /// NMServer's GUI-client server joined as Program.OnStart joins it: the config, the network and users
+    /// from the database (dbSupport), comSC.Start, then the master link with its events on comSC, against
+    /// the master-radio stand-in (which announces radios 1-3).
     /// </summary>
     public class ServerClientFixture : IDisposable
     {
         public const string User = "operador";
         public const string Password = "e10adc3949ba59abbe56e057f20f883e"; // as stored in UserAccount
-        public readonly MeshNetwork Mesh = new MeshNetwork();
+        public readonly MasterRadioServer Device = new MasterRadioServer(0);
         public readonly CommunicationEngineServerClient ComSC = new CommunicationEngineServerClient();
+        public readonly MeshNetwork Mesh;
         public readonly CommunicationEngine Com;
-        public readonly NetworkStream Master;
         public readonly int Port;
-        private readonly TcpListener masterListener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly List<byte> masterReceived = new List<byte>();
 
         public ServerClientFixture()
         {
-            Utils.systemSettings = SystemConfigSection.Open(Path.Combine(Path.GetTempPath(), "ServerClientTests-" + Guid.NewGuid() + ".config"), true);
-            try { AutoMapperConfig.RegisterMappings(); } catch (InvalidOperationException) { } // once per process
-            CommonInfoAssembly.VersionNMServerCommon = "2.14.0.0";
-
-            masterListener.Start();
-            Mesh.AddMasterRadio(0, "Master", "127.0.0.1:" + ((IPEndPoint)masterListener.LocalEndpoint).Port);
-            var master = Mesh.MasterRadios.First();
-            master.AddRadio(5, "Radio 5");
-            master.AddRadio(6, "Radio 6");
-            var users = new List<UserAccount> { new UserAccount(User, Password, 0) };
-
+            Device.Start();
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             Port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            var comList = new List<CommunicationEngine>();
-            ComSC.Start(Port, Mesh, users, comList);
+            var settings = TestConfig.Open(TestConfig.NewFolder(), Device.Port, Port);
+            TestConfig.RegisterMappings();
+            CommonInfoAssembly.VersionNMServerCommon = NMServerInfoAssembly.getNMServerVersion();
+            dbSupport.LoadNetworkFromDB(out Mesh, out List<UserAccount> users, settings);
+            if (!users.Any(u => u.Name == User))
+                users.Add(new UserAccount(User, Password, 0));
 
+            var comList = new List<CommunicationEngine>();
+            ComSC.Start(int.Parse(settings.ServerSettings.Port), Mesh, users, comList);
+            var master = Mesh.MasterRadios.First();
+            master.IPEndpoint = new DnsEndPoint(settings.ControllerSettings.Address, int.Parse(settings.ControllerSettings.Port));
             Com = new CommunicationEngine(Mesh);
             Com.ControllerErrorMessageReceived += ComSC.ForwardMessagesToClients;
             Com.ControllerMessageReceived += ComSC.ForwardMessagesToClients;
@@ -61,40 +60,21 @@ namespace NetManager.Tests
             Com.ControllerConnectedDisconnected += ComSC.UpdateClientsControllerConnection;
             comList.Add(Com);
             Com.Connect(master);
-            Master = masterListener.AcceptTcpClient().GetStream();
-            Master.ReadTimeout = 10000;
+            UtilsServer.com = Com;
+            for (int i = 0; i < 100 && Radio(3) == null; i++)
+                System.Threading.Thread.Sleep(50);
         }
 
-        public Radio Radio(uint id) => Mesh.MasterRadios.First().Radios.FirstOrDefault(x => x.RadioID == id);
-
-        /// <summary>True once the master radio has received frame (within 10 s).</summary>
-        public bool MasterReceives(byte[] frame)
+        public Radio Radio(uint id)
         {
-            var buffer = new byte[1024];
-            try
-            {
-                while (true)
-                {
-                    var text = BitConverter.ToString(masterReceived.ToArray());
-                    int at = text.IndexOf(BitConverter.ToString(frame));
-                    if (at >= 0)
-                    {
-                        masterReceived.RemoveRange(0, at / 3 + frame.Length);
-                        return true;
-                    }
-                    int read = Master.Read(buffer, 0, buffer.Length);
-                    if (read <= 0)
-                        return false;
-                    masterReceived.AddRange(buffer.Take(read));
-                }
-            }
-            catch (IOException) { return false; }
+            lock (Utils._locker)
+                return Mesh.MasterRadios.First().Radios.FirstOrDefault(x => x.RadioID == id);
         }
 
         public void Dispose()
         {
             Com.Disconnect("test end");
-            masterListener.Stop();
+            Device.Dispose();
         }
     }
 
@@ -127,7 +107,7 @@ namespace NetManager.Tests
             catch (IOException) { return null; }
         }
 
-        /// <summary>The next message that matches, skipping the others; null after 5 s without one.</summary>
+        /// <summary>The next message that matches, skipping the others; null once 5 s pass without a message.</summary>
         public byte[] WaitFor(Func<byte[], bool> match)
         {
             byte[] msg;
@@ -142,7 +122,6 @@ namespace NetManager.Tests
         public void Dispose() => tcp.Close();
     }
 
-    [Collection("ServerClient")]
     public class ServerClientTests : IClassFixture<ServerClientFixture>
     {
         private readonly ServerClientFixture f;
@@ -166,14 +145,14 @@ namespace NetManager.Tests
                 var mesh = c.Next();
                 Assert.True(ClientServerProtocol.IsMessageOfType(mesh, ClientServerProtocol.TypeMesh));
                 var dto = (Common.MeshDTO.MeshNetworkDTO)Payload(mesh);
-                Assert.Contains(dto.MasterRadios.Single().Radios, r => r.RadioID == 5);
+                Assert.Contains(dto.MasterRadios.Single().Radios, r => r.RadioID == 3);
 
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerMapStartPosition));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerNewRadioPositionPinStatus));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoDBCleanupConfig));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoControllerOnline));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoCloudOffline));
-                Assert.Equal("2.14.0.0", Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
+                Assert.Equal(NMServerInfoAssembly.getNMServerVersion(), Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
             }
         }
 
@@ -181,13 +160,13 @@ namespace NetManager.Tests
         public void Small_network_comes_without_history()
         {
             lock (Utils._locker)
-                f.Radio(6).RSSI.Add(new RSSIInfo(f.Radio(6)) { RSSIGo = 40, RSSIBack = 42, Received = DateTime.Now });
+                f.Radio(1).RSSI.Add(new RSSIInfo(f.Radio(1)) { RSSIGo = 40, RSSIBack = 42, Received = DateTime.Now });
             using (var c = new GuiClient(f.Port))
             {
                 c.Send(ClientServerProtocol.GetMesh(true, ServerClientFixture.Password, ServerClientFixture.User));
 
                 var dto = (Common.MeshDTO.MeshNetworkDTO)Payload(c.WaitFor(ClientServerProtocol.TypeMesh));
-                var radio = dto.MasterRadios.Single().Radios.Single(r => r.RadioID == 6);
+                var radio = dto.MasterRadios.Single().Radios.Single(r => r.RadioID == 1);
                 Assert.Empty(radio.RSSI);
             }
         }
@@ -212,14 +191,13 @@ namespace NetManager.Tests
             using (var c2 = GuiClient.LoggedIn(f))
             {
                 var queue = new ConcurrentQueue<packet>();
-                queue.Enqueue(new packet { RadioID = 5, Packet = LorrevioProtocol.RSSI.Clone(), Queued = DateTime.Now });
+                queue.Enqueue(new packet { RadioID = 2, Packet = LorrevioProtocol.RSSI.Clone(), Queued = DateTime.Now });
                 c1.Send(ClientServerProtocol.NewQueueMessage(queue));
 
-                Assert.True(f.MasterReceives(LorrevioMessage.createMessage(5, LorrevioProtocol.RSSI)));
-                var answer = LorrevioMessage.createMessage(5, new PacketType("RSSI", new byte[] { 0x10, 0, 0, 40, 42 }));
-                f.Master.Write(answer, 0, answer.Length);
-                Assert.NotNull(c1.WaitFor(m => m.SequenceEqual(answer)));
-                Assert.NotNull(c2.WaitFor(m => m.SequenceEqual(answer)));
+                // the stand-in's RSSI answer from radio 2, forwarded as it came
+                Func<byte[], bool> answer = m => !ClientServerProtocol.IsClientServerMessage(m) && m[0] == 2 && m[1] == 0 && m[2] == LorrevioProtocol.RSSI.body[0];
+                Assert.NotNull(c1.WaitFor(answer));
+                Assert.NotNull(c2.WaitFor(answer));
             }
         }
 
@@ -228,9 +206,7 @@ namespace NetManager.Tests
         {
             using (var c = GuiClient.LoggedIn(f))
             {
-                var error = new byte[24];
-                error[0] = 0xFA; error[1] = 0xFF; error[3] = 0x02; error[4] = (byte)'b';
-                f.Master.Write(error, 0, error.Length);
+                f.Device.Send(Responder.ControllerFrame(0, 'b'));
 
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeControllerErrorMessage));
             }
@@ -241,7 +217,7 @@ namespace NetManager.Tests
         {
             using (var c = GuiClient.LoggedIn(f))
             {
-                for (uint id = 5; id <= 7; id++)
+                for (uint id = 1; id <= 3; id++)
                     f.Com.sendMessage(id, LorrevioProtocol.Noise.Clone());
                 c.Send(ClientServerProtocol.ActionCleanupQueueMessage());
 
@@ -251,18 +227,24 @@ namespace NetManager.Tests
         }
 
         [Fact]
-        public void Radio_name_edit_is_applied_and_reaches_the_other_client()
+        public void Radio_name_edit_reaches_the_other_client_and_is_saved()
         {
             using (var c1 = GuiClient.LoggedIn(f))
             using (var c2 = GuiClient.LoggedIn(f))
             {
-                c1.Send(ClientServerProtocol.NewTypeRadioNameChanged(6, "Portaria"));
+                c1.Send(ClientServerProtocol.NewTypeRadioNameChanged(2, "Portaria"));
 
                 var msg = c2.WaitFor(ClientServerProtocol.TypeRadioNameChanged);
                 Assert.Equal("Portaria", Encoding.UTF8.GetString(ClientServerProtocol.GetPayloadFromRadioTypeMessage(msg)));
-                Assert.Equal("Portaria", f.Radio(6).Name);
-                Assert.True(f.Mesh.LastUpdate > DateTime.Now.AddMinutes(-1));
+                Assert.Equal("Portaria", f.Radio(2).Name);
             }
+            bool saved = false;
+            for (int i = 0; i < 50 && !saved; i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                saved = Persistence.LoadNetwork("").MasterRadios.SelectMany(m => m.Radios).Any(r => r.RadioID == 2 && r.Name == "Portaria");
+            }
+            Assert.True(saved);
         }
 
         [Fact]
@@ -270,13 +252,13 @@ namespace NetManager.Tests
         {
             using (var c = GuiClient.LoggedIn(f))
             {
-                c.Send(ClientServerProtocol.NewTypeRadioPositionChanged(5, -23.5, -46.6));
-                c.Send(ClientServerProtocol.NewTypeRadioAntennaChanged(5, 2));
+                c.Send(ClientServerProtocol.NewTypeRadioPositionChanged(3, -23.5, -46.6));
+                c.Send(ClientServerProtocol.NewTypeRadioAntennaChanged(3, 2));
 
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioAntennaChanged));
-                Assert.Equal(-23.5, f.Radio(5).Lat);
-                Assert.Equal(-46.6, f.Radio(5).Lon);
-                Assert.Equal(2, f.Radio(5).AntennaType);
+                Assert.Equal(-23.5, f.Radio(3).Lat);
+                Assert.Equal(-46.6, f.Radio(3).Lon);
+                Assert.Equal(2, f.Radio(3).AntennaType);
             }
         }
 
@@ -353,6 +335,25 @@ namespace NetManager.Tests
         }
 
         [Fact]
+        public void Automation_tick_polls_a_radio_outside_the_excluded_hours_only()
+        {
+            var cs = Utils.systemSettings.ControllerSettings;
+            cs.AutomRSSI = true;
+            cs.AutomNoise = cs.AutomDiagnostic = cs.AutomRemoteRead = false;
+            cs.AutomEnabled = true;
+            var now = DateTime.Now.TimeOfDay;
+            bool excluded = cs.ExceptionList.Split(',').Select(x => x.Split('-').Select(TimeSpan.Parse).ToArray()).Any(x => now >= x[0] && now <= x[1]);
+            using (var c = GuiClient.LoggedIn(f))
+            {
+                typeof(CommunicationEngineServerClient).GetMethod("automationTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.ComSC, new object[] { null, EventArgs.Empty });
+
+                var answer = c.WaitFor(m => !ClientServerProtocol.IsClientServerMessage(m) && m[2] == LorrevioProtocol.RSSI.body[0]);
+                Assert.Equal(excluded, answer == null);
+            }
+            cs.AutomEnabled = false;
+        }
+
+        [Fact]
         public void Server_time_version_and_ping_are_answered()
         {
             using (var c = new GuiClient(f.Port))
@@ -362,7 +363,7 @@ namespace NetManager.Tests
                 Assert.True(Math.Abs((DateTime.ParseExact(time, "yyyy-MM-dd HH:mm:ss,fff", null) - DateTime.Now).TotalSeconds) < 5);
 
                 c.Send(ClientServerProtocol.NewNMServerVersionInfo());
-                Assert.Equal("2.14.0.0", Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
+                Assert.Equal(NMServerInfoAssembly.getNMServerVersion(), Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerVersion)));
 
                 c.Send(ClientServerProtocol.NewClientPing());
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerPong));
@@ -376,7 +377,7 @@ namespace NetManager.Tests
             {
                 var master = f.Mesh.MasterRadios.First();
                 foreach (var uid in new[] { "000000000011", "000000000012" })
-                    master.Events.Add(new Event { Source = CommunicationSource.Extended, IDRadio = "0007", Account = "1234", Partition = 1, UniqueID = uid, EventCode = "E881", Received = DateTime.Now });
+                    master.Events.Add(new Event { MasterRd = master, Source = CommunicationSource.Extended, IDRadio = "0007", Account = "1234", Partition = 1, UniqueID = uid, EventCode = "E881", Received = DateTime.Now });
             }
             using (var c = GuiClient.LoggedIn(f))
             {
@@ -401,50 +402,6 @@ namespace NetManager.Tests
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeInfoCloudOffline));
                 Assert.Equal("2024-05-06 07:08:09,000", Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(c.WaitFor(ClientServerProtocol.TypeInfoDBLastSave))));
             }
-        }
-    }
-
-    [Collection("ServerClient")]
-    public class ServerClientSaveTests : IClassFixture<ServerClientFixture>
-    {
-        private readonly ServerClientFixture f;
-
-        public ServerClientSaveTests(ServerClientFixture fixture)
-        {
-            f = fixture;
-        }
-
-        // Needs Persistence.SaveNetwork to complete on SQLite under Mono (now it waits out its transaction, holding
-        // Utils._locker) and the native SQLite.Interop.dll beside the tests (xunit.runner.json "shadowCopy": false)
-        [Fact(Skip = "Persistence.SaveNetwork does not complete on SQLite here yet")]
-        public void Radio_edit_is_in_the_database_after_the_save()
-        {
-            // NMServer's database: here a new SQLite file, unless the process has one already
-            if (Providers.GetExistingSessionFactory("") == null)
-            {
-                var db = PersistenceConfigurationContext.Data;
-                db.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, "NHibernate.Driver.SQLite20Driver");
-                db.SetProperty(NHibernate.Cfg.Environment.ConnectionString, "data source=" + Path.Combine(Path.GetTempPath(), "ServerClientTests-" + Guid.NewGuid() + ".db") + ";Version=3;");
-                db.SetProperty(NHibernate.Cfg.Environment.Dialect, "NHibernate.Dialect.SQLiteDialect");
-                db.SetProperty(NHibernate.Cfg.Environment.QuerySubstitutions, "true 1, false 0");
-                db.AddAssembly(typeof(MeshNetwork).Assembly);
-                db.SchemaExport();
-            }
-            Persistence.SaveNetwork(f.Mesh, Utils.systemSettings, f.ComSC.users);
-
-            using (var c = GuiClient.LoggedIn(f))
-            {
-                c.Send(ClientServerProtocol.NewTypeRadioNameChanged(5, "Garagem"));
-                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioNameChanged));
-            }
-
-            bool saved = false;
-            for (int i = 0; i < 50 && !saved; i++)
-            {
-                System.Threading.Thread.Sleep(200);
-                saved = Persistence.LoadNetwork("").MasterRadios.SelectMany(m => m.Radios).Any(r => r.RadioID == 5 && r.Name == "Garagem");
-            }
-            Assert.True(saved);
         }
     }
 }

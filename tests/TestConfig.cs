@@ -1,6 +1,14 @@
 using Common;
+using Common.DBSupport;
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using Common.DB;
+
+// The tests share the process's one NHibernate configuration and the static Utils settings.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace NetManager.Tests
 {
@@ -17,6 +25,15 @@ namespace NetManager.Tests
             return folder;
         }
 
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public static string Write(string folder, int controllerPort = 4001, int serverPort = 8080)
         {
             var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NMServer.exe.config");
@@ -29,9 +46,33 @@ namespace NetManager.Tests
             return path;
         }
 
+        private static readonly Lazy<string> database = new Lazy<string>(() =>
+        {
+            // NHibernate's settings of NMServer's config file, given in code as the program's own
+            // config file gives them to dbSupport (the tests' host has another config file).
+            var folder = NewFolder();
+            var hibernate = XDocument.Load(Write(folder)).Root.Elements().First(e => e.Name.LocalName == "hibernate-configuration");
+            var configured = new SessionConfiguration("").Configure(XmlReader.Create(new StringReader(hibernate.ToString())));
+            foreach (var property in configured.Properties)
+                PersistenceConfigurationContext.Data.SetProperty(property.Key, property.Value);
+            PersistenceConfigurationContext.Data.AddAssembly(typeof(Persistence).Assembly);
+            return Path.Combine(folder, "netmanager.db");
+        });
+
+        /// <summary>The process's database file (NMServer's NHibernate settings); missing until dbSupport creates it.</summary>
+        public static string Database => database.Value;
+
+        /// <summary>Registers the AutoMapper maps as the programs do, once per process at a time.</summary>
+        public static void RegisterMappings()
+        {
+            AutoMapper.Mapper.Reset();
+            Common.MappingsDTO.AutoMapperConfig.RegisterMappings();
+        }
+
         public static SystemConfigSection Open(string folder, int controllerPort = 4001, int serverPort = 8080)
         {
             var settings = SystemConfigSection.Open(Write(folder, controllerPort, serverPort), true);
+            var configured = Database;
             Utils.systemSettings = settings;
             return settings;
         }

@@ -15,8 +15,8 @@ namespace AlarmeMesh
     /// The login: server (from ServerInfoCollection), small network, user and password. The server
     /// checks the login: the engine sends the name and the password's hash and gets the network only
     /// when they match a user; the user's type, from the user list sent with it, gives the
-    /// permissions (ACL.GetPermissions). When the engine is already logged in (log-off), the name and
-    /// password are checked against that user list, so the session and its network stay.
+    /// permissions (ACL.GetPermissions). After a first login (a log-off), the name and password are
+    /// checked against that user list, so the session and its network stay.
     /// MainWindow shows the window again on log-off, so it is hidden, never closed, and ShowDialog
     /// returns the login's own result.
     /// </summary>
@@ -29,6 +29,8 @@ namespace AlarmeMesh
         public DispatcherTimer verifyVersionTimer = new DispatcherTimer();
 
         private bool loggedIn;
+        // Set by the first login: later logins are log-offs, checked against the session's user list.
+        private bool sessionOpen;
 
         public Login()
         {
@@ -52,9 +54,8 @@ namespace AlarmeMesh
             if (cbxServer.SelectedIndex < 0 && cbxServer.Items.Count > 0)
                 cbxServer.SelectedIndex = 0;
             // On log-off the server and the network stay those of the open session.
-            bool connected = com != null && com.isConnected;
-            cbxServer.IsEnabled = !connected;
-            chbSmallMesh.IsEnabled = !connected;
+            cbxServer.IsEnabled = !sessionOpen;
+            chbSmallMesh.IsEnabled = !sessionOpen;
         }
 
         private void btnLogin_Click(object sender, RoutedEventArgs e)
@@ -69,7 +70,7 @@ namespace AlarmeMesh
             string hash = ACL.GetMd5HashPassword(0, txbPassword.Password);
 
             UserAccount account;
-            if (com.isConnected)
+            if (sessionOpen)
             {
                 account = com.GlobalUsers.FirstOrDefault(x => x.Name == user && x.Password == hash);
             }
@@ -80,7 +81,8 @@ namespace AlarmeMesh
                 {
                     com.User = user;
                     com.PasswordHash = hash;
-                    MeshNetwork network = com.LoadNetworkFromServer(server, chbSmallMesh.IsChecked == true);
+                    // Only the login is checked here (MainWindow then loads the network asked for): the small network will do.
+                    MeshNetwork network = com.LoadNetworkFromServer(server, true);
                     account = network == null ? null : com.GlobalUsers.FirstOrDefault(x => x.Name == user);
                 }
                 finally
@@ -103,9 +105,13 @@ namespace AlarmeMesh
 
             com.User = user;
             com.PasswordHash = hash;
+            // Common's model reads the client's settings through Utils (pin status, new radios).
+            if (systemSettings != null)
+                Utils.systemSettings = systemSettings;
             AuthProvider.Initialize<DefaultAuthProvider>(ACL.GetPermissions(account.Type));
             AppEventSource.Log.DebugInfo("Login: " + user + " (" + account.TypeString + ") at " + server);
             loggedIn = true;
+            sessionOpen = true;
             Hide();
         }
 

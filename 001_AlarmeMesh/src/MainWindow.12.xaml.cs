@@ -103,7 +103,7 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendRadioengeCommandSet(0x02, 0x07, (byte?)0x02, param0);
+            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x02, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -126,13 +126,13 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendRadioengeCommandSet(0x02, 0x07, (byte?)0x03, param0);
+            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x03, param0);
 
             Thread.Sleep(1500);
-            if (selectedRadio.RadioengeCentral.LastMessage == "Último comando bem sucedido")
+            if (selectedRadio.LorrevioCentral.LastMessage == "Último comando bem sucedido")
             {
                 sendRadioengeCommand(0x02, 0x00);
-                selectedRadio.RadioengeCentral.LastMessage = "Último comando bem sucedido";
+                selectedRadio.LorrevioCentral.LastMessage = "Último comando bem sucedido";
             }
         }
  
@@ -154,7 +154,7 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendRadioengeCommandSet(0x02, 0x07, (byte?)0x04, param0);
+            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x04, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -190,7 +190,7 @@ namespace AlarmeMesh
             (chbRadPart5.IsChecked ?? false ? 32 : 0) |
             (chbRadPart6.IsChecked ?? false ? 64 : 0) |
             (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendRadioengeCommandSet(0x02, 0x07, (byte?)0x05, param0);
+            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x05, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -201,7 +201,7 @@ namespace AlarmeMesh
         }
         private void ctxRadioengeDisableZone_Click(object sender, RoutedEventArgs e)
         {
-            sendRadioengeCommandSet(0x01, 0x04, (byte?)ContextMenuItemNumber);
+            sendLorrevioCommandSet(0x01, 0x04, (byte?)ContextMenuItemNumber);
         }
         private void ctxParadoxDisableZone_Click(object sender, RoutedEventArgs e)
         {
@@ -248,21 +248,21 @@ namespace AlarmeMesh
         private void btnRadioengeReadPGM_Click(object sender, RoutedEventArgs e)
         {
             initializeRadioengeStatusPGMs();
-            if (!radioengeVerificaSenha())
+            if (!lorrevioVerificaSenha())
                 return;
             sendRadioengeCommand(0x0A, 0x02);
         }
         private void ctxRadioengePGMOn_Click(object sender, RoutedEventArgs e)
         {
-            if (!radioengeVerificaSenha())
+            if (!lorrevioVerificaSenha())
                 return;
-            sendRadioengeCommandSet(0x0A, 0x01, (byte?)0x01, (byte?)ContextMenuItemNumber);
+            sendLorrevioCommandSet(0x0A, 0x01, (byte?)0x01, (byte?)ContextMenuItemNumber);
         }
         private void ctxRadioengePGMOff_Click(object sender, RoutedEventArgs e)
         {
-            if (!radioengeVerificaSenha())
+            if (!lorrevioVerificaSenha())
                 return;
-            sendRadioengeCommandSet(0x0A, 0x01, (byte?)0x00, (byte?)ContextMenuItemNumber);
+            sendLorrevioCommandSet(0x0A, 0x01, (byte?)0x00, (byte?)ContextMenuItemNumber);
         }
         private void ctxParadoxPGMOn_Click(object sender, RoutedEventArgs e)
         {
@@ -296,8 +296,8 @@ namespace AlarmeMesh
             if (selectedRadio != null)
             {
                 byte checksum = 0;
-                byte dataSize = Communication.Definitions.intelbrasPacketSize(command);
-                PacketType msg = RadioengeProtocol.Intelbras.Clone();
+                byte dataSize = Common.Communication.Definitions.intelbrasPacketSize(command);
+                PacketType msg = LorrevioProtocol.Intelbras.Clone();
                 msg.resizeBody(dataSize + 4);
                 int i = 1;
                 msg.body[i++] = 0x01;
@@ -383,17 +383,17 @@ namespace AlarmeMesh
                 msgBody.Add(command);
                 msgBody.Add(subcommand);
                 msgBody.Add(0x00);
-                for (int j = 0; j < txbRadioengePassword.Text.Length; j += 2)
+                for (int j = 0; j < txbLorrevioPassword.Text.Length; j += 2)
                 {
                     byte vbyte;
-                    if (txbRadioengePassword.Text[j] == '0')
+                    if (txbLorrevioPassword.Text[j] == '0')
                         vbyte = (byte)(0x0 << 4);
                     else
-                        vbyte = (byte)((((byte)txbRadioengePassword.Text[j])) << 4);
-                    if (txbRadioengePassword.Text[j + 1] == '0')
+                        vbyte = (byte)((((byte)txbLorrevioPassword.Text[j])) << 4);
+                    if (txbLorrevioPassword.Text[j + 1] == '0')
                         vbyte |= 0x0;
                     else
-                        vbyte |= (byte)((((byte)txbRadioengePassword.Text[j + 1])) & 0x0f);
+                        vbyte |= (byte)((((byte)txbLorrevioPassword.Text[j + 1])) & 0x0f);
                     msgBody.Add(vbyte);
                 }
                 if (param0 != null)
@@ -418,7 +418,7 @@ namespace AlarmeMesh
                 Array.Copy(msgBody.ToArray(), 0, LAWBuffer, 2, msgBody.Count);
                 Console.WriteLine("Enviado Get: =================> " + BitConverter.ToString(LAWBuffer).Replace("-", " "));
 
-                PacketType msg = RadioengeProtocol.Radioenge.Clone();
+                PacketType msg = LorrevioProtocol.Lorrevio.Clone();
 
                 for (int x = 0; x < LAWBuffer.Length; x++) msg.body[x] = LAWBuffer[x];
 

@@ -92,14 +92,14 @@ namespace AlarmeMesh
 
                 list[2] = (byte)(list.Count - 3);
 
-                int crc = CalculaLorrevioCRC(list.ToArray(), list.Count);
+                int crc = CalculaRadioengeCRC(list.ToArray(), list.Count);
                 list.Add((byte)(crc & 0xFF));
                 list.Add((byte)((crc >> 8) & 0xFF));
                 command_pkt = new byte[list.Count + 2];
                 command_pkt[0] = 0xe4;
                 command_pkt[1] = 0x04;
 
-                command_pkt = CmdCabecalhoLorrevio(list.Count);
+                command_pkt = CmdCabecalhoRadioenge(list.Count);
 
                 Array.Copy(list.ToArray(), 0, command_pkt, 2, list.Count);
 
@@ -729,7 +729,7 @@ namespace AlarmeMesh
             }
             catch (Exception exc)
             {
-                Logs.AppEventSource.Log.GlobalApplicationError("valueChangedUpdateMapAndDisplay" + exc.Message);
+                Common.Logs.AppEventSource.Log.GlobalApplicationError("valueChangedUpdateMapAndDisplay" + exc.Message);
             };
             UpdateMapAndDisplay(-100);
         }

@@ -1,6 +1,8 @@
+using Common;
 using Common.Communication;
 using Common.Mesh;
 using Microsoft.Maps.MapControl.WPF;
+using Microsoft.Maps.MapControl.WPF.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -161,7 +161,7 @@ namespace AlarmeMesh {
                 if (tabIntelbras.IsEnabled) {
                     updateIntelbras();
                 }
-                if (tabRadioenge.IsEnabled) {
+                if (tabLorrevio.IsEnabled) {
                     updateRadioenge();
                 }
                 if (tabParadox.IsEnabled) {

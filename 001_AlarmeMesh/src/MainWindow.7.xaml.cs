@@ -185,7 +185,7 @@ namespace AlarmeMesh
 		private void grdRadioengeZones_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbRadioengePassword.Text.Trim().Length == 6))
+					&& (txbLorrevioPassword.Text.Trim().Length == 6))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxRadioengeZoneNumber.Header = Properties.Resources.LabelZone + " " + ContextMenuItemNumber;
@@ -296,7 +296,7 @@ namespace AlarmeMesh
 		private void grdRadioengePGMs_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbRadioengePassword.Text.Trim().Length == 6))
+					&& (txbLorrevioPassword.Text.Trim().Length == 6))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxRadioengePGMNumber.Header = Properties.Resources.LabelPGM + " " + ContextMenuItemNumber;
@@ -383,7 +383,7 @@ namespace AlarmeMesh
 		private void grdRadioengePartitions_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbRadioengePassword.Text.Trim().Length == 6))
+					&& (txbLorrevioPassword.Text.Trim().Length == 6))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxRadioengePartition.Header = Properties.Resources.LabelPartition + " " + ContextMenuItemNumber;
@@ -475,7 +475,7 @@ namespace AlarmeMesh
 				if (lsbRadios.SelectedIndex > -1)
 				{
 					if (tabIntelbras.IsEnabled) updateIntelbras();
-					if (tabRadioenge.IsEnabled)
+					if (tabLorrevio.IsEnabled)
 					{
 						initializeRadioengeStatus();
 						updateRadioenge();
@@ -490,7 +490,7 @@ namespace AlarmeMesh
 				{
 					updateRadioInfo(null);
 					if (tabIntelbras.IsEnabled) updateIntelbras();
-					if (tabRadioenge.IsEnabled) updateRadioenge();
+					if (tabLorrevio.IsEnabled) updateRadioenge();
 					if (tabParadox.IsEnabled) updateParadox();
 					if (tabJFL.IsEnabled) updateJFL();
 					if (tabCompatec.IsEnabled) updateCompatec();

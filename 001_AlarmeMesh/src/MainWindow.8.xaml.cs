@@ -404,13 +404,13 @@ namespace AlarmeMesh
 
 		private void btnLorrevioRefreshPartition_Click(object sender, RoutedEventArgs e)
 		{
-			initializeLorrevioStatusPartitions();
+			initializeRadioengeStatusPartitions();
 
 			if (!lorrevioVerificaSenha())
 				return;
 
 			System.Console.WriteLine("Enviado comando: LORREVIO_PARTITION_GET_ALL");
-			sendLorrevioCommand(0x02, 0x00);
+			sendRadioengeCommand(0x02, 0x00);
 		}
 
 		//<<<<<<<<<<<<<<<<<      JFL            >>>>>>>>>>>>>>>>>//

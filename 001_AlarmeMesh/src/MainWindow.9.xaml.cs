@@ -310,7 +310,7 @@ namespace AlarmeMesh
 
             this.sendLorrevioCommandSet(0x02, 0x07, 0x02, partition);
             Thread.Sleep(1500);
-            this.sendLorrevioCommand(0x02);
+            this.sendRadioengeCommand(0x02, 0x00);
         }
         void btnLorrevioEnableStayPartition_Click(object sender, RoutedEventArgs e)
         {
@@ -323,7 +323,7 @@ namespace AlarmeMesh
 
             this.sendLorrevioCommandSet(0x02, 0x07, 0x03, partition);
             Thread.Sleep(1500);
-            this.sendLorrevioCommand(0x02);
+            this.sendRadioengeCommand(0x02, 0x00);
 
         }
         void btnLorrevioEnableSleepPartition_Click(object sender, RoutedEventArgs e)
@@ -337,7 +337,7 @@ namespace AlarmeMesh
 
             this.sendLorrevioCommandSet(0x02, 0x07, 0x04, partition);
             Thread.Sleep(1500);
-            this.sendLorrevioCommand(0x02);
+            this.sendRadioengeCommand(0x02, 0x00);
         }
         void btnLorrevioDisablePartition_Click(object sender, RoutedEventArgs e)
         {
@@ -350,7 +350,7 @@ namespace AlarmeMesh
 
             this.sendLorrevioCommandSet(0x02, 0x07, 0x05, partition);
             Thread.Sleep(1500);
-            this.sendLorrevioCommand(0x02);
+            this.sendRadioengeCommand(0x02, 0x00);
         }
 
         void btnDisablePartition_Click(object sender, RoutedEventArgs e)
@@ -366,14 +366,14 @@ namespace AlarmeMesh
 
         void btnLorrevioRefreshZone_Click(object sender, RoutedEventArgs e)
         {
-            this.initializeLorrevioStatusZones();
+            this.initializeRadioengeStatusZones();
 
             if (!this.lorrevioVerificaSenha())
             {
                 return;
             }
 
-            this.sendLorrevioCommand(0x01, 0x02);
+            this.sendRadioengeCommand(0x01, 0x02);
         }
 
 

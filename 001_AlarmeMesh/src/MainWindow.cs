@@ -294,21 +294,21 @@ namespace AlarmeMesh
         /// </summary>
         private void updateRadioenge()
         {
-            if (tabControlMesh.SelectedItem == tabRadioenge)
+            if (tabControlMesh.SelectedItem == tabLorrevio)
             {
-                updateRadioengePGMs();
-                updateRadioengePartitions();
-                updateRadioengeZones();
+                updateLorrevioPGMs();
+                updateLorrevioPartitions();
+                updateLorrevioZones();
             }
         }
 
         private void initializeRadioengeStatusPartitions()
         {
-            selectedRadio.RadioengeCentral.LastMessage = "";
-            selectedRadio.RadioengeCentral.LastMessageReceived = DateTime.Now;
+            selectedRadio.LorrevioCentral.LastMessage = "";
+            selectedRadio.LorrevioCentral.LastMessageReceived = DateTime.Now;
 
-            txbRadioengeStatus.Text = Properties.Resources.LabelWaiting;
-            txbRadioengeStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateRadioengeCWR);
+            txbLorrevioStatus.Text = Properties.Resources.LabelWaiting;
+            txbLorrevioStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateLorrevioCWR);
 
             chbRadPart0.IsChecked = false;
             chbRadPart1.IsChecked = false;
@@ -321,7 +321,7 @@ namespace AlarmeMesh
 
             for (int i = 0; i < 8; i++)
             {
-                selectedRadio.RadioengeCentral.Partitions[i].Status = PartitionStatus.NotRead;
+                selectedRadio.LorrevioCentral.Partitions[i].Status = PartitionStatus.NotRead;
             }
 
             string currentPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
@@ -329,7 +329,7 @@ namespace AlarmeMesh
 
             DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition0.svg"), FileMode.Open, FileAccess.Read));
 
-            foreach (var item in grdRadioengePartitions.Children)
+            foreach (var item in grdLorrevioPartitions.Children)
             {
                 if (item is Image)
                 {
@@ -348,15 +348,15 @@ namespace AlarmeMesh
 
         private void initializeRadioengeStatusZones()
         {
-            selectedRadio.RadioengeCentral.LastMessage = Properties.Resources.LabelWaiting;
-            selectedRadio.RadioengeCentral.LastMessageReceived = DateTime.Now;
+            selectedRadio.LorrevioCentral.LastMessage = Properties.Resources.LabelWaiting;
+            selectedRadio.LorrevioCentral.LastMessageReceived = DateTime.Now;
 
-            txbRadioengeStatus.Text = Properties.Resources.LabelWaiting;
-            txbRadioengeStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateRadioengeCWR);
+            txbLorrevioStatus.Text = Properties.Resources.LabelWaiting;
+            txbLorrevioStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateLorrevioCWR);
 
             for (int i = 0; i < 128; i++)
             {
-                selectedRadio.RadioengeCentral.Zones[i].Status = ZoneStatus.NotRead;
+                selectedRadio.LorrevioCentral.Zones[i].Status = ZoneStatus.NotRead;
             }
             string currentPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             string ImgPath = Path.Combine(currentPath, "Icons");
@@ -364,7 +364,7 @@ namespace AlarmeMesh
             string ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
             DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
 
-            foreach (var item in grdRadioengeZones.Children)
+            foreach (var item in grdLorrevioZones.Children)
             {
                 if (item is Image)
                 {
@@ -383,18 +383,18 @@ namespace AlarmeMesh
 
         private void initializeRadioengeStatusPGMs()
         {
-            selectedRadio.RadioengeCentral.LastMessage = "";
-            selectedRadio.RadioengeCentral.LastMessageReceived = DateTime.Now;
+            selectedRadio.LorrevioCentral.LastMessage = "";
+            selectedRadio.LorrevioCentral.LastMessageReceived = DateTime.Now;
 
-            txbRadioengeStatus.Text = Properties.Resources.LabelWaiting;
-            txbRadioengeStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateRadioengeCWR);
+            txbLorrevioStatus.Text = Properties.Resources.LabelWaiting;
+            txbLorrevioStatusTime.Text = DateTime.Now.ToString("dd/MM HH:mm:ss", cultureDateLorrevioCWR);
 
             for (int i = 0; i < 4; i++)
             {
-                selectedRadio.RadioengeCentral.PGMs[i].Status = PGMStatus.NotRead;
+                selectedRadio.LorrevioCentral.PGMs[i].Status = PGMStatus.NotRead;
             }
 
-            foreach (var item in grdRadioengePGMs.Children)
+            foreach (var item in grdLorrevioPGMs.Children)
             {
                 if (item is Image)
                 {
@@ -413,21 +413,21 @@ namespace AlarmeMesh
 
         private void initializeRadioengeStatus()
         {
-            if (selectedRadio.RadioengeCentral != null)
+            if (selectedRadio.LorrevioCentral != null)
             {
                 for (int i = 0; i < 8; i++)
                 {
-                    selectedRadio.RadioengeCentral.Partitions[i].Status = PartitionStatus.NotRead;
+                    selectedRadio.LorrevioCentral.Partitions[i].Status = PartitionStatus.NotRead;
                 }
                 for (int i = 0; i < 128; i++)
                 {
-                    selectedRadio.RadioengeCentral.Zones[i].Status = ZoneStatus.NotRead;
+                    selectedRadio.LorrevioCentral.Zones[i].Status = ZoneStatus.NotRead;
                 }
                 for (int i = 0; i < 4; i++)
                 {
-                    selectedRadio.RadioengeCentral.PGMs[i].Status = PGMStatus.NotRead;
+                    selectedRadio.LorrevioCentral.PGMs[i].Status = PGMStatus.NotRead;
                 }
-                selectedRadio.RadioengeCentral.LastMessage = "";
+                selectedRadio.LorrevioCentral.LastMessage = "";
             }
             chbRadPart0.IsChecked = false;
             chbRadPart1.IsChecked = false;
@@ -444,7 +444,7 @@ namespace AlarmeMesh
             string ImgRadinegeFile = Path.Combine(ImgPath, "Partition0.svg");
             DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
 
-            foreach (var item in grdRadioengePartitions.Children)
+            foreach (var item in grdLorrevioPartitions.Children)
             {
                 if (item is Image)
                 {
@@ -463,7 +463,7 @@ namespace AlarmeMesh
             ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
             NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
 
-            foreach (var item in grdRadioengeZones.Children)
+            foreach (var item in grdLorrevioZones.Children)
             {
                 if (item is Image)
                 {
@@ -479,7 +479,7 @@ namespace AlarmeMesh
                 }
             }
 
-            foreach (var item in grdRadioengePGMs.Children)
+            foreach (var item in grdLorrevioPGMs.Children)
             {
                 if (item is Image)
                 {

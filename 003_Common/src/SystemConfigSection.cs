@@ -603,6 +603,22 @@ namespace Common
         {
             get { return ((string)(this["SenhaCloud"])); }
         }
+        [ConfigurationProperty("UrlCloud", DefaultValue = "ws://127.0.0.1:3300/AppCentral", IsRequired = false)]
+        [DisplayName("Endereço do Cloud:")]
+        [ReadOnly(true)]
+        public string UrlCloud
+        {
+            get { return ((string)(this["UrlCloud"])); }
+            set { this["UrlCloud"] = value; }
+        }
+        [ConfigurationProperty("UrlTokenCloud", DefaultValue = "http://127.0.0.1:3300/token", IsRequired = false)]
+        [DisplayName("Endereço de login do Cloud:")]
+        [ReadOnly(true)]
+        public string UrlTokenCloud
+        {
+            get { return ((string)(this["UrlTokenCloud"])); }
+            set { this["UrlTokenCloud"] = value; }
+        }
         
     }
     public class ServerSettings : ConfigurationElement

@@ -100,5 +100,40 @@ namespace Common
         {
             return (int)ts.TotalDays + "d " + ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
         }
+
+        // The client's helpers.
+
+        /// <summary>The whole number in text (blanks around it allowed), else def.</summary>
+        public static int StrToIntDef(string text, int def)
+        {
+            int value;
+            return int.TryParse((text ?? "").Trim(), out value) ? value : def;
+        }
+
+        /// <summary>How long ago, in the largest fitting unit ("há 5 min"); "----------" for never.</summary>
+        public static string GetBestTimeDescription(TimeSpan ago)
+        {
+            if (ago.TotalDays > 3650)
+                return "----------";
+            if (ago.TotalSeconds < 60)
+                return "há " + Math.Max(0, (int)ago.TotalSeconds) + " s";
+            if (ago.TotalMinutes < 60)
+                return "há " + (int)ago.TotalMinutes + " min";
+            if (ago.TotalHours < 48)
+                return "há " + (int)ago.TotalHours + " h";
+            return "há " + (int)ago.TotalDays + " dias";
+        }
+
+        public static string MapModeToString(MapMode mode)
+        {
+            return mode.ToString();
+        }
+
+        /// <summary>A MapMode name (as MapModeToString gives it); Road for any other text.</summary>
+        public static MapMode StringToMapMode(string text)
+        {
+            MapMode mode;
+            return Enum.TryParse(text, out mode) ? mode : MapMode.Road;
+        }
     }
 }

@@ -33,6 +33,9 @@ namespace Common
         /// <summary>Sign-in endpoint that gives the cloud's idToken for e-mail and password.</summary>
         public static string CloudTokenUrl;
 
+        /// <summary>The cloud's WebSocket address (ws://host:port/AppCentral); ConnectionCloud adds the query.</summary>
+        public static string CloudUrl;
+
         public static void guardaTipoCmdPartCloud(int radioId, string state)
         {
             RadiosCmdPart.RemoveAll(x => x.radioID == radioId);

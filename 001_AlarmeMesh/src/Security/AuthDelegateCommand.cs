@@ -3,7 +3,6 @@
  * passed to CheckAccess(object), while execution calls the wrapped action.
  */
 using System;
-using Microsoft.Practices.Prism.Commands;
 
 namespace AlarmeMesh.Security
 {

@@ -62,6 +62,8 @@ namespace Common.Communication
             var cloud = systemSettings.NetManagerCloudSettings;
             if (!cloud.ConnectCloud)
                 return;
+            UtilsServer.CloudTokenUrl = cloud.UrlTokenCloud;
+            UtilsServer.CloudUrl = cloud.UrlCloud;
             UtilsServer.comCloud = new ConnectionCloud(cloud.EmailCloud, UtilsServer.DecryptPlainText(cloud.SenhaClodCrypto), cloud.MacControladora);
             UtilsServer.comCloud.StartConnection();
         }

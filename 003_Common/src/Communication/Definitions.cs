@@ -119,5 +119,46 @@ namespace Common.Communication
             [(int)PGMStatus.On] = "ativada",
             [(int)PGMStatus.Off] = "desativada"
         };
+
+        // The master radio's settings as the client lists them (MasterRadio.Protocol, KeepAliveVersion, CommandEvent).
+        /// <summary>How the master radio sends the events: the frame kinds above.</summary>
+        public static Dictionary<int, string> MasterProtocol = new Dictionary<int, string>
+        {
+            { 0, "Ethernet" },
+            { 1, "Serial" },
+            { 2, "Estendido" }
+        };
+
+        public static Dictionary<int, string> KeepAliveVersion = new Dictionary<int, string>
+        {
+            { 0, "Desativado" },
+            { 1, "Versão 1" },
+            { 2, "Versão 2" }
+        };
+
+        /// <summary>What a radio sends with its events (Codec caps the value at 2).</summary>
+        public static Dictionary<int, string> CommandEvent = new Dictionary<int, string>
+        {
+            { 0, "Evento" },
+            { 1, "Trace route" },
+            { 2, "RSSI route" }
+        };
+
+        /// <summary>Opacity of a map pin that cannot be chosen (MapControl); its context menu stays closed.</summary>
+        public const double OpacityTranslucent = 0.35;
+
+        /// <summary>
+        /// The length byte of an Intelbras frame: 0xE8, the 6-digit password (3 bytes), the command
+        /// and its parameters (one for arm, disarm and bypass, two for a PGM switch).
+        /// </summary>
+        public static byte intelbrasPacketSize(byte command)
+        {
+            int parameters = 0;
+            if (command == 0x01 || command == 0x02 || command == 0x03)
+                parameters = 1;
+            else if (command == 0x09)
+                parameters = 2;
+            return (byte)(1 + 3 + 1 + parameters);
+        }
     }
 }

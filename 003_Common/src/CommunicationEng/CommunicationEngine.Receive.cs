@@ -178,10 +178,8 @@ namespace Common.CommunicationEng
                 {
                     if (radio != null)
                         return false;
-                    // The defaults Codec gives a radio it adds.
-                    double? lat = Utils.systemSettings != null ? Utils.GetLatNewRadio() : master.Lat;
-                    double? lon = Utils.systemSettings != null ? Utils.GetLonNewRadio() : master.Lon;
-                    master.AddRadio(id, Resources.LabelRadioNameAddedAutomatically, lat, lon);
+                    // As the server adds it (and Codec a radio it finds).
+                    master.AddRadio(id, Resources.LabelRadioNameAddedAutomatically, Utils.GetLatNewRadio(), Utils.GetLonNewRadio());
                     return true;
                 }
                 if (radio == null)

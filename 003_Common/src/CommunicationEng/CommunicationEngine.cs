@@ -267,7 +267,7 @@ namespace Common.CommunicationEng
             if (dispatcher == null)
                 action();
             else
-                dispatcher.BeginInvoke(action);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
 
         private void Raise(int radioID)

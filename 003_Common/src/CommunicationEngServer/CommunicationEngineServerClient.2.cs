@@ -59,7 +59,7 @@ namespace Common.CommunicationEngServer
             var packets = Utils.Deserialize(ClientServerProtocol.GetPayloadFromMessage(msg)) as List<packet>;
             if (com == null || packets == null)
                 return;
-            foreach (var p in packets)
+            foreach (var p in packets.Where(x => x.Packet != null))
                 com.sendMessage(p.RadioID, p.Packet);
         }
         #endregion

@@ -63,7 +63,7 @@ namespace Common.CommunicationEngServerCloud
                 Console.WriteLine("Connecting Client Cloud...");
 
                 AppEventSource.Log.ServerCommunication("ClientWebSocket Cloud - Connecting ...");
-                cliente.ConnectAsync(new Uri("ws://192.168.1.150:3300/AppCentral?netmanager=" + maccontroladora + "&id_token=" + idtoken), CancellationToken.None).Wait();
+                cliente.ConnectAsync(new Uri(UtilsServer.CloudUrl + "?netmanager=" + maccontroladora + "&id_token=" + idtoken), CancellationToken.None).Wait();
                 
 
                 if (cliente.State.ToString() != "Open")
@@ -162,11 +162,13 @@ namespace Common.CommunicationEngServerCloud
                     _return.macControladora = this.maccontroladora;
                     return _return;
                 }
-                return _return.state = "closed";
+                _return.state = "closed";
+                return _return;
             }
             catch
             {
-                return _return.state = "closed";
+                _return.state = "closed";
+                return _return;
             }
         }
     }

@@ -92,6 +92,40 @@ namespace Common.Logs
         [Event(20, Message = "{0}", Level = EventLevel.Warning, Keywords = Keywords.FileDB)]
         public void RemovingUsers(string message) { Write(20, message); }
 
+        // The client (AlarmeMesh): its app log takes the keywords 0x7E, its mesh log Communication.
+        [Event(21, Message = "Shutdown", Level = EventLevel.Warning, Keywords = Keywords.Startup)]
+        public void Shutdown()
+        {
+            if (IsEnabled())
+                WriteEvent(21);
+            else
+                ObservableEventListener.Write(this, 21);
+        }
+
+        [Event(22, Message = "{0}", Level = EventLevel.Warning, Keywords = Keywords.Startup)]
+        public void DebugInfo(string message) { Write(22, message); }
+
+        [Event(23, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.Startup)]
+        public void InitializationError(string message) { Write(23, message); }
+
+        [Event(24, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.Startup)]
+        public void ApplicationConfigurationError(string message) { Write(24, message); }
+
+        [Event(25, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.ErrorLogging)]
+        public void VisualComponentError(string message) { Write(25, message); }
+
+        [Event(26, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.ErrorLogging)]
+        public void ErrorLoadingImage(string message) { Write(26, message); }
+
+        [Event(27, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.ErrorLogging)]
+        public void ErrorImportExport(string message) { Write(27, message); }
+
+        [Event(28, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.ErrorLogging)]
+        public void OperationError(string message) { Write(28, message); }
+
+        [Event(29, Message = "{0}", Level = EventLevel.Error, Keywords = Keywords.ErrorLogging)]
+        public void ErrorInMapOrData(string message) { Write(29, message); }
+
         [NonEvent]
         private void Write(int eventId, string message)
         {

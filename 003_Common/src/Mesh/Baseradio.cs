@@ -497,5 +497,15 @@ namespace Common.Mesh
                 return Noise.Count > 0 ? Noise.Last().Received.ToString() : "";
             }
         }
+
+        /// <summary>JFL panel commands (the type byte of a JFL frame; Codec decodes the replies by it).</summary>
+        public enum JFLCommand : byte
+        {
+            ActivatePartition = 0xC1,
+            PartitionStatus = 0xC2,
+            DisableZone = 0xC3,
+            PGMStatus = 0xC6,
+            PGMSwitch = 0xC7
+        }
     }
 }

@@ -25,6 +25,24 @@ namespace Common.Mesh
 
         LedNotRead = 15,
         LedOn = 16,
-        LedOff = 17
+        LedOff = 17,
+
+        // The client's names (its panel views): the numbers above where they name the same state.
+        On = Opened,
+        OnTriggered = OpenedTriggered,
+        OnBypassed = OpenedBypassed,
+        OnTriggBypassed = OpenedTriggByp,
+        Off = Closed,
+        OffTriggered = ClosedTriggered,
+        OffBypassed = ClosedBypassed,
+        OffTriggBypassed = ClosedTriggByp,
+        OpenedTriggeredBypassed = OpenedTriggByp,
+        ClosedTriggeredBypassed = ClosedTriggByp,
+        SetOff = SetorPartOff,
+        Set3 = SetorPartOn,
+        // States only the client's views name.
+        Set2 = 18,
+        Set4 = 19,
+        Set5 = 20
     }
 }

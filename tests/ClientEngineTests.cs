@@ -1,0 +1,135 @@
+using Common;
+using Common.Communication;
+using Common.CommunicationEng;
+using Common.Mesh;
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using Xunit;
+using CommunicationEngine = Common.CommunicationEng.CommunicationEngine;
+
+namespace NetManager.Tests
+{
+    /// <summary>
+    /// AlarmeMesh's CommunicationEngine driven as MainWindow drives it (a Dispatcher on a thread of its
+    /// own stands for Application.Current.Dispatcher) against the running server of ServerClientFixture
+    /// and the master-radio stand-in behind it.
+    /// </summary>
+    [Collection("ServerClient")]
+    public class ClientEngineTests : IClassFixture<ServerClientFixture>
+    {
+        private static readonly Dispatcher dispatcher = StartDispatcher();
+        private readonly ServerClientFixture f;
+
+        public ClientEngineTests(ServerClientFixture fixture)
+        {
+            f = fixture;
+        }
+
+        private static Dispatcher StartDispatcher()
+        {
+            Dispatcher d = null;
+            var ready = new ManualResetEvent(false);
+            new Thread(() =>
+            {
+                d = Dispatcher.CurrentDispatcher;
+                ready.Set();
+                Dispatcher.Run();
+            }) { IsBackground = true, Name = "UI" }.Start();
+            ready.WaitOne();
+            return d;
+        }
+
+        // A client as MainWindow makes it; the Login window sets User and PasswordHash.
+        private CommunicationEngine Client(BlockingCollection<int> events, string passwordHash = ServerClientFixture.Password)
+        {
+            var com = new CommunicationEngine(dispatcher) { User = ServerClientFixture.User, PasswordHash = passwordHash, ResponseTimeout = 3000 };
+            Utils.com = com;
+            com.UIChangeableDataReceived += (s, e) => events.Add(((RadioIDEvent)e).RadioID);
+            return com;
+        }
+
+        private MeshNetwork Login(CommunicationEngine com)
+        {
+            return com.LoadNetworkFromServer(new ServerInfo("test", "127.0.0.1", (uint)f.Port), false);
+        }
+
+        private static bool Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
+        }
+
+        private static bool Receives(BlockingCollection<int> events, int radioID)
+        {
+            int id;
+            while (events.TryTake(out id, 10000))
+                if (id == radioID)
+                    return true;
+            return false;
+        }
+
+        private static Radio Radio(MeshNetwork mesh, uint id)
+        {
+            lock (Utils._locker)
+                return mesh.MasterRadios.First().Radios.FirstOrDefault(x => x.RadioID == id);
+        }
+
+        [Fact]
+        public void Login_gives_the_network_users_and_server_state()
+        {
+            var com = Client(new BlockingCollection<int>());
+            var mesh = Login(com);
+
+            Assert.NotNull(Radio(mesh, 3));
+            Assert.True(com.isConnected);
+            Assert.Contains(com.GlobalUsers, u => u.Name == ServerClientFixture.User);
+            Assert.True(Until(() => com.NMServerVersion == CommonInfoAssembly.VersionNMServerCommon && com.isControllerConnected && com.automation != null));
+            com.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Queued_RSSI_request_comes_back_as_an_event_with_the_reading()
+        {
+            var events = new BlockingCollection<int>();
+            var com = Client(events);
+            var mesh = Login(com);
+
+            com.sendMessage(1, LorrevioProtocol.RSSI);
+
+            Assert.True(Receives(events, 1));
+            lock (Utils._locker)
+                Assert.Equal(f.Device.State.Find(1).RSSIGo, Radio(mesh, 1).RSSI.Last().RSSIGo);
+            com.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Rename_by_one_client_reaches_the_other()
+        {
+            var events = new BlockingCollection<int>();
+            var com1 = Client(new BlockingCollection<int>());
+            var com2 = Client(events);
+            Login(com1);
+            var mesh2 = Login(com2);
+
+            com1.BroadcastRadioName(2, "Portaria");
+
+            Assert.True(Receives(events, -99));
+            Assert.Equal("Portaria", Radio(mesh2, 2).Name);
+            com1.Disconnect("test end");
+            com2.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Wrong_password_gets_no_network()
+        {
+            var com = Client(new BlockingCollection<int>(), "wrong");
+
+            Assert.Null(Login(com));
+            Assert.False(com.isConnected);
+        }
+    }
+}

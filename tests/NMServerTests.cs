@@ -1,0 +1,98 @@
+using Common.DB;
+using Common.MeshDB;
+using MasterRadioDevice;
+using System.Data.SQLite;
+using System.Diagnostics;
+using NMServer.DB;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace NetManager.Tests
+{
+    public class NMServerTests
+    {
+        [Fact]
+        public void LoadNetworkFromDBCreatesAMissingDatabaseAndLoadsAnExistingOne()
+        {
+            var settings = TestConfig.Open(TestConfig.NewFolder());
+            File.Delete(TestConfig.Database);
+
+            dbSupport.LoadNetworkFromDB(out MeshNetwork mesh, out List<UserAccount> users, settings);
+            Assert.True(File.Exists(TestConfig.Database));
+            var master = mesh.MasterRadios.Single();
+            Assert.Empty(master.Radios);
+            Assert.Empty(users);
+
+            master.AddRadio(12, "Portão");
+            Persistence.SaveNetwork(mesh, settings, new List<UserAccount> { new UserAccount("operador", "e10adc3949ba59abbe56e057f20f883e", 0) });
+
+            MeshNetwork loaded = null;
+            for (int i = 0; i < 50 && loaded?.MasterRadios.Single().Radios.Count != 1; i++)
+            {
+                Thread.Sleep(200);
+                dbSupport.LoadNetworkFromDB(out loaded, out users, settings);
+            }
+            Assert.Equal("Portão", loaded.MasterRadios.Single().Radios.Single(r => r.RadioID == 12).Name);
+            Assert.Equal("operador", users.Single().Name);
+        }
+
+        [Fact]
+        public void ServiceStartsUnderMonoServiceAndSavesTheAnnouncedRadiosOnStop()
+        {
+            using (var device = new MasterRadioServer(0))
+            {
+                device.Start();
+                // NMServer as it is installed: its folder with its config, started by mono-service
+                var folder = TestConfig.NewFolder();
+                foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+                TestConfig.Write(folder, device.Port, TestConfig.FreePort());
+                var lockFile = Path.Combine(folder, "nm.lock");
+                var service = Process.Start(new ProcessStartInfo("mono-service", "--no-daemon -l:" + lockFile + " NMServer.exe") { WorkingDirectory = folder, UseShellExecute = false });
+
+                Thread.Sleep(5000); // start, connect, the stand-in announces its radios
+                Process.Start("kill", "-TERM " + File.ReadAllText(lockFile).Trim()).WaitForExit();
+                Assert.True(service.WaitForExit(30000));
+
+                var saved = new List<uint>();
+                using (var db = new SQLiteConnection("data source=" + Path.Combine(folder, "netmanager.db") + ";Version=3;"))
+                {
+                    db.Open();
+                    using (var reader = new SQLiteCommand("select RadioID from Radio order by RadioID", db).ExecuteReader())
+                        while (reader.Read())
+                            saved.Add(Convert.ToUInt32(reader.GetValue(0)));
+                }
+                Assert.Equal(device.State.Radios.Select(r => (uint)r.ID).OrderBy(id => id), saved);
+                foreach (var log in new[] { "NMServerApp.log", "NMServerMesh.log", "NMServerMaster.log" })
+                    Assert.True(File.Exists(Path.Combine(folder, "Logs", log)), log);
+            }
+        }
+
+        [Fact]
+        public void BackupKeepsTheConfiguredNumberOfFiles()
+        {
+            var folder = TestConfig.NewFolder();
+            var settings = TestConfig.Open(folder);
+            dbSupport.LoadNetworkFromDB(out MeshNetwork mesh, out List<UserAccount> users, settings);
+            var backups = Path.Combine(folder, "bkp");
+            Directory.CreateDirectory(backups);
+            for (int i = 0; i < settings.AutomaticBackup.KeepLastFiles + 2; i++)
+            {
+                var old = Path.Combine(backups, "bkp2020-01-01-00-" + i.ToString("00") + ".db");
+                File.WriteAllText(old, "");
+                File.SetLastWriteTime(old, new DateTime(2020, 1, 1, 0, i, 0));
+            }
+
+            Persistence.BackupTask(Tuple.Create(backups, settings));
+
+            var left = Directory.GetFiles(backups, "bkp*.db");
+            Assert.Equal(settings.AutomaticBackup.KeepLastFiles, left.Length);
+            Assert.Contains(left, f => new FileInfo(f).Length == new FileInfo(TestConfig.Database).Length);
+            Assert.DoesNotContain(left, f => f.EndsWith("bkp2020-01-01-00-00.db"));
+        }
+    }
+}
