@@ -73,6 +73,21 @@ namespace NetManager.Tests
         }
 
         [Fact]
+        public void DatabaseTemplateHoldsTheSchemaOfTheMappings()
+        {
+            TestConfig.Open(TestConfig.NewFolder());
+            var template = Path.Combine(TestConfig.NewFolder(), "netmanager.db");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "netmanager.db"), template);
+            var data = Common.DBSupport.PersistenceConfigurationContext.Data;
+            foreach (var property in data.GetConfiguration("").Properties)
+                data.SetProperty(property.Key, property.Value, "template");
+            data.SetProperty("connection.connection_string", "data source=" + template + ";Version=3;", "template");
+            data.AddAssembly(typeof(Persistence).Assembly, "template");
+
+            new NHibernate.Tool.hbm2ddl.SchemaValidator(data.GetConfiguration("template")).Validate();
+        }
+
+        [Fact]
         public void BackupKeepsTheConfiguredNumberOfFiles()
         {
             var folder = TestConfig.NewFolder();
