@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion's GridDataControl (Syncfusion.Grid.Wpf, namespace Syncfusion.Windows.Controls.Grid):
 // a read-only DataGrid whose columns come from VisibleColumns (MappingName, HeaderText), with per-column
-// filters (FilterPredicate; with ShowFilters a "contains" box under each header sets them), the FilterChanged
+// filters (FilterPredicate; with ShowFilters a "contains" box under each header sets them), the Model.FilterChanged
 // and ItemsSourceChanged events, and a Model whose View is the grid's collection view.
 using System;
 using System.Collections;
@@ -103,6 +103,14 @@ namespace Syncfusion.Windows.Controls.Grid
 
         public GridDataControl Grid { get; private set; }
 
+        /// <summary>Raised after the filters of a column change.</summary>
+        public event GridFilterEventHandler FilterChanged;
+
+        internal void RaiseFilterChanged(GridDataVisibleColumn column)
+        {
+            FilterChanged?.Invoke(Grid, new GridFilterEventArgs(column));
+        }
+
         /// <summary>The rows as shown (filtered and sorted), or null while the grid has no ItemsSource.</summary>
         public ICollectionView View
         {
@@ -142,9 +150,6 @@ namespace Syncfusion.Windows.Controls.Grid
             set { SetValue(ShowFiltersProperty, value); }
         }
 
-        /// <summary>Raised after the filters of a column change.</summary>
-        public event GridFilterEventHandler FilterChanged;
-
         /// <summary>Raised after ItemsSource changes (the rows are rebuilt, the filters stay).</summary>
         public event SyncfusionRoutedEventHandler ItemsSourceChanged;
 
@@ -172,7 +177,7 @@ namespace Syncfusion.Windows.Controls.Grid
             GridDataVisibleColumn column = VisibleColumns.FirstOrDefault(c => c.Filters == sender);
             ApplyFilters();
             UpdateFilterBoxes();
-            FilterChanged?.Invoke(this, new GridFilterEventArgs(column));
+            Model.RaiseFilterChanged(column);
         }
 
         private void ApplyFilters()
