@@ -56,13 +56,6 @@ namespace NetManager.Tests
             return com.LoadNetworkFromServer(new ServerInfo("test", "127.0.0.1", (uint)f.Port), false);
         }
 
-        private static bool Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
-        }
-
         private static bool Receives(BlockingCollection<int> events, int radioID)
         {
             int id;
@@ -87,7 +80,7 @@ namespace NetManager.Tests
             Assert.NotNull(Radio(mesh, 3));
             Assert.True(com.isConnected);
             Assert.Contains(com.GlobalUsers, u => u.Name == ServerClientFixture.User);
-            Assert.True(Until(() => com.NMServerVersion == CommonInfoAssembly.VersionNMServerCommon && com.isControllerConnected && com.automation != null));
+            Assert.True(TestConfig.WaitUntil(() => com.NMServerVersion == CommonInfoAssembly.VersionNMServerCommon && com.isControllerConnected && com.automation != null));
             com.Disconnect("test end");
         }
 

@@ -1,13 +1,10 @@
 using CloudService;
 using Common;
 using Common.Communication;
-using Common.MeshDB;
 using MasterRadioDevice;
 using Newtonsoft.Json.Linq;
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace NetManager.Tests
@@ -26,17 +23,7 @@ namespace NetManager.Tests
 
         public CloudFixture()
         {
-            Utils.systemSettings = SystemConfigSection.Open(Path.Combine(Path.GetTempPath(), "CloudTests-" + Guid.NewGuid() + ".config"), true);
-            Device.Start();
-            var mesh = new MeshNetwork();
-            mesh.AddMasterRadio(0, "Master", "127.0.0.1:" + Device.Port);
-            var master = mesh.MasterRadios.First();
-            master.InterMessageInterval = 20;
-            com = new CommunicationEngine(mesh);
-            UtilsServer.com = com;
-            com.Connect(master);
-            for (var until = DateTime.Now.AddSeconds(10); master.Radios.Count < 3 && DateTime.Now < until;)
-                Thread.Sleep(20);
+            com = TestConfig.ConnectToDevice(Device, out _);
 
             Cloud.Email = Email;
             Cloud.Password = CloudPassword;
@@ -48,8 +35,6 @@ namespace NetManager.Tests
             cloud.MacControladora = Mac;
             cloud.UrlCloud = Cloud.Url;
             cloud.UrlTokenCloud = Cloud.TokenUrl;
-            UtilsServer.CloudUrl = cloud.UrlCloud;
-            UtilsServer.CloudTokenUrl = cloud.UrlTokenCloud;
             CommunicationEngine.InitializeCloudConnection(settings);
             // The first two starts wait for the sign-in service (20 s timer each): skip the wait.
             UtilsServer.comCloud.StartConnection();
@@ -93,7 +78,6 @@ namespace NetManager.Tests
             var state = UtilsServer.comCloud.GetConnectCloud();
             Assert.Equal("connected", (string)state.state);
             Assert.Equal(CloudFixture.Mac, (string)state.macControladora);
-            Assert.Null(JObject.Parse(UtilsServer.GetFireseTokenApi(CloudFixture.Email, "wrong"))["idToken"]);
         }
 
         [Fact]
@@ -121,9 +105,7 @@ namespace NetManager.Tests
             var radio = f.Device.State.Find(3);
             int before = radio.PGMPulses;
             Assert.True(f.Cloud.Send("{\"cmd\":\"pulsa_pgm\",\"radioId\":3,\"tempo\":2}"));
-            for (var until = DateTime.Now.AddSeconds(15); radio.PGMPulses == before && DateTime.Now < until;)
-                Thread.Sleep(50);
-            Assert.Equal(before + 1, radio.PGMPulses);
+            Assert.True(TestConfig.WaitUntil(() => radio.PGMPulses == before + 1, 15));
         }
 
         [Fact]

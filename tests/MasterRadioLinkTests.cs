@@ -7,7 +7,6 @@ using NMServer;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -27,7 +26,7 @@ namespace NetManager.Tests
     {
         private const string PanelPassword = "123456";
         private readonly MasterRadioServer device = new MasterRadioServer(0);
-        private readonly MeshNetwork mesh = new MeshNetwork();
+        private readonly MeshNetwork mesh;
         private readonly MasterRadio master;
         private readonly CommunicationEngine com;
         private readonly BlockingCollection<ControllerMessageEventArgs> received = new BlockingCollection<ControllerMessageEventArgs>();
@@ -35,17 +34,10 @@ namespace NetManager.Tests
 
         public MasterRadioLinkTests()
         {
-            Utils.systemSettings = SystemConfigSection.Open(Path.Combine(Path.GetTempPath(), "MasterRadioLinkTests-" + Guid.NewGuid() + ".config"), true);
-            device.Start();
-            mesh.AddMasterRadio(0, "Master", "127.0.0.1:" + device.Port);
-            master = mesh.MasterRadios.First();
-            master.InterMessageInterval = 20;
-            com = new CommunicationEngine(mesh);
+            com = TestConfig.ConnectToDevice(device, out mesh);
+            master = com.master;
             com.ControllerMessageReceived += (s, e) => received.Add(e);
             com.ControllerErrorMessageReceived += (s, e) => errors.Add(e);
-            UtilsServer.com = com;
-            com.Connect(master);
-            Assert.True(WaitUntil(() => master.Radios.Count == 3));
         }
 
         public void Dispose()
@@ -60,14 +52,7 @@ namespace NetManager.Tests
                 return master.Radios.First(x => x.RadioID == id);
         }
 
-        private static bool WaitUntil(Func<bool> condition)
-        {
-            for (var until = DateTime.Now.AddSeconds(10); DateTime.Now < until; System.Threading.Thread.Sleep(20))
-                lock (Utils._locker)
-                    if (condition())
-                        return true;
-            return false;
-        }
+        private static bool WaitUntil(Func<bool> condition) => TestConfig.WaitUntil(() => { lock (Utils._locker) return condition(); });
 
         // The next decoded frame that matches (within 10 s), or null.
         private ControllerMessageEventArgs Next(Func<ControllerMessageEventArgs, bool> match)

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace NetManager.Tests
@@ -31,11 +30,11 @@ namespace NetManager.Tests
             Persistence.SaveNetwork(mesh, settings, new List<UserAccount> { new UserAccount("operador", "e10adc3949ba59abbe56e057f20f883e", 0) });
 
             MeshNetwork loaded = null;
-            for (int i = 0; i < 50 && loaded?.MasterRadios.Single().Radios.Count != 1; i++)
+            Assert.True(TestConfig.WaitUntil(() =>
             {
-                Thread.Sleep(200);
                 dbSupport.LoadNetworkFromDB(out loaded, out users, settings);
-            }
+                return loaded.MasterRadios.Single().Radios.Count == 1 && users.Count == 1;   // the users are saved after the network
+            }));
             Assert.Equal("Portão", loaded.MasterRadios.Single().Radios.Single(r => r.RadioID == 12).Name);
             Assert.Equal("operador", users.Single().Name);
         }
@@ -54,8 +53,12 @@ namespace NetManager.Tests
                 var lockFile = Path.Combine(folder, "nm.lock");
                 var service = Process.Start(new ProcessStartInfo("mono-service", "--no-daemon -l:" + lockFile + " NMServer.exe") { WorkingDirectory = folder, UseShellExecute = false });
 
-                Thread.Sleep(5000); // start, connect, the stand-in announces its radios
+                // started, connected, and each radio the stand-in announces added (the mesh log names each)
+                var meshLog = Path.Combine(folder, "Logs", "NMServerMesh.log");
+                bool added = TestConfig.WaitUntil(() => File.Exists(lockFile) && File.Exists(meshLog)
+                    && ReadShared(meshLog).Split('\n').Count(l => l.Contains("UnknowRadio")) == device.State.Radios.Count(), 30);
                 Process.Start("kill", "-TERM " + File.ReadAllText(lockFile).Trim()).WaitForExit();
+                Assert.True(added);
                 Assert.True(service.WaitForExit(30000));
 
                 var saved = new List<uint>();
@@ -72,6 +75,12 @@ namespace NetManager.Tests
             }
         }
 
+        private static string ReadShared(string path)
+        {
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+                return reader.ReadToEnd();
+        }
+
         [Fact]
         public void DatabaseTemplateHoldsTheSchemaOfTheMappings()
         {
@@ -85,6 +94,36 @@ namespace NetManager.Tests
             data.AddAssembly(typeof(Persistence).Assembly, "template");
 
             new NHibernate.Tool.hbm2ddl.SchemaValidator(data.GetConfiguration("template")).Validate();
+        }
+
+        [Fact]
+        public void HistoryOlderThanTheCleanupDaysIsDroppedOnSaveAndOnLoad()
+        {
+            var settings = TestConfig.Open(TestConfig.NewFolder());
+            File.Delete(TestConfig.Database);
+            dbSupport.LoadNetworkFromDB(out MeshNetwork mesh, out List<UserAccount> users, settings);
+            var master = mesh.MasterRadios.Single();
+            Event NewEvent(int daysAgo) => new Event { MasterRd = master, EventCode = "E130", Account = "1001", Received = DateTime.Now.AddDays(-daysAgo) };
+            int SavedEvents()
+            {
+                using (new Common.DBSupport.NHibernateSessionContext())
+                    return new EventRepository().Find().Count();
+            }
+
+            // the save's memory cleanup (due every 6 h) drops the old event before it is written
+            master.Events.Add(NewEvent(settings.DBCleanup.Event + 1));
+            master.Events.Add(NewEvent(0));
+            mesh.LastCleanup = DateTime.MinValue;
+            Persistence.SaveNetwork(mesh, settings, users);
+            Assert.True(TestConfig.WaitUntil(() => SavedEvents() == 1, 10));
+            Assert.Single(master.Events);
+
+            // an old event already in the database is removed when the network is loaded
+            master.Events.Add(NewEvent(settings.DBCleanup.Event + 1));
+            Persistence.SaveNetwork(mesh, settings, users);
+            Assert.True(TestConfig.WaitUntil(() => SavedEvents() == 2, 10));
+            dbSupport.LoadNetworkFromDB(out mesh, out users, settings);
+            Assert.Equal(1, SavedEvents());
         }
 
         [Fact]

@@ -38,10 +38,7 @@ namespace NetManager.Tests
         public ServerClientFixture()
         {
             Device.Start();
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            Port = TestConfig.FreePort();
             var settings = TestConfig.Open(TestConfig.NewFolder(), Device.Port, Port);
             TestConfig.RegisterMappings();
             CommonInfoAssembly.VersionNMServerCommon = NMServerInfoAssembly.getNMServerVersion();
@@ -61,8 +58,7 @@ namespace NetManager.Tests
             comList.Add(Com);
             Com.Connect(master);
             UtilsServer.com = Com;
-            for (int i = 0; i < 100 && Radio(3) == null; i++)
-                System.Threading.Thread.Sleep(50);
+            Assert.True(TestConfig.WaitUntil(() => Radio(3) != null));
         }
 
         public Radio Radio(uint id)
@@ -208,7 +204,8 @@ namespace NetManager.Tests
             {
                 f.Device.Send(Responder.ControllerFrame(0, 'b'));
 
-                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeControllerErrorMessage));
+                var msg = c.WaitFor(ClientServerProtocol.TypeControllerErrorMessage);
+                Assert.Equal(Common.Properties.Resources.ControllerErrorB, Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(msg)));
             }
         }
 
@@ -217,11 +214,14 @@ namespace NetManager.Tests
         {
             using (var c = GuiClient.LoggedIn(f))
             {
+                Func<byte[], int> queued = m => ClientServerProtocol.IsMessageOfType(m, ClientServerProtocol.TypeQueue) ? ((List<packet>)Payload(m)).Count : -1;
                 for (uint id = 1; id <= 3; id++)
                     f.Com.sendMessage(id, LorrevioProtocol.Noise.Clone());
+                // the first is sent, then the link waits the master's interval (3 s) before the next
+                Assert.NotNull(c.WaitFor(m => queued(m) == 2));
                 c.Send(ClientServerProtocol.ActionCleanupQueueMessage());
 
-                Assert.NotNull(c.WaitFor(m => ClientServerProtocol.IsMessageOfType(m, ClientServerProtocol.TypeQueue) && ((List<packet>)Payload(m)).Count == 0));
+                Assert.Equal(0, queued(c.WaitFor(m => queued(m) >= 0)));
                 Assert.True(f.Com.queue.IsEmpty);
             }
         }
@@ -238,13 +238,7 @@ namespace NetManager.Tests
                 Assert.Equal("Portaria", Encoding.UTF8.GetString(ClientServerProtocol.GetPayloadFromRadioTypeMessage(msg)));
                 Assert.Equal("Portaria", f.Radio(2).Name);
             }
-            bool saved = false;
-            for (int i = 0; i < 50 && !saved; i++)
-            {
-                System.Threading.Thread.Sleep(200);
-                saved = Persistence.LoadNetwork("").MasterRadios.SelectMany(m => m.Radios).Any(r => r.RadioID == 2 && r.Name == "Portaria");
-            }
-            Assert.True(saved);
+            Assert.True(TestConfig.WaitUntil(() => Persistence.LoadNetwork("").MasterRadios.SelectMany(m => m.Radios).Any(r => r.RadioID == 2 && r.Name == "Portaria")));
         }
 
         [Fact]
@@ -274,6 +268,7 @@ namespace NetManager.Tests
                 c.Send(ClientServerProtocol.NewTypeRadioIDChanged(20, 21));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioIDChanged));
                 Assert.Null(f.Radio(20));
+                Assert.NotNull(f.Radio(21));
 
                 c.Send(ClientServerProtocol.NewTypeRadioRemoved(21, "NULL", ""));
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioRemoved));
@@ -341,13 +336,16 @@ namespace NetManager.Tests
             cs.AutomRSSI = true;
             cs.AutomNoise = cs.AutomDiagnostic = cs.AutomRemoteRead = false;
             cs.AutomEnabled = true;
+            // the exception list is fixed ("06:00-12:00,12:01-23:59"), so the time of the run decides
             var now = DateTime.Now.TimeOfDay;
             bool excluded = cs.ExceptionList.Split(',').Select(x => x.Split('-').Select(TimeSpan.Parse).ToArray()).Any(x => now >= x[0] && now <= x[1]);
             using (var c = GuiClient.LoggedIn(f))
             {
+                // from the first radio in ID order: radio 1, which the stand-in answers
+                typeof(CommunicationEngineServerClient).GetField("automationStep", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f.ComSC, 0);
                 typeof(CommunicationEngineServerClient).GetMethod("automationTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.ComSC, new object[] { null, EventArgs.Empty });
 
-                var answer = c.WaitFor(m => !ClientServerProtocol.IsClientServerMessage(m) && m[2] == LorrevioProtocol.RSSI.body[0]);
+                var answer = c.WaitFor(m => !ClientServerProtocol.IsClientServerMessage(m) && m[0] == 1 && m[1] == 0 && m[2] == LorrevioProtocol.RSSI.body[0]);
                 Assert.Equal(excluded, answer == null);
             }
             cs.AutomEnabled = false;

@@ -3,6 +3,7 @@ using Common.DBSupport;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Common.DB;
@@ -67,6 +68,34 @@ namespace NetManager.Tests
         {
             AutoMapper.Mapper.Reset();
             Common.MappingsDTO.AutoMapperConfig.RegisterMappings();
+        }
+
+        /// <summary>Polls the condition until it holds (true) or the time is up (false).</summary>
+        public static bool WaitUntil(Func<bool> condition, int seconds = 10)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); !condition(); Thread.Sleep(20))
+                if (DateTime.Now > until)
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// The server's master link as NMServer joins it (UtilsServer.com), started to the device stand-in
+        /// and returned once the radios it announces (1-3) are in the network.
+        /// </summary>
+        public static Common.Communication.CommunicationEngine ConnectToDevice(MasterRadioDevice.MasterRadioServer device, out Common.MeshDB.MeshNetwork mesh)
+        {
+            Utils.systemSettings = SystemConfigSection.Open(Path.Combine(Path.GetTempPath(), "nmtest-" + Guid.NewGuid() + ".config"), true);
+            device.Start();
+            mesh = new Common.MeshDB.MeshNetwork();
+            mesh.AddMasterRadio(0, "Master", "127.0.0.1:" + device.Port);
+            var master = mesh.MasterRadios.First();
+            master.InterMessageInterval = 20;
+            var com = new Common.Communication.CommunicationEngine(mesh);
+            UtilsServer.com = com;
+            com.Connect(master);
+            Xunit.Assert.True(WaitUntil(() => { lock (Utils._locker) return master.Radios.Count == 3; }));
+            return com;
         }
 
         public static SystemConfigSection Open(string folder, int controllerPort = 4001, int serverPort = 8080)

@@ -5,9 +5,10 @@ using Common.Logs;
 namespace AlarmeMesh
 {
     /// <summary>
-    /// Starts MainWindow. MainWindow shows its Login window from a field initializer, before its own
-    /// constructor, so the Login closes while the main window is still being built: the application
-    /// shuts down only when asked (MainWindow.Window_Closed, a cancelled login, a version mismatch).
+    /// Starts MainWindow. MainWindow creates its Login window in a field initializer, before its own
+    /// constructor, and hides it (and closes the Loading window) while the main window is still being
+    /// built: the application shuts down only when asked (MainWindow.Window_Closed, a cancelled login,
+    /// a version mismatch).
     /// </summary>
     public partial class App : Application
     {

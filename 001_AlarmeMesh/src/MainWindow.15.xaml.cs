@@ -146,30 +146,12 @@ namespace AlarmeMesh
 
         private void updateIntelbras()
         {
-            if (tabControlMesh.SelectedItem == tabIntelbras)
+            if (tabControlMesh.SelectedItem == tabIntelbras && selectedRadio != null && selectedRadio.IntelbrasCentral != null)
             {
-                updateIntelbrasPGMs();
-                updateIntelbrasPartitions();
-                updateIntelbrasZones();
-            }
-        }
-
-        private void updateIntelbrasPartitions()
-        {
-            if (selectedRadio != null && selectedRadio.IntelbrasCentral != null)
-                updatePartitionIcons(grdPartitions, selectedRadio.IntelbrasCentral);
-        }
-
-        private void updateIntelbrasZones()
-        {
-            if (selectedRadio != null && selectedRadio.IntelbrasCentral != null)
-                updateZoneIcons(grdZones, selectedRadio.IntelbrasCentral);
-        }
-
-        private void updateIntelbrasPGMs()
-        {
-            if (selectedRadio != null && selectedRadio.IntelbrasCentral != null)
                 updatePGMIcons(grdPGMs, selectedRadio.IntelbrasCentral);
+                updatePartitionIcons(grdPartitions, selectedRadio.IntelbrasCentral);
+                updateZoneIcons(grdZones, selectedRadio.IntelbrasCentral);
+            }
         }
 
         private void updateParadox()
@@ -199,7 +181,7 @@ namespace AlarmeMesh
                     case PartitionStatus.On: return "Partition1.svg";
                     case PartitionStatus.OnStay:
                     case PartitionStatus.OnSleep: return "Partition2.svg";
-                    case PartitionStatus.OnWaitExit: return "Partition3.svg";
+                    case PartitionStatus.OnWaitExit: return "Partition4.svg";
                     case PartitionStatus.OnTriggered:
                     case PartitionStatus.OffTriggered:
                     case PartitionStatus.OnStayTriggered:

@@ -5,21 +5,17 @@ namespace Setup
 {
     /// <summary>
     /// Unpacks a zip archive into a folder like ZipFile.ExtractToDirectory, but into a folder that may already hold
-    /// the files: each file is replaced or kept according to the Overwrite mode.
+    /// the files: each file of the archive replaces the one on disk.
     /// </summary>
     public static class Compression
     {
         public enum Overwrite
         {
-            /// <summary>Every file of the archive replaces the one on disk.</summary>
-            Always,
-            /// <summary>A file on disk is replaced only when the archive's copy is newer.</summary>
-            IfNewer,
-            /// <summary>Files already on disk are kept.</summary>
-            Never
+            /// <summary>Every file of the archive replaces the one on disk (the one mode the installs use).</summary>
+            Always
         }
 
-        public static void ImprovedExtractToDirectory(string sourceArchiveFileName, string destinationDirectoryName, Overwrite overwriteMethod = Overwrite.IfNewer)
+        public static void ImprovedExtractToDirectory(string sourceArchiveFileName, string destinationDirectoryName, Overwrite overwriteMethod)
         {
             using (ZipArchive archive = ZipFile.OpenRead(sourceArchiveFileName))
             {
@@ -33,20 +29,7 @@ namespace Setup
                         continue;
                     }
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-                    switch (overwriteMethod)
-                    {
-                        case Overwrite.Always:
-                            entry.ExtractToFile(filePath, true);
-                            break;
-                        case Overwrite.IfNewer:
-                            if (!File.Exists(filePath) || File.GetLastWriteTime(filePath) < entry.LastWriteTime.LocalDateTime)
-                                entry.ExtractToFile(filePath, true);
-                            break;
-                        case Overwrite.Never:
-                            if (!File.Exists(filePath))
-                                entry.ExtractToFile(filePath);
-                            break;
-                    }
+                    entry.ExtractToFile(filePath, true);
                 }
             }
         }

@@ -26,11 +26,6 @@ namespace Setup
         private const uint SERVICE_CHANGE_CONFIG = 0x0002;
         private const uint SERVICE_START = 0x0010;
         private const int SERVICE_CONFIG_FAILURE_ACTIONS = 2;
-        private const int SC_ACTION_REBOOT = 2;
-        private const uint TOKEN_ADJUST_PRIVILEGES = 0x0020;
-        private const uint TOKEN_QUERY = 0x0008;
-        private const int SE_PRIVILEGE_ENABLED = 0x0002;
-        private const int ERROR_NOT_ALL_ASSIGNED = 1300;
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct SERVICE_FAILURE_ACTIONS
@@ -40,14 +35,6 @@ namespace Setup
             public string lpCommand;
             public int cActions;
             public IntPtr lpsaActions;
-        }
-
-        [StructLayout(LayoutKind.Sequential, Pack = 4)]
-        private struct TOKEN_PRIVILEGES
-        {
-            public int PrivilegeCount;
-            public long Luid;
-            public int Attributes;
         }
 
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
@@ -62,32 +49,14 @@ namespace Setup
         [DllImport("advapi32.dll", SetLastError = true)]
         private static extern bool CloseServiceHandle(IntPtr handle);
 
-        [DllImport("advapi32.dll", SetLastError = true)]
-        private static extern bool OpenProcessToken(IntPtr process, uint desiredAccess, out IntPtr token);
-
-        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool LookupPrivilegeValue(string systemName, string name, out long luid);
-
-        [DllImport("advapi32.dll", SetLastError = true)]
-        private static extern bool AdjustTokenPrivileges(IntPtr token, bool disableAll, ref TOKEN_PRIVILEGES newState, int bufferLength, IntPtr previousState, IntPtr returnLength);
-
-        [DllImport("kernel32.dll")]
-        private static extern IntPtr GetCurrentProcess();
-
-        [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern bool CloseHandle(IntPtr handle);
-
         /// <summary>
         /// Gives the service the failure actions in order (first, second, subsequent failures), the period in
         /// seconds after which the failure count is reset, the command run by a type 3 action and, when
         /// rebootMsgEnabled, the message broadcast before a type 2 reboot. Throws Win32Exception on failure.
+        /// The installs give restart actions only; a reboot action would also need SeShutdownPrivilege.
         /// </summary>
         public static void ChangeRecoveryProperty(string serviceName, List<SC_ACTION> actions, uint resetPeriod, string command, bool rebootMsgEnabled, string rebootMsg)
         {
-            // a reboot action is accepted only from a process holding SeShutdownPrivilege
-            if (actions.Exists(a => a.Type == SC_ACTION_REBOOT))
-                EnableShutdownPrivilege();
-
             IntPtr scManager = OpenSCManager(null, null, SC_MANAGER_CONNECT);
             if (scManager == IntPtr.Zero)
                 throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -119,25 +88,6 @@ namespace Setup
                 if (service != IntPtr.Zero)
                     CloseServiceHandle(service);
                 CloseServiceHandle(scManager);
-            }
-        }
-
-        private static void EnableShutdownPrivilege()
-        {
-            IntPtr token;
-            if (!OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, out token))
-                throw new Win32Exception(Marshal.GetLastWin32Error());
-            try
-            {
-                var privileges = new TOKEN_PRIVILEGES { PrivilegeCount = 1, Attributes = SE_PRIVILEGE_ENABLED };
-                if (!LookupPrivilegeValue(null, "SeShutdownPrivilege", out privileges.Luid))
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
-                if (!AdjustTokenPrivileges(token, false, ref privileges, 0, IntPtr.Zero, IntPtr.Zero) || Marshal.GetLastWin32Error() == ERROR_NOT_ALL_ASSIGNED)
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
-            }
-            finally
-            {
-                CloseHandle(token);
             }
         }
     }

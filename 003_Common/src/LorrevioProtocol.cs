@@ -3,7 +3,7 @@ namespace Common
     /// <summary>
     /// The requests sent to radios through the master radio. body[0] is the command code that a
     /// radio echoes in byte 2 of its reply (after its 2-byte ID); Codec/CodecSrv pick the decoder by
-    /// it. The codes are this project's table (the first commit has none); the server, the client and
+    /// it. The codes are this project's table; the server, the client and
     /// the device stand-in share it:
     ///   01 LocalRead, 02 RemoteRead (reply >= 43 bytes), 03 Programming, 04 RFChannel,
     ///   05 PeriodicTest, 06 PartitionClientCode,

@@ -9,7 +9,7 @@ using Common.Communication;
 namespace Common
 {
     /// <summary>
-    /// Shared state and helpers of the client side (and of the model classes on both sides).
+    /// Shared state and helpers of the client, the server and the model classes.
     /// </summary>
     public static class Utils
     {

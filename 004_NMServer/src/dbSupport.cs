@@ -10,8 +10,9 @@ namespace NMServer.DB
 {
     /// <summary>
     /// Opens NMServer's database (NHibernate's settings from the program's config, the mappings
-    /// of Common) and loads the network and the users from it. A missing database file is created
-    /// with the schema of the mappings; a network without a master radio gets the configured one.
+    /// of Common), removes what is older than DBCleanup's days and loads the network and the users
+    /// from it. A missing database file is created with the schema of the mappings; a network without
+    /// a master radio gets the configured one.
     /// </summary>
     public static class dbSupport
     {
@@ -35,6 +36,9 @@ namespace NMServer.DB
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(databaseFile)));
                 data.SchemaExport(false, true, false);
             }
+
+            var cleanup = systemSettings.DBCleanup;
+            Persistence.Cleanup(cleanup.Event, cleanup.RSSI, cleanup.Noise);
 
             mesh = Persistence.LoadNetwork("");
             users = Persistence.LoadUsers();

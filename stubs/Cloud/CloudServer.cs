@@ -158,7 +158,7 @@ namespace CloudService
             lock (tokens)
                 tokens.Add(token);
             Console.WriteLine("sign-in: " + email);
-            Answer(stream, "200 OK", new JObject { ["kind"] = "signIn", ["email"] = email, ["idToken"] = token, ["expiresIn"] = "3600" }.ToString());
+            Answer(stream, "200 OK", new JObject { ["idToken"] = token }.ToString());
         }
 
         private void WebSocket(Stream stream, string key, Dictionary<string, string> query)

@@ -4,8 +4,6 @@
 // children are not logical children of the map, so a routed event from a pin reaches the map's handlers
 // with Source = the map. Pans with the left mouse button, zooms with the wheel.
 using System;
-using System.ComponentModel;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -15,30 +13,9 @@ using System.Windows.Media;
 namespace Microsoft.Maps.MapControl.WPF.Core
 {
     /// <summary>How the map is drawn (road or aerial); here it sets the map's background.</summary>
-    [TypeConverter(typeof(MapModeConverter))]
     public abstract class MapMode
     {
         internal abstract Brush Background { get; }
-    }
-
-    /// <summary>Reads "Road", "Aerial" or "AerialWithLabels" (XAML attribute form).</summary>
-    public class MapModeConverter : TypeConverter
-    {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            switch ((value as string ?? "").Trim())
-            {
-                case "Road": return new RoadMode();
-                case "Aerial": return new AerialMode(false);
-                case "AerialWithLabels": return new AerialMode(true);
-            }
-            return base.ConvertFrom(context, culture, value);
-        }
     }
 
     [ContentProperty("Children")]
@@ -57,8 +34,6 @@ namespace Microsoft.Maps.MapControl.WPF.Core
             new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewChanged, CoerceZoomLevel));
         public static readonly DependencyProperty ModeProperty = DependencyProperty.Register("Mode", typeof(MapMode), typeof(MapCore),
             new PropertyMetadata(null, OnModeChanged));
-        public static readonly DependencyProperty CultureProperty = DependencyProperty.Register("Culture", typeof(string), typeof(MapCore),
-            new PropertyMetadata(null));
 
         public MapCore()
         {
@@ -107,11 +82,7 @@ namespace Microsoft.Maps.MapControl.WPF.Core
         }
 
         /// <summary>Culture of the map labels (kept for the caller; no labels are drawn).</summary>
-        public string Culture
-        {
-            get { return (string)GetValue(CultureProperty); }
-            set { SetValue(CultureProperty, value); }
-        }
+        public string Culture { get; set; }
 
         public void SetView(Location center, double zoomLevel)
         {
@@ -123,13 +94,13 @@ namespace Microsoft.Maps.MapControl.WPF.Core
         {
             double size = WorldSize;
             Point p = Project(location, size);
-            Point c = Project(Center ?? new Location(), size);
+            Point c = Project(Center, size);
             return new Point(p.X - c.X + viewSize.Width / 2, p.Y - c.Y + viewSize.Height / 2);
         }
 
         public Location ViewportPointToLocation(Point viewportPoint)
         {
-            return ToLocation(viewportPoint, Center ?? new Location());
+            return ToLocation(viewportPoint, Center);
         }
 
         private Location ToLocation(Point viewportPoint, Location center)

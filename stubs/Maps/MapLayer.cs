@@ -37,23 +37,12 @@ namespace Microsoft.Maps.MapControl.WPF
             element.SetValue(PositionOriginProperty, value);
         }
 
-        /// <summary>Adds an element placed at a location.</summary>
-        public void AddChild(UIElement element, Location location)
-        {
-            SetPosition(element, location);
-            Children.Add(element);
-        }
-
+        /// <summary>Adds an element whose origin point is placed at a location.</summary>
         public void AddChild(UIElement element, Location location, PositionOrigin origin)
         {
             SetPositionOrigin(element, origin);
-            AddChild(element, location);
-        }
-
-        /// <summary>The map this layer is shown on, or null.</summary>
-        public MapCore ParentMap
-        {
-            get { return FindMap(this); }
+            SetPosition(element, location);
+            Children.Add(element);
         }
 
         internal static MapCore FindMap(DependencyObject element)
@@ -79,7 +68,7 @@ namespace Microsoft.Maps.MapControl.WPF
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            MapCore map = ParentMap;
+            MapCore map = FindMap(this);
             foreach (UIElement child in InternalChildren)
             {
                 Location location = GetPosition(child);
@@ -106,17 +95,10 @@ namespace Microsoft.Maps.MapControl.WPF
             Y = verticalOrigin;
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
+        public double X { get; }
+        public double Y { get; }
 
         public static PositionOrigin TopLeft { get { return new PositionOrigin(0, 0); } }
-        public static PositionOrigin TopCenter { get { return new PositionOrigin(0.5, 0); } }
-        public static PositionOrigin TopRight { get { return new PositionOrigin(1, 0); } }
-        public static PositionOrigin CenterLeft { get { return new PositionOrigin(0, 0.5); } }
         public static PositionOrigin Center { get { return new PositionOrigin(0.5, 0.5); } }
-        public static PositionOrigin CenterRight { get { return new PositionOrigin(1, 0.5); } }
-        public static PositionOrigin BottomLeft { get { return new PositionOrigin(0, 1); } }
-        public static PositionOrigin BottomCenter { get { return new PositionOrigin(0.5, 1); } }
-        public static PositionOrigin BottomRight { get { return new PositionOrigin(1, 1); } }
     }
 }

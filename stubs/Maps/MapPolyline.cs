@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maps.MapControl.WPF (Bing Maps WPF control): map shapes drawn through the map's projection.
+// Stand-in for Microsoft.Maps.MapControl.WPF (Bing Maps WPF control): MapPolyline (and Polyline), drawn through the map's projection.
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Media;
@@ -7,13 +7,13 @@ using Microsoft.Maps.MapControl.WPF.Core;
 namespace Microsoft.Maps.MapControl.WPF
 {
     /// <summary>A line through Locations, redrawn whenever the map view changes.</summary>
-    public abstract class MapShapeBase : FrameworkElement
+    public class MapPolyline : FrameworkElement
     {
-        public static readonly DependencyProperty LocationsProperty = DependencyProperty.Register("Locations", typeof(LocationCollection), typeof(MapShapeBase),
+        public static readonly DependencyProperty LocationsProperty = DependencyProperty.Register("Locations", typeof(LocationCollection), typeof(MapPolyline),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnLocationsChanged));
-        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(MapShapeBase),
+        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(MapPolyline),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
-        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(MapShapeBase),
+        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(MapPolyline),
             new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public LocationCollection Locations
@@ -36,7 +36,7 @@ namespace Microsoft.Maps.MapControl.WPF
 
         private static void OnLocationsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            MapShapeBase shape = (MapShapeBase)d;
+            MapPolyline shape = (MapPolyline)d;
             if (e.OldValue != null)
             {
                 ((LocationCollection)e.OldValue).CollectionChanged -= shape.LocationsCollectionChanged;
@@ -73,10 +73,6 @@ namespace Microsoft.Maps.MapControl.WPF
             Pen pen = Stroke == null ? null : new Pen(Stroke, StrokeThickness);
             drawingContext.DrawGeometry(null, pen, geometry);
         }
-    }
-
-    public class MapPolyline : MapShapeBase
-    {
     }
 
     /// <summary>The name the client imports (using Polyline = Microsoft.Maps.MapControl.WPF.Polyline).</summary>

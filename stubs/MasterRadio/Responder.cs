@@ -1,6 +1,6 @@
 // Stands in for the master radio device (the controller of the mesh, reached over TCP): answers each
-// frame the server sends, from DeviceState, in the layouts CodecSrv.handleMessage decodes
-// (the tables in shared/notes/protocols.md section A), and changes the state where a command does.
+// frame the server sends, from DeviceState, in the layouts CodecSrv.handleMessage decodes, and changes
+// the state where a command does.
 using Common;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 // Stand-in for WPF's PresentationCore under Mono, at run time only: System.Windows.Media Color, Brush, SolidColorBrush and the
 // Brushes that Common's model classes show (Mono has no PresentationCore; Common compiles against the real one).
-using System.Globalization;
 using System.Reflection;
 
 [assembly: AssemblyVersion("4.0.0.0")]
@@ -18,11 +17,6 @@ namespace System.Windows.Media
         {
             return new Color { A = a, R = r, G = g, B = b };
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
-        }
     }
 
     public abstract class Brush
@@ -37,11 +31,6 @@ namespace System.Windows.Media
         }
 
         public Color Color { get; }
-
-        public override string ToString()
-        {
-            return Color.ToString();
-        }
     }
 
     public static class Brushes

@@ -1,5 +1,5 @@
 // Stand-in for Prism 4's Microsoft.Practices.Prism.Commands.DelegateCommandBase: an ICommand that
-// calls the given delegates (object parameter), and raises CanExecuteChanged on request.
+// calls the given delegates (object parameter).
 using System;
 using System.Windows.Input;
 
@@ -12,38 +12,16 @@ namespace Microsoft.Practices.Prism.Commands
 
         protected DelegateCommandBase(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
         {
-            if (executeMethod == null || canExecuteMethod == null)
-            {
-                throw new ArgumentNullException("executeMethod", "Neither the executeMethod nor the canExecuteMethod delegates can be null.");
-            }
             this.executeMethod = executeMethod;
             this.canExecuteMethod = canExecuteMethod;
         }
 
-        public event EventHandler CanExecuteChanged;
-
-        public void RaiseCanExecuteChanged()
-        {
-            OnCanExecuteChanged();
-        }
-
-        protected virtual void OnCanExecuteChanged()
-        {
-            EventHandler handler = CanExecuteChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
-        }
+        // never raised: the callers do not ask for a re-query
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         protected void Execute(object parameter)
         {
             executeMethod(parameter);
-        }
-
-        protected bool CanExecute(object parameter)
-        {
-            return canExecuteMethod(parameter);
         }
 
         void ICommand.Execute(object parameter)
@@ -53,7 +31,7 @@ namespace Microsoft.Practices.Prism.Commands
 
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecute(parameter);
+            return canExecuteMethod(parameter);
         }
     }
 }

@@ -77,21 +77,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
                 observer.OnNext(entry);
         }
 
-        public override void Dispose()
-        {
-            lock (listeners)
-                listeners.Remove(this);
-            base.Dispose();
-            IObserver<EventEntry>[] current;
-            lock (observers)
-            {
-                current = observers.ToArray();
-                observers.Clear();
-            }
-            foreach (IObserver<EventEntry> observer in current)
-                observer.OnCompleted();
-        }
-
         sealed class Unsubscriber : IDisposable
         {
             readonly ObservableEventListener owner;

@@ -15,10 +15,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
         // isAsync is accepted; events are written as they arrive, so none is lost when the process ends.
         public static RollingFlatFileSink LogToRollingFlatFile(this IObservable<EventEntry> eventStream, string fileName, int rollSizeKB,
             string timestampPattern, RollFileExistsBehavior rollFileExistsBehavior, RollInterval rollInterval,
-            IEventTextFormatter formatter = null, int maxArchivedFiles = 0, bool isAsync = false)
+            IEventTextFormatter formatter, int maxArchivedFiles, bool isAsync)
         {
-            var sink = new RollingFlatFileSink(fileName, rollSizeKB, timestampPattern, rollFileExistsBehavior, rollInterval, formatter, maxArchivedFiles);
-            sink.Subscription = eventStream.Subscribe(sink);
+            var sink = new RollingFlatFileSink(fileName, rollSizeKB, timestampPattern, rollInterval, formatter, maxArchivedFiles);
+            eventStream.Subscribe(sink);
             return sink;
         }
     }
@@ -26,31 +26,27 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging
 
 namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
 {
-    public class RollingFlatFileSink : IObserver<EventEntry>, IDisposable
+    public class RollingFlatFileSink : IObserver<EventEntry>
     {
         readonly object sync = new object();
         readonly string fileName;
         readonly long rollSizeInBytes;
         readonly string timestampPattern;
-        readonly RollFileExistsBehavior rollFileExistsBehavior;
         readonly RollInterval rollInterval;
         readonly IEventTextFormatter formatter;
         readonly int maxArchivedFiles;
         StreamWriter writer;
         DateTime nextRollDateTime;
 
-        internal IDisposable Subscription { get; set; }
-
-        public RollingFlatFileSink(string fileName, int rollSizeKB, string timestampPattern, RollFileExistsBehavior rollFileExistsBehavior,
-            RollInterval rollInterval, IEventTextFormatter formatter, int maxArchivedFiles)
+        public RollingFlatFileSink(string fileName, int rollSizeKB, string timestampPattern, RollInterval rollInterval,
+            IEventTextFormatter formatter, int maxArchivedFiles)
         {
             fileName = Environment.ExpandEnvironmentVariables(fileName);
             this.fileName = Path.IsPathRooted(fileName) ? fileName : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
             rollSizeInBytes = rollSizeKB * 1024L;
             this.timestampPattern = timestampPattern;
-            this.rollFileExistsBehavior = rollFileExistsBehavior;
             this.rollInterval = rollInterval;
-            this.formatter = formatter ?? new LineFormatter();
+            this.formatter = formatter;
             this.maxArchivedFiles = maxArchivedFiles;
             lock (sync)
                 Open();
@@ -73,22 +69,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
 
         public void OnCompleted()
         {
-            Dispose();
         }
 
         public void OnError(Exception error)
         {
-            Dispose();
-        }
-
-        public void Dispose()
-        {
-            Subscription?.Dispose();
-            lock (sync)
-            {
-                writer?.Dispose();
-                writer = null;
-            }
         }
 
         void Open()
@@ -108,17 +92,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
 
         DateTime NextRollDateTime(DateTime from)
         {
-            switch (rollInterval)
-            {
-                case RollInterval.Minute: return from.AddMinutes(1);
-                case RollInterval.Hour: return from.AddHours(1);
-                case RollInterval.Day: return from.AddDays(1);
-                case RollInterval.Week: return from.AddDays(7);
-                case RollInterval.Month: return from.AddMonths(1);
-                case RollInterval.Year: return from.AddYears(1);
-                case RollInterval.Midnight: return from.AddDays(1).Date;
-                default: return DateTime.MaxValue;
-            }
+            return rollInterval == RollInterval.Week ? from.AddDays(7) : from.AddMonths(1);
         }
 
         void Roll()
@@ -130,35 +104,26 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
             }
             writer.Dispose();
             writer = null;
-            string archive = ArchiveFileName(DateTime.Now);
-            if (File.Exists(archive))
-                File.Delete(archive);
-            File.Move(fileName, archive);
+            File.Move(fileName, ArchiveFileName(DateTime.Now));
             PurgeArchives();
             Open();
         }
 
-        // <name>[.<timestamp>][.<sequence>]<extension>; Increment takes the next free sequence, Overwrite replaces the archive.
+        // <name>.<timestamp>.<sequence><extension>, the next free sequence (Increment).
         string ArchiveFileName(DateTime now)
         {
             string directory = Path.GetDirectoryName(fileName);
-            string baseName = Path.GetFileNameWithoutExtension(fileName);
+            string baseName = Path.GetFileNameWithoutExtension(fileName) + "." + now.ToString(timestampPattern, CultureInfo.InvariantCulture);
             string extension = Path.GetExtension(fileName);
-            if (!string.IsNullOrEmpty(timestampPattern))
-                baseName += "." + now.ToString(timestampPattern, CultureInfo.InvariantCulture);
-            if (rollFileExistsBehavior == RollFileExistsBehavior.Increment)
+            int sequence = 0;
+            foreach (string file in Directory.GetFiles(directory, baseName + ".*" + extension))
             {
-                int sequence = 0;
-                foreach (string file in Directory.GetFiles(directory, baseName + ".*" + extension))
-                {
-                    string name = Path.GetFileName(file);
-                    string middle = name.Substring(baseName.Length + 1, name.Length - baseName.Length - 1 - extension.Length);
-                    if (int.TryParse(middle, NumberStyles.None, CultureInfo.InvariantCulture, out int n) && n > sequence)
-                        sequence = n;
-                }
-                baseName += "." + (sequence + 1).ToString(CultureInfo.InvariantCulture);
+                string name = Path.GetFileName(file);
+                string middle = name.Substring(baseName.Length + 1, name.Length - baseName.Length - 1 - extension.Length);
+                if (int.TryParse(middle, NumberStyles.None, CultureInfo.InvariantCulture, out int n) && n > sequence)
+                    sequence = n;
             }
-            return Path.Combine(directory, baseName + extension);
+            return Path.Combine(directory, baseName + "." + (sequence + 1).ToString(CultureInfo.InvariantCulture) + extension);
         }
 
         void PurgeArchives()
@@ -173,15 +138,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.SemanticLogging.Sinks
                 .OrderByDescending(f => f.LastWriteTimeUtc).ThenByDescending(f => f.Name, StringComparer.OrdinalIgnoreCase);
             foreach (FileInfo old in archives.Skip(maxArchivedFiles))
                 old.Delete();
-        }
-
-        sealed class LineFormatter : IEventTextFormatter
-        {
-            public void WriteEvent(EventEntry eventEntry, TextWriter writer)
-            {
-                writer.WriteLine(eventEntry.Timestamp.ToString("o", CultureInfo.InvariantCulture) + " " + eventEntry.Schema?.Level + " " +
-                    eventEntry.EventId + " " + eventEntry.FormattedMessage);
-            }
         }
     }
 }

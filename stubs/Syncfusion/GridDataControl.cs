@@ -23,13 +23,6 @@ namespace Syncfusion.Windows.Controls.Grid
 
     public class GridFilterEventArgs : EventArgs
     {
-        public GridFilterEventArgs(GridDataVisibleColumn column)
-        {
-            Column = column;
-        }
-
-        /// <summary>The column whose filters changed.</summary>
-        public GridDataVisibleColumn Column { get; private set; }
     }
 
     /// <summary>One column: the item property it shows (MappingName, a dotted path) and its header.</summary>
@@ -106,9 +99,9 @@ namespace Syncfusion.Windows.Controls.Grid
         /// <summary>Raised after the filters of a column change.</summary>
         public event GridFilterEventHandler FilterChanged;
 
-        internal void RaiseFilterChanged(GridDataVisibleColumn column)
+        internal void RaiseFilterChanged()
         {
-            FilterChanged?.Invoke(Grid, new GridFilterEventArgs(column));
+            FilterChanged?.Invoke(Grid, new GridFilterEventArgs());
         }
 
         /// <summary>The rows as shown (filtered and sorted), or null while the grid has no ItemsSource.</summary>
@@ -174,10 +167,9 @@ namespace Syncfusion.Windows.Controls.Grid
 
         private void FiltersChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            GridDataVisibleColumn column = VisibleColumns.FirstOrDefault(c => c.Filters == sender);
             ApplyFilters();
             UpdateFilterBoxes();
-            Model.RaiseFilterChanged(column);
+            Model.RaiseFilterChanged();
         }
 
         private void ApplyFilters()
@@ -250,7 +242,7 @@ namespace Syncfusion.Windows.Controls.Grid
                 column.Filters.Clear();
                 if (box.Text.Length > 0)
                 {
-                    column.Filters.Add(new FilterPredicate { FilterType = FilterType.Contains, FilterValue = box.Text, FilterBehavior = FilterBehavior.StringTyped, PredicateType = PredicateType.And });
+                    column.Filters.Add(new FilterPredicate { FilterValue = box.Text });
                 }
             }
             finally

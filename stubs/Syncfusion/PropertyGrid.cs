@@ -52,9 +52,6 @@ namespace Syncfusion.Windows.PropertyGrid
         public object SelectedObject { get; }
         public PropertyDescriptor PropertyDescriptor { get; }
         public string Name => PropertyDescriptor.Name;
-        public string DisplayName => PropertyDescriptor.DisplayName;
-        public string Description => PropertyDescriptor.Description;
-        public string Category => PropertyDescriptor.Category;
         public Type PropertyType => PropertyDescriptor.PropertyType;
         public bool IsReadOnly => PropertyDescriptor.IsReadOnly;
 
@@ -82,12 +79,6 @@ namespace Syncfusion.Windows.PropertyGrid
     /// <summary>Hosts the editor control of one row.</summary>
     public class PropertyViewItem : ContentControl
     {
-        public PropertyViewItem(PropertyItem propertyItem)
-        {
-            PropertyItem = propertyItem;
-        }
-
-        public PropertyItem PropertyItem { get; }
     }
 
     public class PropertyGrid : UserControl
@@ -172,7 +163,7 @@ namespace Syncfusion.Windows.PropertyGrid
             var custom = CustomEditorCollection.FirstOrDefault(c => c.HasPropertyType && c.PropertyType == item.PropertyType && c.Editor != null);
             if (custom != null)
             {
-                var view = new PropertyViewItem(item);
+                var view = new PropertyViewItem();
                 view.Content = custom.Editor.Create(item.SelectedObject.GetType().GetProperty(item.Name));
                 view.IsEnabled = !item.IsReadOnly;
                 custom.Editor.Attach(view, item);

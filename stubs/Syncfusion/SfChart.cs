@@ -1,7 +1,7 @@
 // Stand-in for Syncfusion's SfChart (Syncfusion.SfChart.Wpf, namespace Syncfusion.UI.Xaml.Charts): a chart
-// control that draws its column and line series (ItemsSource, XBindingPath, YBindingPath; one category per item),
-// a value axis with its range (SecondaryAxis Minimum/Maximum, else from the data and the annotations), the
-// category labels, and horizontal line annotations at Y1. Series, axes and annotations take the chart's DataContext.
+// control that draws its column series (ItemsSource, XBindingPath, YBindingPath; one category per item),
+// a value axis whose range covers the data, zero and the annotations, the category labels, and horizontal
+// line annotations at Y1. Series and annotations take the chart's DataContext; the axes are only markers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ using System.Windows.Media;
 
 namespace Syncfusion.UI.Xaml.Charts
 {
-    /// <summary>A part of the chart (series, axis, annotation): a change of any of its properties redraws the chart.</summary>
+    /// <summary>A part of the chart (series, annotation): a change of any of its properties redraws the chart.</summary>
     public abstract class ChartElement : FrameworkElement
     {
         internal SfChart Chart { get; set; }
@@ -31,15 +31,8 @@ namespace Syncfusion.UI.Xaml.Charts
         }
     }
 
-    public abstract class ChartAxis : ChartElement
+    public abstract class ChartAxis
     {
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ChartAxis), new PropertyMetadata(null, Redraw));
-
-        public object Header
-        {
-            get { return GetValue(HeaderProperty); }
-            set { SetValue(HeaderProperty, value); }
-        }
     }
 
     public class CategoryAxis : ChartAxis
@@ -48,29 +41,14 @@ namespace Syncfusion.UI.Xaml.Charts
 
     public class NumericalAxis : ChartAxis
     {
-        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double?), typeof(NumericalAxis), new PropertyMetadata(null, Redraw));
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double?), typeof(NumericalAxis), new PropertyMetadata(null, Redraw));
-
-        public double? Minimum
-        {
-            get { return (double?)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
-        }
-
-        public double? Maximum
-        {
-            get { return (double?)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
     }
 
-    public abstract class ChartSeries : ChartElement
+    public class ColumnSeries : ChartElement
     {
-        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ChartSeries),
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ColumnSeries),
             new PropertyMetadata(null, OnItemsSourceChanged));
-        public static readonly DependencyProperty XBindingPathProperty = DependencyProperty.Register("XBindingPath", typeof(string), typeof(ChartSeries), new PropertyMetadata(null, Redraw));
-        public static readonly DependencyProperty YBindingPathProperty = DependencyProperty.Register("YBindingPath", typeof(string), typeof(ChartSeries), new PropertyMetadata(null, Redraw));
-        public static readonly DependencyProperty InteriorProperty = DependencyProperty.Register("Interior", typeof(Brush), typeof(ChartSeries), new PropertyMetadata(null, Redraw));
+        public static readonly DependencyProperty XBindingPathProperty = DependencyProperty.Register("XBindingPath", typeof(string), typeof(ColumnSeries), new PropertyMetadata(null, Redraw));
+        public static readonly DependencyProperty YBindingPathProperty = DependencyProperty.Register("YBindingPath", typeof(string), typeof(ColumnSeries), new PropertyMetadata(null, Redraw));
 
         public IEnumerable ItemsSource
         {
@@ -90,15 +68,9 @@ namespace Syncfusion.UI.Xaml.Charts
             set { SetValue(YBindingPathProperty, value); }
         }
 
-        public Brush Interior
-        {
-            get { return (Brush)GetValue(InteriorProperty); }
-            set { SetValue(InteriorProperty, value); }
-        }
-
         private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ChartSeries series = (ChartSeries)d;
+            ColumnSeries series = (ColumnSeries)d;
             if (e.OldValue is INotifyCollectionChanged)
             {
                 ((INotifyCollectionChanged)e.OldValue).CollectionChanged -= series.ItemsChanged;
@@ -136,18 +108,11 @@ namespace Syncfusion.UI.Xaml.Charts
         }
     }
 
-    public class ColumnSeries : ChartSeries
+    /// <summary>A red line across the plot at the value Y1, labelled with Text.</summary>
+    public class HorizontalLineAnnotation : ChartElement
     {
-    }
-
-    public class LineSeries : ChartSeries
-    {
-    }
-
-    public abstract class Annotation : ChartElement
-    {
-        public static readonly DependencyProperty Y1Property = DependencyProperty.Register("Y1", typeof(object), typeof(Annotation), new PropertyMetadata(null, Redraw));
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(object), typeof(Annotation), new PropertyMetadata(null, Redraw));
+        public static readonly DependencyProperty Y1Property = DependencyProperty.Register("Y1", typeof(object), typeof(HorizontalLineAnnotation), new PropertyMetadata(null, Redraw));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(object), typeof(HorizontalLineAnnotation), new PropertyMetadata(null, Redraw));
 
         public object Y1
         {
@@ -171,33 +136,6 @@ namespace Syncfusion.UI.Xaml.Charts
         }
     }
 
-    /// <summary>A line across the plot at the value Y1.</summary>
-    public class HorizontalLineAnnotation : Annotation
-    {
-        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(HorizontalLineAnnotation), new PropertyMetadata(Brushes.Red, Redraw));
-        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(HorizontalLineAnnotation), new PropertyMetadata(1.0, Redraw));
-
-        public Brush Stroke
-        {
-            get { return (Brush)GetValue(StrokeProperty); }
-            set { SetValue(StrokeProperty, value); }
-        }
-
-        public double StrokeThickness
-        {
-            get { return (double)GetValue(StrokeThicknessProperty); }
-            set { SetValue(StrokeThicknessProperty, value); }
-        }
-    }
-
-    public class ChartSeriesCollection : ObservableCollection<ChartSeries>
-    {
-    }
-
-    public class AnnotationCollection : ObservableCollection<Annotation>
-    {
-    }
-
     [ContentProperty("Series")]
     public class SfChart : Control
     {
@@ -205,13 +143,9 @@ namespace Syncfusion.UI.Xaml.Charts
 
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(SfChart),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
-        public static readonly DependencyProperty PrimaryAxisProperty = DependencyProperty.Register("PrimaryAxis", typeof(ChartAxis), typeof(SfChart),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnAxisChanged));
-        public static readonly DependencyProperty SecondaryAxisProperty = DependencyProperty.Register("SecondaryAxis", typeof(ChartAxis), typeof(SfChart),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnAxisChanged));
 
-        private readonly ChartSeriesCollection series = new ChartSeriesCollection();
-        private readonly AnnotationCollection annotations = new AnnotationCollection();
+        private readonly ObservableCollection<ColumnSeries> series = new ObservableCollection<ColumnSeries>();
+        private readonly ObservableCollection<HorizontalLineAnnotation> annotations = new ObservableCollection<HorizontalLineAnnotation>();
 
         public SfChart()
         {
@@ -219,12 +153,12 @@ namespace Syncfusion.UI.Xaml.Charts
             Annotations.CollectionChanged += PartsChanged;
         }
 
-        public ChartSeriesCollection Series
+        public ObservableCollection<ColumnSeries> Series
         {
             get { return series; }
         }
 
-        public AnnotationCollection Annotations
+        public ObservableCollection<HorizontalLineAnnotation> Annotations
         {
             get { return annotations; }
         }
@@ -235,67 +169,38 @@ namespace Syncfusion.UI.Xaml.Charts
             set { SetValue(HeaderProperty, value); }
         }
 
-        public ChartAxis PrimaryAxis
-        {
-            get { return (ChartAxis)GetValue(PrimaryAxisProperty); }
-            set { SetValue(PrimaryAxisProperty, value); }
-        }
+        public ChartAxis PrimaryAxis { get; set; }
 
-        public ChartAxis SecondaryAxis
-        {
-            get { return (ChartAxis)GetValue(SecondaryAxisProperty); }
-            set { SetValue(SecondaryAxisProperty, value); }
-        }
+        public ChartAxis SecondaryAxis { get; set; }
 
         protected override IEnumerator LogicalChildren
         {
-            get { return Series.Cast<object>().Concat(Annotations).Concat(new object[] { PrimaryAxis, SecondaryAxis }.Where(a => a != null)).GetEnumerator(); }
-        }
-
-        private static void OnAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            SfChart chart = (SfChart)d;
-            chart.Release(e.OldValue as ChartElement);
-            chart.Adopt(e.NewValue as ChartElement);
+            get { return Series.Cast<object>().Concat(Annotations).GetEnumerator(); }
         }
 
         private void PartsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             foreach (ChartElement old in e.OldItems ?? new ChartElement[0])
             {
-                Release(old);
+                if (old.Chart == this)
+                {
+                    old.Chart = null;
+                    RemoveLogicalChild(old);
+                }
             }
             foreach (ChartElement added in e.NewItems ?? new ChartElement[0])
             {
-                Adopt(added);
+                added.Chart = this;
+                AddLogicalChild(added);
+                if (added.ReadLocalValue(DataContextProperty) == DependencyProperty.UnsetValue)
+                {
+                    added.SetBinding(DataContextProperty, new Binding("DataContext") { Source = this });
+                }
             }
             InvalidateVisual();
         }
 
-        private void Adopt(ChartElement element)
-        {
-            if (element == null)
-            {
-                return;
-            }
-            element.Chart = this;
-            AddLogicalChild(element);
-            if (element.ReadLocalValue(DataContextProperty) == DependencyProperty.UnsetValue)
-            {
-                element.SetBinding(DataContextProperty, new Binding("DataContext") { Source = this });
-            }
-        }
-
-        private void Release(ChartElement element)
-        {
-            if (element != null && element.Chart == this)
-            {
-                element.Chart = null;
-                RemoveLogicalChild(element);
-            }
-        }
-
-        /// <summary>Reads a dotted property path from an item (properties through TypeDescriptor, else public fields).</summary>
+        /// <summary>Reads a dotted property path from an item (properties through TypeDescriptor).</summary>
         internal static object ReadPath(object item, string path)
         {
             object value = item;
@@ -306,8 +211,7 @@ namespace Syncfusion.UI.Xaml.Charts
                     return null;
                 }
                 PropertyDescriptor pd = TypeDescriptor.GetProperties(value)[name];
-                System.Reflection.FieldInfo field = pd == null ? value.GetType().GetField(name) : null;
-                value = pd != null ? pd.GetValue(value) : field != null ? field.GetValue(value) : null;
+                value = pd == null ? null : pd.GetValue(value);
             }
             return value;
         }
@@ -330,13 +234,7 @@ namespace Syncfusion.UI.Xaml.Charts
                 dc.DrawText(header, new Point(Math.Max(0, (ActualWidth - header.Width) / 2), top));
                 top += header.Height + 4;
             }
-            if (SecondaryAxis != null && SecondaryAxis.Header != null)
-            {
-                FormattedText axisHeader = Text(SecondaryAxis.Header, FontSize, fore);
-                dc.DrawText(axisHeader, new Point(4, top));
-                top += axisHeader.Height + 2;
-            }
-            double bottom = 6 + FontSize * 1.5 + (PrimaryAxis != null && PrimaryAxis.Header != null ? FontSize * 1.5 : 0);
+            double bottom = 6 + FontSize * 1.5;
             Rect plot = new Rect(50, top + 4, Math.Max(0, ActualWidth - 60), Math.Max(0, ActualHeight - top - 4 - bottom));
             if (plot.Width < 10 || plot.Height < 10)
             {
@@ -345,20 +243,12 @@ namespace Syncfusion.UI.Xaml.Charts
 
             List<List<KeyValuePair<string, double>>> data = Series.Select(s => s.Points()).ToList();
             List<double> values = data.SelectMany(p => p.Select(v => v.Value)).Concat(Annotations.Select(a => a.Y1Value).Where(v => v.HasValue).Select(v => v.Value)).ToList();
-            NumericalAxis valueAxis = SecondaryAxis as NumericalAxis;
-            double min = values.Count > 0 ? values.Min() : 0, max = values.Count > 0 ? values.Max() : 1;
-            if (Series.OfType<ColumnSeries>().Any())
-            {
-                min = Math.Min(min, 0);
-                max = Math.Max(max, 0);
-            }
+            double min = Math.Min(0, values.Count > 0 ? values.Min() : 0), max = Math.Max(0, values.Count > 0 ? values.Max() : 1);
             if (max > min)
             {
                 max += (max - min) * 0.05;
             }
-            min = valueAxis?.Minimum ?? min;
-            max = valueAxis?.Maximum ?? max;
-            if (max <= min)
+            else
             {
                 max = min + 1;
             }
@@ -375,9 +265,8 @@ namespace Syncfusion.UI.Xaml.Charts
             dc.DrawLine(axisPen, plot.BottomLeft, plot.BottomRight);
 
             int categories = data.Count == 0 ? 0 : data.Max(p => p.Count);
-            int columnSeries = Series.OfType<ColumnSeries>().Count();
             double slot = categories == 0 ? 0 : plot.Width / categories;
-            double baseline = toY(Math.Max(min, Math.Min(max, 0)));
+            double baseline = toY(0);
             for (int c = 0; c < categories; c++)
             {
                 string name = data.Where(p => p.Count > c).Select(p => p[c].Key).FirstOrDefault() ?? "";
@@ -387,54 +276,29 @@ namespace Syncfusion.UI.Xaml.Charts
                 label.Trimming = TextTrimming.CharacterEllipsis;
                 dc.DrawText(label, new Point(plot.Left + c * slot + Math.Max(0, (slot - label.Width) / 2), plot.Bottom + 3));
             }
-            int columnIndex = 0;
+            double width = Series.Count == 0 ? 0 : slot * 0.7 / Series.Count;
             for (int s = 0; s < Series.Count; s++)
             {
-                Brush brush = Series[s].Interior ?? Palette[s % Palette.Length];
-                List<KeyValuePair<string, double>> points = data[s];
-                if (Series[s] is ColumnSeries)
+                for (int c = 0; c < data[s].Count; c++)
                 {
-                    double width = slot * 0.7 / columnSeries;
-                    for (int c = 0; c < points.Count; c++)
-                    {
-                        double x = plot.Left + c * slot + slot * 0.15 + columnIndex * width;
-                        double y = toY(points[c].Value);
-                        dc.DrawRectangle(brush, null, new Rect(x, Math.Min(y, baseline), width, Math.Abs(baseline - y)));
-                    }
-                    columnIndex++;
-                }
-                else
-                {
-                    Pen pen = new Pen(brush, 2);
-                    for (int c = 0; c < points.Count; c++)
-                    {
-                        Point p = new Point(plot.Left + (c + 0.5) * slot, toY(points[c].Value));
-                        if (c > 0)
-                        {
-                            dc.DrawLine(pen, new Point(plot.Left + (c - 0.5) * slot, toY(points[c - 1].Value)), p);
-                        }
-                        dc.DrawEllipse(brush, null, p, 2.5, 2.5);
-                    }
+                    double x = plot.Left + c * slot + slot * 0.15 + s * width;
+                    double y = toY(data[s][c].Value);
+                    dc.DrawRectangle(Palette[s % Palette.Length], null, new Rect(x, Math.Min(y, baseline), width, Math.Abs(baseline - y)));
                 }
             }
-            foreach (HorizontalLineAnnotation line in Annotations.OfType<HorizontalLineAnnotation>())
+            foreach (HorizontalLineAnnotation line in Annotations)
             {
                 double? v = line.Y1Value;
-                if (!v.HasValue || v < min || v > max)
+                if (!v.HasValue)
                 {
                     continue;
                 }
-                dc.DrawLine(new Pen(line.Stroke ?? Brushes.Red, line.StrokeThickness), new Point(plot.Left, toY(v.Value)), new Point(plot.Right, toY(v.Value)));
+                dc.DrawLine(new Pen(Brushes.Red, 1), new Point(plot.Left, toY(v.Value)), new Point(plot.Right, toY(v.Value)));
                 if (line.Text != null)
                 {
-                    FormattedText text = Text(line.Text, FontSize * 0.9, line.Stroke ?? Brushes.Red);
+                    FormattedText text = Text(line.Text, FontSize * 0.9, Brushes.Red);
                     dc.DrawText(text, new Point(plot.Right - text.Width - 2, toY(v.Value) - text.Height - 1));
                 }
-            }
-            if (PrimaryAxis != null && PrimaryAxis.Header != null)
-            {
-                FormattedText axisHeader = Text(PrimaryAxis.Header, FontSize, fore);
-                dc.DrawText(axisHeader, new Point(plot.Left + Math.Max(0, (plot.Width - axisHeader.Width) / 2), ActualHeight - axisHeader.Height - 2));
             }
         }
     }

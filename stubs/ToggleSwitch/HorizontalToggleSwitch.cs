@@ -1,6 +1,6 @@
 // Stand-in for the ToggleSwitch library's HorizontalToggleSwitch: an on/off switch whose IsChecked is a
 // plain bool (as in the library), built on ToggleButton (click toggles it, Checked/Unchecked are raised).
-// The button shows CheckedContent or UncheckedContent.
+// The button shows ON or OFF.
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
@@ -8,20 +8,9 @@ namespace ToggleSwitch
 {
     public class HorizontalToggleSwitch : ToggleButton
     {
-        public static readonly DependencyProperty CheckedContentProperty = DependencyProperty.Register("CheckedContent", typeof(object),
-            typeof(HorizontalToggleSwitch), new PropertyMetadata("ON", OnStateChanged));
-        public static readonly DependencyProperty UncheckedContentProperty = DependencyProperty.Register("UncheckedContent", typeof(object),
-            typeof(HorizontalToggleSwitch), new PropertyMetadata("OFF", OnStateChanged));
-
-        static HorizontalToggleSwitch()
-        {
-            IsCheckedProperty.OverrideMetadata(typeof(HorizontalToggleSwitch), new FrameworkPropertyMetadata(false,
-                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnStateChanged));
-        }
-
         public HorizontalToggleSwitch()
         {
-            UpdateContent();
+            Content = "OFF";
         }
 
         public new bool IsChecked
@@ -30,26 +19,16 @@ namespace ToggleSwitch
             set { base.IsChecked = value; }
         }
 
-        public object CheckedContent
+        protected override void OnChecked(RoutedEventArgs e)
         {
-            get { return GetValue(CheckedContentProperty); }
-            set { SetValue(CheckedContentProperty, value); }
+            Content = "ON";
+            base.OnChecked(e);
         }
 
-        public object UncheckedContent
+        protected override void OnUnchecked(RoutedEventArgs e)
         {
-            get { return GetValue(UncheckedContentProperty); }
-            set { SetValue(UncheckedContentProperty, value); }
-        }
-
-        private static void OnStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((HorizontalToggleSwitch)d).UpdateContent();
-        }
-
-        private void UpdateContent()
-        {
-            SetCurrentValue(ContentProperty, IsChecked ? CheckedContent : UncheckedContent);
+            Content = "OFF";
+            base.OnUnchecked(e);
         }
     }
 }

@@ -4,7 +4,6 @@ using Common.MeshDB;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -83,7 +82,7 @@ namespace Common.Communication
                 LastPing = DateTime.Now;
                 try
                 {
-                    var endpoint = master.IPEndpoint as DnsEndPoint;
+                    var endpoint = master.IPEndpoint;
                     client = new TcpClient();
                     client.Connect(endpoint.Host, endpoint.Port);
                     stream = client.GetStream();

@@ -20,7 +20,7 @@ namespace Common.CommunicationEngServer
             if (!ClientServerProtocol.IsClientServerMessage(msg))
                 return;
 
-            // Answered before login too: the client checks the version before logging in
+            // Login, ping, version and server time are answered before login too
             if (ClientServerProtocol.IsMessageOfType(msg, ClientServerProtocol.TypeMesh) || ClientServerProtocol.IsMessageOfType(msg, ClientServerProtocol.TypeMeshSmall))
                 Login(client, msg);
             else if (ClientServerProtocol.IsMessageOfType(msg, ClientServerProtocol.TypeClientPing))

@@ -268,10 +268,7 @@ namespace Common.CommunicationEngServer
                     }
                 }
             }
-            var payload = Utils.Serialize(dto);
-            if (payload.Length > ClientServerProtocol.MinimumCompressedMeshSize)
-                payload = Utils.SerializeAndCompress(dto);
-            return payload;
+            return Utils.SerializeAndCompress(dto);
         }
         #endregion
     }
