@@ -1024,7 +1024,8 @@ namespace Common.Communication
                             baseRadio.RevisionFW = msg[11];
 
                             // A radio reporting firmware newer than the lastVersion recorded on
-                            // its MasterRd resets lastVersion and lastRevision there to -1.
+                            // its MasterRd, or that version with another revision, resets
+                            // lastVersion and lastRevision there to -1.
                             if (baseRadio is Radio)
                                 if (baseRadio.VersionFW > ((Radio)baseRadio).MasterRd.lastVersion || (baseRadio.VersionFW == ((Radio)baseRadio).MasterRd.lastVersion && baseRadio.RevisionFW != ((Radio)baseRadio).MasterRd.lastRevision))
                                 {

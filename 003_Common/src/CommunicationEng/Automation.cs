@@ -23,8 +23,31 @@ namespace Common.CommunicationEng
 
         public string ToSetupString()
         {
-            var list = (exceptionList ?? new List<Tuple<TimeSpan, TimeSpan>>()).Select(x => x.Item1.ToString(@"hh\:mm") + "-" + x.Item2.ToString(@"hh\:mm"));
-            return InterMessageInterval + ";" + Flag(RSSI) + ";" + Flag(Noise) + ";" + Flag(Diagnostic) + ";" + Flag(RemoteRead) + ";" + Flag(Enabled) + ";" + string.Join(",", list);
+            return InterMessageInterval + ";" + Flag(RSSI) + ";" + Flag(Noise) + ";" + Flag(Diagnostic) + ";" + Flag(RemoteRead) + ";" + Flag(Enabled) + ";" + ExceptionListText;
+        }
+
+        /// <summary>The periods without polling as ControllerSettings.ExceptionList writes them.</summary>
+        public string ExceptionListText
+        {
+            get { return string.Join(",", (exceptionList ?? new List<Tuple<TimeSpan, TimeSpan>>()).Select(x => x.Item1.ToString(@"hh\:mm") + "-" + x.Item2.ToString(@"hh\:mm"))); }
+        }
+
+        /// <summary>Whether time of day lies in one of the periods without polling (a period may pass midnight).</summary>
+        public bool IsExcluded(TimeSpan now)
+        {
+            return (exceptionList ?? new List<Tuple<TimeSpan, TimeSpan>>()).Any(x => x.Item1 <= x.Item2 ? (now >= x.Item1 && now <= x.Item2) : (now >= x.Item1 || now <= x.Item2));
+        }
+
+        public static List<Tuple<TimeSpan, TimeSpan>> ParseExceptionList(string text)
+        {
+            var list = new List<Tuple<TimeSpan, TimeSpan>>();
+            foreach (var limits in (text ?? "").Split(',').Select(x => x.Split('-')))
+            {
+                TimeSpan from, to;
+                if (limits.Length == 2 && TimeSpan.TryParse(limits[0], CultureInfo.InvariantCulture, out from) && TimeSpan.TryParse(limits[1], CultureInfo.InvariantCulture, out to))
+                    list.Add(new Tuple<TimeSpan, TimeSpan>(from, to));
+            }
+            return list;
         }
 
         /// <summary>The setup in a server's message; null if it cannot be read.</summary>
@@ -34,13 +57,6 @@ namespace Common.CommunicationEng
             int interval;
             if (fields.Length < 7 || !int.TryParse(fields[0], out interval))
                 return null;
-            var list = new List<Tuple<TimeSpan, TimeSpan>>();
-            foreach (var limits in fields[6].Split(',').Select(x => x.Split('-')))
-            {
-                TimeSpan from, to;
-                if (limits.Length == 2 && TimeSpan.TryParse(limits[0], CultureInfo.InvariantCulture, out from) && TimeSpan.TryParse(limits[1], CultureInfo.InvariantCulture, out to))
-                    list.Add(new Tuple<TimeSpan, TimeSpan>(from, to));
-            }
             return new Automation
             {
                 InterMessageInterval = interval,
@@ -49,7 +65,7 @@ namespace Common.CommunicationEng
                 Diagnostic = fields[3] == "1",
                 RemoteRead = fields[4] == "1",
                 Enabled = fields[5] == "1",
-                exceptionList = list
+                exceptionList = ParseExceptionList(fields[6])
             };
         }
 

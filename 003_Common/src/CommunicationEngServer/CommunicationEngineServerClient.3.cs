@@ -1,5 +1,6 @@
 using Common.Communication;
 using Common.Logs;
+using Common.CommunicationEng;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +41,7 @@ namespace Common.CommunicationEngServer
             try
             {
                 var cs = Utils.systemSettings?.ControllerSettings;
-                if (cs == null || !cs.AutomEnabled || IsExcludedTime(cs.ExceptionList, DateTime.Now.TimeOfDay))
+                if (cs == null || !cs.AutomEnabled || SettingsAutomation(cs).IsExcluded(DateTime.Now.TimeOfDay))
                     return;
                 var com = comList?.FirstOrDefault(x => x.isConnected && x.master != null);
                 if (com == null)
@@ -67,21 +68,6 @@ namespace Common.CommunicationEngServer
             }
         }
 
-        // ExceptionList: "hh:mm-hh:mm,hh:mm-hh:mm"; an interval may pass midnight
-        private static bool IsExcludedTime(string exceptionList, TimeSpan now)
-        {
-            foreach (var interval in (exceptionList ?? "").Split(','))
-            {
-                var limits = interval.Split('-');
-                TimeSpan from, to;
-                if (limits.Length != 2 || !TimeSpan.TryParse(limits[0], out from) || !TimeSpan.TryParse(limits[1], out to))
-                    continue;
-                if (from <= to ? (now >= from && now <= to) : (now >= from || now <= to))
-                    return true;
-            }
-            return false;
-        }
-
         private void AutomationMessage(ClientConnection client, byte[] msg)
         {
             var settings = Utils.systemSettings;
@@ -101,17 +87,16 @@ namespace Common.CommunicationEngServer
                 cs.AutomEnabled = false;
             else if (ClientServerProtocol.IsMessageOfType(msg, ClientServerProtocol.TypeSetupAutomation))
             {
-                var setup = Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(msg)).Split(';');
-                int interval;
-                if (setup.Length < 7 || !int.TryParse(setup[0], out interval))
+                var setup = Automation.FromSetupString(Encoding.ASCII.GetString(ClientServerProtocol.GetPayloadFromMessage(msg)));
+                if (setup == null)
                     return;
-                cs.AutomInterMessageInterval = interval;
-                cs.AutomRSSI = setup[1] == "1";
-                cs.AutomNoise = setup[2] == "1";
-                cs.AutomDiagnostic = setup[3] == "1";
-                cs.AutomRemoteRead = setup[4] == "1";
-                cs.AutomEnabled = setup[5] == "1";
-                cs.ExceptionList = setup[6];
+                cs.AutomInterMessageInterval = setup.InterMessageInterval;
+                cs.AutomRSSI = setup.RSSI;
+                cs.AutomNoise = setup.Noise;
+                cs.AutomDiagnostic = setup.Diagnostic;
+                cs.AutomRemoteRead = setup.RemoteRead;
+                cs.AutomEnabled = setup.Enabled;
+                cs.ExceptionList = setup.ExceptionListText;
             }
             else
                 return;
@@ -130,9 +115,21 @@ namespace Common.CommunicationEngServer
 
         private string AutomationSetupString()
         {
-            var cs = Utils.systemSettings.ControllerSettings;
-            return cs.AutomInterMessageInterval + ";" + (cs.AutomRSSI ? "1" : "0") + ";" + (cs.AutomNoise ? "1" : "0") + ";"
-                + (cs.AutomDiagnostic ? "1" : "0") + ";" + (cs.AutomRemoteRead ? "1" : "0") + ";" + (cs.AutomEnabled ? "1" : "0") + ";" + cs.ExceptionList;
+            return SettingsAutomation(Utils.systemSettings.ControllerSettings).ToSetupString();
+        }
+
+        private static Automation SettingsAutomation(ControllerSettings cs)
+        {
+            return new Automation
+            {
+                InterMessageInterval = cs.AutomInterMessageInterval,
+                RSSI = cs.AutomRSSI,
+                Noise = cs.AutomNoise,
+                Diagnostic = cs.AutomDiagnostic,
+                RemoteRead = cs.AutomRemoteRead,
+                Enabled = cs.AutomEnabled,
+                exceptionList = Automation.ParseExceptionList(cs.ExceptionList)
+            };
         }
     }
 }
