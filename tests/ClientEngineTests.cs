@@ -120,9 +120,12 @@ namespace NetManager.Tests
         public void Wrong_password_gets_no_network()
         {
             var com = Client(new BlockingCollection<int>(), "wrong");
+            com.ResponseTimeout = 30000;
+            var started = DateTime.Now;
 
             Assert.Null(Login(com));
             Assert.False(com.isConnected);
+            Assert.True(DateTime.Now - started < TimeSpan.FromSeconds(5));   // refused at once, not after the wait
         }
     }
 }

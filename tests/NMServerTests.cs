@@ -24,7 +24,11 @@ namespace NetManager.Tests
             Assert.True(File.Exists(TestConfig.Database));
             var master = mesh.MasterRadios.Single();
             Assert.Empty(master.Radios);
-            Assert.Empty(users);
+            var first = users.Single();   // the first Master account, saved
+            Assert.Equal(("admin", Common.Utils.GetAuthenticationHash("admin"), 0), (first.Name, first.Password, first.Type));
+            dbSupport.LoadNetworkFromDB(out mesh, out users, settings);
+            Assert.Equal("admin", users.Single().Name);
+            master = mesh.MasterRadios.Single();
 
             master.AddRadio(12, "Portão");
             Persistence.SaveNetwork(mesh, settings, new List<UserAccount> { new UserAccount("operador", "e10adc3949ba59abbe56e057f20f883e", 0) });
@@ -36,7 +40,7 @@ namespace NetManager.Tests
                 return loaded.MasterRadios.Single().Radios.Count == 1 && users.Count == 1;   // the users are saved after the network
             }));
             Assert.Equal("Portão", loaded.MasterRadios.Single().Radios.Single(r => r.RadioID == 12).Name);
-            Assert.Equal("operador", users.Single().Name);
+            Assert.Equal("operador", users.Single().Name);   // the users there, and no Master account added
         }
 
         [Fact]

@@ -174,9 +174,8 @@ namespace NetManager.Tests
             {
                 c.Send(ClientServerProtocol.GetMesh(false, "wrong", ServerClientFixture.User));
                 f.ComSC.UpdateClientsGeneric(ClientServerProtocol.NewSimpleMessage("broadcast"));
-                c.Send(ClientServerProtocol.NewClientPing());
 
-                Assert.True(ClientServerProtocol.IsMessageOfType(c.Next(), ClientServerProtocol.TypeServerPong));
+                Assert.Null(c.Next());   // the server ends the connection, with no message
             }
         }
 

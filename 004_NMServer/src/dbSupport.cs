@@ -12,7 +12,8 @@ namespace NMServer.DB
     /// Opens NMServer's database (NHibernate's settings from the program's config, the mappings
     /// of Common), removes what is older than DBCleanup's days and loads the network and the users
     /// from it. A missing database file is created with the schema of the mappings; a network without
-    /// a master radio gets the configured one.
+    /// a master radio gets the configured one, and a database without users the first Master account
+    /// (admin, password admin, stored as the Login window hashes it).
     /// </summary>
     public static class dbSupport
     {
@@ -47,6 +48,11 @@ namespace NMServer.DB
             {
                 var controller = systemSettings.ControllerSettings;
                 mesh.AddMasterRadio(0, "Master", controller.Address + ":" + controller.Port);
+            }
+            if (users.Count == 0)
+            {
+                users.Add(new UserAccount("admin", Utils.GetAuthenticationHash("admin"), 0));
+                Persistence.SaveUsers(users);
             }
         }
     }

@@ -216,6 +216,7 @@ namespace Common.CommunicationEngServer
             if (account == null)
             {
                 AppEventSource.Log.ServerCommunication("GUI client login refused");
+                Drop(client);
                 return;
             }
 
