@@ -117,6 +117,78 @@ namespace NetManager.Tests
         }
 
         [Fact]
+        public void Gateway_noise_request_comes_back_as_the_gateways_noise()
+        {
+            var events = new BlockingCollection<int>();
+            var com = Client(events);
+            var mesh = Login(com);
+
+            com.sendMessage(2, LorrevioProtocol.QualiGwNoise);   // btnSendQualiNoise_Click, gateway 2
+
+            Assert.True(Receives(events, 2));
+            lock (Utils._locker)
+                Assert.Equal(f.Device.State.Find(2).NoiseAvg, Radio(mesh, 2).Noise.Last().NoiseAvg);
+            com.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Lorrevio_zone_read_with_the_windows_password_reads_zones_65_to_128()
+        {
+            lock (f.Device.State)
+                f.Device.State.Find(3).Panel.Zones[100].Enabled = true;
+            var com = Client(new BlockingCollection<int>());
+            var mesh = Login(com);
+
+            // the window keeps the typed password on the radio as it sends the read of zones 1-64
+            var radio = Radio(mesh, 3);
+            radio.LorrevioCentral = radio.LorrevioCentral ?? new AlarmCentral();   // as updateRadioInfo makes it
+            radio.LorrevioCentral.Password = "123456";
+            com.sendMessage(3, UtilsServer.packetLorrevioCommand(0x01, 0x02, "123456"));
+
+            Assert.True(TestConfig.WaitUntil(() => { lock (Utils._locker) return Radio(mesh, 3).LorrevioCentral.Zones[100].Status != ZoneStatus.NotReaded; }));
+            com.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Discovery_adds_a_radio_that_answers_the_probe()
+        {
+            lock (f.Device.State)
+                f.Device.State.Units.Add(new MasterRadioDevice.DeviceState.Unit { ID = 7, Account = "1007", Serial = 0x00A10007 });
+            var com = Client(new BlockingCollection<int>());
+            var mesh = Login(com);
+
+            com.Discovery(6, 7);
+
+            Assert.True(TestConfig.WaitUntil(() => Radio(mesh, 7) != null && f.Radio(7) != null));
+            Assert.Null(f.Radio(6));
+            com.Disconnect("test end");
+        }
+
+        [Fact]
+        public void Repeated_radio_list_lines_give_back_the_radio_id()
+        {
+            lock (Utils._locker)
+            {
+                var master = f.Mesh.MasterRadios.First();
+                foreach (var uid in new[] { "000000000011", "000000000012" })
+                    master.Events.Add(new Common.MeshDB.Event { MasterRd = master, Source = Common.CommunicationSource.Extended, IDRadio = "0003", Account = "1234", Partition = 1, UniqueID = uid, EventCode = "E881", Received = DateTime.Now });
+            }
+            var com = Client(new BlockingCollection<int>());
+            Login(com);
+
+            com.NMServerRadiosRepet();
+
+            Assert.True(TestConfig.WaitUntil(() => com.JsonStrRadiosRepeditos != ""));
+            dynamic stuff = Newtonsoft.Json.JsonConvert.DeserializeObject(com.JsonStrRadiosRepeditos);
+            Assert.Equal(2, ((Newtonsoft.Json.Linq.JArray)stuff["idradio"]).Count);
+            Assert.Empty(stuff["uniqueid"]);
+            // the line as UpdateRadiosRepetidos writes it, read back as the duplicate-radio buttons read it
+            foreach (var ConMat in stuff["idradio"])
+                Assert.Equal("3", ("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"]).Substring(0, 5).Trim());
+            com.Disconnect("test end");
+        }
+
+        [Fact]
         public void Wrong_password_gets_no_network()
         {
             var com = Client(new BlockingCollection<int>(), "wrong");

@@ -49,6 +49,7 @@ namespace NetManager.Tests
             var comList = new List<CommunicationEngine>();
             ComSC.Start(int.Parse(settings.ServerSettings.Port), Mesh, users, comList);
             var master = Mesh.MasterRadios.First();
+            master.InterMessageInterval = 20;
             master.IPEndpoint = new DnsEndPoint(settings.ControllerSettings.Address, int.Parse(settings.ControllerSettings.Port));
             Com = new CommunicationEngine(Mesh);
             Com.ControllerErrorMessageReceived += ComSC.ForwardMessagesToClients;
@@ -364,25 +365,6 @@ namespace NetManager.Tests
 
                 c.Send(ClientServerProtocol.NewClientPing());
                 Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeServerPong));
-            }
-        }
-
-        [Fact]
-        public void Repeated_radio_list_names_radios_sharing_an_id()
-        {
-            lock (Utils._locker)
-            {
-                var master = f.Mesh.MasterRadios.First();
-                foreach (var uid in new[] { "000000000011", "000000000012" })
-                    master.Events.Add(new Event { MasterRd = master, Source = CommunicationSource.Extended, IDRadio = "0007", Account = "1234", Partition = 1, UniqueID = uid, EventCode = "E881", Received = DateTime.Now });
-            }
-            using (var c = GuiClient.LoggedIn(f))
-            {
-                c.Send(ClientServerProtocol.NewNMServerRadiosRepet());
-
-                var json = JObject.Parse((string)Payload(c.WaitFor(ClientServerProtocol.TypeInfoNMServerRadiosRepet)));
-                Assert.Equal(2, json["idradio"].Count());
-                Assert.Empty(json["uniqueid"]);
             }
         }
 

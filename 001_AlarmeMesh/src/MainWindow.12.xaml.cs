@@ -377,6 +377,7 @@ namespace AlarmeMesh
         {
             if (selectedRadio != null)
             {
+                selectedRadio.LorrevioCentral.Password = txbLorrevioPassword.Text; // Codec reads zones 65-128 with it
                 byte[] LAWBuffer;
                 List<byte> msgBody = new List<byte>();
                 byte[] buf = new byte[0];

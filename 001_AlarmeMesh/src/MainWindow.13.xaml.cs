@@ -36,6 +36,7 @@ namespace AlarmeMesh
         {
             if (selectedRadio != null)
             {
+                selectedRadio.LorrevioCentral.Password = txbLorrevioPassword.Text; // Codec reads zones 65-128 with it
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
                 byte[] parameters = new byte[0];

@@ -7,7 +7,7 @@ namespace Common
     /// the device stand-in share it:
     ///   01 LocalRead, 02 RemoteRead (reply >= 43 bytes), 03 Programming, 04 RFChannel,
     ///   05 PeriodicTest, 06 PartitionClientCode,
-    ///   10 RSSI, 11 RSSI_2, 12 Noise, 13 TraceRoute, 15 Diagnostic, 16 QualiGwNoise,
+    ///   10 RSSI, 11 RSSI_2, 12 Noise (QualiGwNoise asks the gateway for the same read), 13 TraceRoute, 15 Diagnostic,
     ///   20 BypassRelay (body[1] 02 off / 03 on, body[2] minutes), and PGMPulseRelay (body[1] 80, body[2] time),
     ///   40-47 PGM module: HavePGM, ResetPGM, ReadAllInput, ReadAllRelay, InputStatus, RelayStatus,
     ///         WriteAllInput, WriteAllRelay (frame CRC seeded 0x81C3 both ways),
@@ -37,7 +37,7 @@ namespace Common
         public static readonly PacketType Noise = new PacketType("Noise", Body(1, 0x12));
         public static readonly PacketType TraceRoute = new PacketType("TraceRoute", Body(1, 0x13));
         public static readonly PacketType Diagnostic = new PacketType("Diagnostic", Body(1, 0x15));
-        public static readonly PacketType QualiGwNoise = new PacketType("QualiGwNoise", Body(1, 0x16));
+        public static readonly PacketType QualiGwNoise = new PacketType("QualiGwNoise", Body(1, 0x12));
 
         public static readonly PacketType BypassRelay = new PacketType("BypassRelay", Body(3, 0x20));
         public static readonly PacketType PGMPulseRelay = new PacketType("PGMPulseRelay", Body(3, 0x20, 0x80));

@@ -699,6 +699,11 @@ namespace Common.Communication
                                         newRadio = baseRadio.RadioID;
                                     }
                                 }
+                                else if (msg[2] == RemoteRead.body[0] && msg.Length >= RemoteRead.expectedSize)
+                                {   // a radio answering Discovery's probe
+                                    addUnknownRadio(master, out baseRadio, radioID, ref msg);
+                                    newRadio = radioID;
+                                }
                             }
 
                             // A nonzero ID still missing from master.Radios makes First throw, and

@@ -588,6 +588,11 @@ namespace Common.Communication
                                     newRadio = baseRadio.RadioID;
                                 }
                             }
+                            else if (msg[2] == LorrevioProtocol.RemoteRead.body[0] && msg.Length >= LorrevioProtocol.RemoteRead.expectedSize)
+                            {   // a radio answering Discovery's probe
+                                addUnknownRadio(master, out baseRadio, radioID, ref msg);
+                                newRadio = radioID;
+                            }
                         }
 
                         baseRadio = master.Radios.First(x => x.RadioID == radioID);

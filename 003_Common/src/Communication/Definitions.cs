@@ -18,8 +18,8 @@ namespace Common.Communication
         public const string serial = "50002";
         public const string extended = "6000";
 
-        /// <summary>Pause between messages to the master radio, in ms (single and batch commands).</summary>
-        public const int defaultInterMessageInterval = 3000;
+        /// <summary>Pause between messages to the master radio, in ms (single and batch commands); the window accepts 5000-60000.</summary>
+        public const int defaultInterMessageInterval = 5000;
         public const int defaultBatchInterMessageInterval = 10000;
 
         /// <summary>Radio.Communication: how the radio talks to its alarm panel (0 is read as 1).</summary>

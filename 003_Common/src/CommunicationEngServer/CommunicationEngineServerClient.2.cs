@@ -175,7 +175,7 @@ namespace Common.CommunicationEngServer
                 events = mesh.MasterRadios.SelectMany(x => x.Events).Where(x => x.Source == CommunicationSource.Extended && x.UniqueID != null).ToList();
 
             var radios = events.GroupBy(x => new { x.IDRadio, x.Account, x.UniqueID })
-                .Select(g => new { g.Key.IDRadio, g.Key.Account, g.First().Partition, g.Key.UniqueID }).ToList();
+                .Select(g => new { IDRadio = Convert.ToInt32(g.Key.IDRadio), g.Key.Account, g.First().Partition, g.Key.UniqueID }).ToList();   // the ID as the window reads it back
             var result = new
             {
                 idradio = radios.GroupBy(x => x.IDRadio).Where(g => g.Select(x => x.UniqueID).Distinct().Count() > 1).SelectMany(g => g),
