@@ -98,6 +98,18 @@ namespace NetManager.Tests
             data.AddAssembly(typeof(Persistence).Assembly, "template");
 
             new NHibernate.Tool.hbm2ddl.SchemaValidator(data.GetConfiguration("template")).Validate();
+
+            // Setup's "Atualizar" keeps a database of this version's 150 columns as it is; the template and
+            // the database NMServer creates count them
+            int Columns(string file)
+            {
+                using (var db = new SQLiteConnection("Data Source=" + file + ";Version=3;"))
+                    return db.OpenAndReturn().GetSchema("Columns").Select().Count();
+            }
+            var settings = TestConfig.Open(TestConfig.NewFolder());
+            File.Delete(TestConfig.Database);
+            dbSupport.LoadNetworkFromDB(out _, out _, settings);
+            Assert.Equal((150, 150), (Columns(template), Columns(TestConfig.Database)));
         }
 
         [Fact]

@@ -675,9 +675,10 @@ namespace Setup
                                         dbConnection.Open();
                                         // GetSchema("Columns") returns one row per column across
                                         // all tables, so this counts every column in the database.
-                                        // A count of 140 triggers migration, 155 keeps the file as
-                                        // it is, and any other count is thrown to the catch below,
-                                        // which replaces the file.
+                                        // A count of 140 triggers migration, 150 (this version's
+                                        // schema, as NMServer creates it and the template holds it)
+                                        // keeps the file as it is, and any other count is thrown to
+                                        // the catch below, which replaces the file.
                                         columnCount = dbConnection.GetSchema("Columns").Select().Count();
                                         dbConnection.Close();
                                         if (columnCount == 140)//Versão com erros na migração da versão 9.10
@@ -742,7 +743,7 @@ namespace Setup
                                                 }
                                             }
                                         }
-                                        else if (columnCount != 155)
+                                        else if (columnCount != 150)
                                         {
                                             throw (new Exception(""));
                                         }
