@@ -201,7 +201,7 @@ namespace AlarmeMesh
 		private void grdParadoxZones_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbParadoxPassword.Text.Trim().Length == 6))
+					&& (txbParadoxPassword.Text.Trim().Length == 4))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxParadoxZoneNumber.Header = Properties.Resources.LabelZone + " " + ContextMenuItemNumber;
@@ -314,7 +314,7 @@ namespace AlarmeMesh
 		private void grdParadoxPGMs_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbParadoxPassword.Text.Trim().Length == 6))
+					&& (txbParadoxPassword.Text.Trim().Length == 4))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxParadoxPGMNumber.Header = Properties.Resources.LabelPGM + " " + ContextMenuItemNumber;
@@ -405,7 +405,7 @@ namespace AlarmeMesh
 		private void grdParadoxPartitions_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			if ((e.OriginalSource is System.Windows.Controls.Image)
-					&& (txbParadoxPassword.Text.Trim().Length == 6))
+					&& (txbParadoxPassword.Text.Trim().Length == 4))
 			{
 				ContextMenuItemNumber = Convert.ToInt32((e.OriginalSource as System.Windows.Controls.Image).Tag) + 1;
 				ctxParadoxPartition.Header = Properties.Resources.LabelPartition + " " + ContextMenuItemNumber;
