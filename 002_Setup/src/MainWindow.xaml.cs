@@ -537,9 +537,12 @@ namespace Setup
                         File.Copy(sourcePath, targetPath, chbReplaceClientConfig.IsChecked ?? false);
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        Info("Já havia um arquivo de configuração e ele NÃO foi substituído.\r\n");
+                        if (chbReplaceClientConfig.IsChecked == true || !File.Exists(defaultDirectory + "NetManager.config"))
+                            Error("Houve um erro ao copiar o arquivo de configuração.", ex.Message);
+                        else
+                            Info("Já havia um arquivo de configuração e ele NÃO foi substituído.\r\n");
                     }
                     
                 }
@@ -670,17 +673,20 @@ namespace Setup
                                     {
                                         int columnCount;
                                         // The connection is opened only to read the schema; the
-                                        // file is not changed here.
-                                        SQLiteConnection dbConnection = new SQLiteConnection("Data Source=" + txbDBName.Text + ";Version=3;PRAGMA synchronous=off;PRAGMA locking_mode=EXCLUSIVE;");
-                                        dbConnection.Open();
-                                        // GetSchema("Columns") returns one row per column across
-                                        // all tables, so this counts every column in the database.
-                                        // A count of 140 triggers migration, 150 (this version's
-                                        // schema, as NMServer creates it and the template holds it)
-                                        // keeps the file as it is, and any other count is thrown to
-                                        // the catch below, which replaces the file.
-                                        columnCount = dbConnection.GetSchema("Columns").Select().Count();
-                                        dbConnection.Close();
+                                        // file is not changed here. The using block closes it also
+                                        // when the read throws, so the catch below can rename the file.
+                                        using (SQLiteConnection dbConnection = new SQLiteConnection("Data Source=" + txbDBName.Text + ";Version=3;PRAGMA synchronous=off;PRAGMA locking_mode=EXCLUSIVE;"))
+                                        {
+                                            dbConnection.Open();
+                                            // GetSchema("Columns") returns one row per column across
+                                            // all tables, so this counts every column in the database.
+                                            // A count of 140 triggers migration, 150 (this version's
+                                            // schema, as NMServer creates it and the template holds it)
+                                            // keeps the file as it is, and any other count is thrown to
+                                            // the catch below, which replaces the file.
+                                            columnCount = dbConnection.GetSchema("Columns").Select().Count();
+                                            dbConnection.Close();
+                                        }
                                         if (columnCount == 140)//Versão com erros na migração da versão 9.10
                                         {
                                             string rootFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).TrimEnd('\\');
@@ -822,6 +828,15 @@ namespace Setup
                 {
                     Mouse.OverrideCursor = null;
                     MessageBox.Show("Erro extraindo arquivos: \n" + exc.Message, "Erro", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                finally
+                {
+                    // An early return after the wait cursor was set still clears it and refreshes.
+                    if (Mouse.OverrideCursor != null)
+                    {
+                        Mouse.OverrideCursor = null;
+                        RefreshAllInfo(RefreshSources.server);
+                    }
                 }
                 // Reached after success or after the outer catch, but not after the early returns
                 // above.
@@ -1073,11 +1088,10 @@ namespace Setup
                 foreach (var server in dtgClientVisibleServers.ItemsSource)
                 {
                     var cll = (dtgClientVisibleServers.ItemsSource as ObservableCollection<ServerInfo>);
-                    // A name found more than once gets "_" appended at the moment it is checked.
-                    // For two rows named "A", the first sees a count of 2 and becomes "A_"; the
-                    // second then sees a count of 1 and stays "A".
-                    var q = cll.Count(x => x.Name == (server as ServerInfo).Name);
-                    if (q > 1) (server as ServerInfo).Name = (server as ServerInfo).Name + "_";
+                    // A name found more than once gets "_" appended until no other row has it.
+                    // For three rows named "A", the first becomes "A_", the second "A__" (since
+                    // "A_" is then taken) and the third stays "A".
+                    while (cll.Count(x => x.Name == (server as ServerInfo).Name) > 1) (server as ServerInfo).Name = (server as ServerInfo).Name + "_";
                     clientSystemSettings.ServerInfoCollection.Add(server as ServerInfo);
                 }
                 // Refresh shows any renamed entries in the grid.
@@ -1367,7 +1381,7 @@ namespace Setup
         private void btnSelectDBOriginFolder_Click(object sender, RoutedEventArgs e)
         {
             var dlg = new OpenFileDialog();
-            dlg.DefaultExt = ".csv";
+            dlg.DefaultExt = ".db";
             dlg.Filter = "Arquivos de banco de dados (.db)|*.db";
             dlg.Title = "Escolha o diretório do banco de dados de origem:";
             // With CheckFileExists false, a file name that does not exist yet can be entered.
@@ -1380,7 +1394,7 @@ namespace Setup
         private void btnSelectDBDestinyFolder_Click(object sender, RoutedEventArgs e)
         {
             var dlg = new OpenFileDialog();
-            dlg.DefaultExt = ".csv";
+            dlg.DefaultExt = ".db";
             dlg.Filter = "Arquivos de banco de dados (.db)|*.db";
             dlg.Title = "Escolha o diretório do banco de dados de origem:";
             dlg.CheckFileExists = false;
