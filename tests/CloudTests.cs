@@ -120,6 +120,13 @@ namespace NetManager.Tests
         }
 
         [Fact]
+        public void CloudCommandLongerThanOneReceiveBufferIsReadWhole()
+        {
+            var result = f.Command("{\"cmd\":\"get_zonas\",\"radioId\":3,\"password\":\"" + Panel + "\",\"central\":\"CWR-128\",\"nota\":\"" + new string('x', 2000) + "\"}", "get_status_zonas");
+            Assert.Equal(8, ((JArray)result["result"]).Count);
+        }
+
+        [Fact]
         public void CloudWrongPanelPasswordIsAnswered()
         {
             var result = f.Command("{\"cmd\":\"arma_particao\",\"radioId\":3,\"password\":\"654321\",\"id\":1}", "update_partition");

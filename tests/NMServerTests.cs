@@ -138,8 +138,17 @@ namespace NetManager.Tests
             master.Events.Add(NewEvent(settings.DBCleanup.Event + 1));
             Persistence.SaveNetwork(mesh, settings, users);
             Assert.True(TestConfig.WaitUntil(() => SavedEvents() == 2, 10));
+            // so is an RSSI reading that belongs to no radio
+            using (new Common.DBSupport.NHibernateSessionContext())
+            using (var scope = new System.Transactions.TransactionScope())
+            {
+                new RSSIRepository().Save(new RSSIInfo { Received = DateTime.Now });
+                scope.Complete();
+            }
             dbSupport.LoadNetworkFromDB(out mesh, out users, settings);
             Assert.Equal(1, SavedEvents());
+            using (new Common.DBSupport.NHibernateSessionContext())
+                Assert.Equal(0, new RSSIRepository().Find().Count());
         }
 
         [Fact]

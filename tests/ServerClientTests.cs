@@ -271,7 +271,7 @@ namespace NetManager.Tests
                 Assert.NotNull(f.Radio(21));
 
                 c.Send(ClientServerProtocol.NewTypeRadioRemoved(21, "NULL", ""));
-                Assert.NotNull(c.WaitFor(ClientServerProtocol.TypeRadioRemoved));
+                Assert.Equal("NULL", ClientServerProtocol.GetAccountFromTypeRadioRemoveMessage(c.WaitFor(ClientServerProtocol.TypeRadioRemoved)));
                 Assert.Null(f.Radio(21));
             }
         }

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.ComponentModel;
 using System.Reflection;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Security.Cryptography;
 
@@ -104,6 +105,11 @@ namespace Common
                 configuration = ConfigurationManager.OpenExeConfiguration(path);
             }
             SystemConfigSection cfg = (SystemConfigSection)configuration.Sections["SystemConfigSection"];
+            if (cfg == null)
+            {
+                cfg = new SystemConfigSection();
+                configuration.Sections.Add("SystemConfigSection", cfg);
+            }
             cfg.LogFileSettingsCli = this.LogFileSettingsCli;
             cfg.LogFileSettingsSrv = this.LogFileSettingsSrv;
             cfg.MapSettings = this.MapSettings;
@@ -546,8 +552,8 @@ namespace Common
                     string t = UtilsServer.DecryptPlainText(((string)(this["SenhaCloud"])));
                     if (value.IndexOf('●') > -1)
                     {
-                        t = t.Substring(0, value.LastIndexOf('●') + 1);
-                        this["SenhaCloud"] = UtilsServer.EncryptPlainText(t + value.Substring(value.LastIndexOf('●') + 1));
+                        int k = 0;
+                        this["SenhaCloud"] = UtilsServer.EncryptPlainText(string.Concat(value.Select(c => c == '●' && k < t.Length ? t[k++] : c)));
                     }
                     else
                     {

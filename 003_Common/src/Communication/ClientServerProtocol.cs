@@ -214,8 +214,8 @@ namespace Common.Communication
             if (IsClientServerMessage(msg))
                 if (IsMessageOfClass(msg, TypeSimpleMessage))
             {
-                string mesg = Encoding.UTF8.GetString(msg).TrimEnd('\0');
-                return mesg.Substring(OverheadSize);
+                string mesg = Encoding.UTF8.GetString(msg, OverheadSize, msg.Length - OverheadSize).TrimEnd('\0');
+                return mesg;
                 }
             return "";
         }
@@ -253,9 +253,9 @@ namespace Common.Communication
             return msg.Skip(OverheadSize).ToArray();
         }
 
-        public static Int32 GetAccountFromTypeRadioRemoveMessage(byte[] msg)
+        public static string GetAccountFromTypeRadioRemoveMessage(byte[] msg)
         {
-            return BitConverter.ToInt32(msg, OverheadSize + 4);
+            return Encoding.UTF8.GetString(msg, OverheadSize + 4, 4);
         }
 
         public static Byte[] GetPayloadFromTypeRadioRemoveMessage(byte[] msg)

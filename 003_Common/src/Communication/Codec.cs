@@ -412,14 +412,13 @@ namespace Common.Communication
                 else
                 {
                     // Fewer than five bytes are left and they match no rule. When logging is on,
-                    // the whole original buffer is dumped under a fresh file name taken from
-                    // Path.GetTempFileName, which also creates an empty file in the temp folder.
+                    // the whole original buffer is dumped under a fresh random file name.
                     // Write failures are ignored and the frames found so far are returned.
                     try
                     {
                         if (logErrors)
                         {
-                            File.WriteAllBytes(logErrorPath + Path.GetFileName(Path.GetTempFileName()), fullBuffer);
+                            File.WriteAllBytes(logErrorPath + Path.GetRandomFileName(), fullBuffer);
                         }
                     }
                     catch (Exception)
@@ -453,7 +452,7 @@ namespace Common.Communication
                     {
                         if (logErrors)
                         {
-                            File.WriteAllBytes(logErrorPath + Path.GetFileName(Path.GetTempFileName()), fullBuffer);
+                            File.WriteAllBytes(logErrorPath + Path.GetRandomFileName(), fullBuffer);
                         }
                     }
                     catch (Exception)
@@ -855,7 +854,7 @@ namespace Common.Communication
                             // Battery voltages, in tenths like the supply voltages, are present
                             // only when byte 44 holds the marker 'U'; otherwise the three values
                             // are reset to 0 rather than kept from an earlier reply.
-                            if(msg.Length >= 47 && msg[44] == (byte)'U')
+                            if(msg.Length > 47 && msg[44] == (byte)'U')
                             {
                                 baseRadio.VoltageBatMin = msg[45] / 10f;
                                 baseRadio.VoltageBat = msg[46] / 10f;
@@ -1221,7 +1220,7 @@ namespace Common.Communication
                                 // target's ID so it can be read again, both radios become OK and
                                 // the links are removed. The sender is set to OK even if it had no
                                 // partner.
-                                if (msg.Length >= 7 && msg[7] == 0x00)
+                                if (msg.Length > 7 && msg[7] == 0x00)
                                 {                                            
                                     if (radio.firmwareToFromID != null)
                                     {
@@ -2255,6 +2254,9 @@ namespace Common.Communication
                                 {
                                     for (int k = 0; k < 8; k++)
                                     {
+                                        if (h * 8 + k > 98)
+                                            break;
+
                                         if ((msg[6 + h] & (1 << k)) != 0)
                                             triggered[h * 8 + k] = true;
                                         else

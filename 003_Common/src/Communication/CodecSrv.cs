@@ -379,7 +379,7 @@ namespace Common.Communication
                     try
                     {
                         if (logErrors)
-                            System.IO.File.WriteAllBytes(logErrorPath + System.IO.Path.GetFileName(System.IO.Path.GetTempFileName()), fullBuffer);
+                            System.IO.File.WriteAllBytes(logErrorPath + System.IO.Path.GetRandomFileName(), fullBuffer);
                     }
                     catch (Exception) { }
                     return ret;
@@ -405,7 +405,7 @@ namespace Common.Communication
                     try
                     {
                         if (logErrors)
-                            System.IO.File.WriteAllBytes(logErrorPath + System.IO.Path.GetFileName(System.IO.Path.GetTempFileName()), fullBuffer);
+                            System.IO.File.WriteAllBytes(logErrorPath + System.IO.Path.GetRandomFileName(), fullBuffer);
                     }
                     catch (Exception) { }
                     return ret;
@@ -707,7 +707,7 @@ namespace Common.Communication
                         baseRadio.StatusRadio1 = msg[15];
                         baseRadio.StatusRadio2 = msg[26];
                         
-                        if (msg.Length >= 47 && msg[44] == 0x55)
+                        if (msg.Length > 47 && msg[44] == 0x55)
                         {
                             baseRadio.VoltageBatMin = msg[45] / 10.0f;
                             baseRadio.VoltageBat = msg[46] / 10.0f;
@@ -984,7 +984,7 @@ namespace Common.Communication
                         }
                         else    // Status message
                         {
-                            if (msg.Length >= 7 && msg[7] == 0)    // Finished rebooting
+                            if (msg.Length > 7 && msg[7] == 0)    // Finished rebooting
                             {
                                 if (radio.firmwareToFromID != null)
                                 {
@@ -1846,6 +1846,9 @@ namespace Common.Communication
                             {
                                 for (int k = 0; k < 8; k++)
                                 {
+                                    if ((i * 8) + k > 98)
+                                        break;
+
                                     if ((msg[6 + i] & (1 << k)) > 0)
                                         zonesTriggered[(i * 8) + k] = true;
                                     else

@@ -264,7 +264,7 @@ namespace Common.CommunicationEngServerCloud
                             pkt = PGMPulseRelay.Clone();
                             pkt.body[1] = 0x80;
                             int tmr = (int)(100 + sc * 50.0);
-                            pkt.body[2] = (byte)tmr;
+                            pkt.body[2] = (byte)Math.Min(tmr, 255);
                             com.sendMessage((uint)rcvJson.radioId, pkt);
 
                         }
@@ -548,10 +548,10 @@ namespace Common.CommunicationEngServerCloud
                 }
 
             }
-            catch  
+            catch (Exception ex)
             {
                 string safeMsg = Regex.Replace(rcvMsg ?? "", "\"password\"\\s*:\\s*(\"[^\"]*\"|[^,}\\s]*)", "\"password\":\"***\"");
-                AppEventSource.Log.ServerCommunication("CommunicationEngineServerCloud - Comando recebido: não implementado: " + safeMsg);
+                AppEventSource.Log.ServerCommunication("CommunicationEngineServerCloud - Comando recebido: erro (" + ex.Message + "): " + safeMsg);
 
             }   
         }

@@ -59,6 +59,7 @@ namespace Common.CommunicationEngServerCloud
                 {
                     return;
                 }
+                cliente?.Dispose();
                 cliente = new ClientWebSocket();
                 Console.WriteLine("Connecting Client Cloud...");
 
@@ -109,6 +110,11 @@ namespace Common.CommunicationEngServerCloud
                             this.ConnectCallback(cliente.State);
                             var result = await cliente.ReceiveAsync(arraybuffer, CancellationToken.None);
                             var msgBytes = arraybuffer.Skip(arraybuffer.Offset).Take(result.Count).ToArray();
+                            while (!result.EndOfMessage)
+                            {
+                                result = await cliente.ReceiveAsync(arraybuffer, CancellationToken.None);
+                                msgBytes = msgBytes.Concat(arraybuffer.Skip(arraybuffer.Offset).Take(result.Count)).ToArray();
+                            }
                             string received = System.Text.Encoding.UTF8.GetString(msgBytes);
                             AppEventSource.Log.ServerCommunication("ClientWebSocket Cloud - Received: " + received);
                             this.ReadCallback(received);

@@ -97,6 +97,12 @@ namespace Common.DB
                         foreach (Event e in oldEvents)
                             mesh.MasterRadios.First().Events.Remove(e);
 
+                        MasterRadio m = mesh.MasterRadios.First();
+                        foreach (RSSIInfo rssi in m.RSSI.Where(x => x.Received < DateTime.Now - new TimeSpan(systemSettings.DBCleanup.RSSI, 0, 0, 0)).ToList())
+                            m.RSSI.Remove(rssi);
+                        foreach (NoiseInfo noi in m.Noise.Where(x => x.Received < DateTime.Now - new TimeSpan(systemSettings.DBCleanup.Noise, 0, 0, 0)).ToList())
+                            m.Noise.Remove(noi);
+
                         foreach (Radio r in mesh.MasterRadios.First().Radios)
                         {
                             List<RSSIInfo> oldRSSI = r.RSSI.Where(x => x.Received < DateTime.Now - new TimeSpan(systemSettings.DBCleanup.RSSI, 0, 0, 0)).ToList();
@@ -203,7 +209,7 @@ namespace Common.DB
                         {
                             List<RSSIInfo> allRSSIToClean = new List<RSSIInfo>();
 
-                            allRSSIToClean.AddRange(allRSSIToClean.Where(x => x.Radio == null).ToList());
+                            allRSSIToClean.AddRange(rssiRepository.Find().Where(x => x.Radio == null).ToList());
 
                             var allRSSI = rssiRepository.Find().Where(x => !allRSSIToClean.Contains(x) && x.Radio != null).ToList();
 

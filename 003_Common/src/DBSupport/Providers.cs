@@ -27,8 +27,8 @@ namespace Common.DBSupport
                 // this will likely be null when using the TransactionManager as a configuration
                 // will exist already.
                 Configuration sessionConfiguration = existingConfiguration ??
-                    (PersistenceConfigurationContext.Current != null ? PersistenceConfigurationContext.Current.GetConfiguration(key) :
-                new SessionConfiguration(key).ConfigureFromNamedNode());
+                    PersistenceConfigurationContext.Current?.GetConfiguration(key) ??
+                new SessionConfiguration(key).ConfigureFromNamedNode();
 
                 return sessionConfiguration.BuildSessionFactory();
 

@@ -421,7 +421,7 @@ namespace Common.Mesh
         {
             get
             {
-                return RSSI.Count > 0 ? RSSI.Last().RSSIGo : 0;
+                return (RSSI?.Count ?? 0) > 0 ? RSSI.Last().RSSIGo : 0;
             }
         }
 
@@ -429,7 +429,7 @@ namespace Common.Mesh
         {
             get
             {
-                return RSSI.Count > 0 ? RSSI.Last().RSSIBack : 0;
+                return (RSSI?.Count ?? 0) > 0 ? RSSI.Last().RSSIBack : 0;
             }
         }
 

@@ -50,8 +50,8 @@ namespace Common.Mesh
             }
             set { _LastEventReceived = value; }
         }
-        public virtual int lastVersion { get { return (_lastVersion < 0)? (int)Radios.Max(x=>x.VersionFW): _lastVersion; } set { _lastVersion = value; } }
-        public virtual int lastRevision { get { return (_lastRevision < 0) ? (int)Radios.Max(x => x.RevisionFW) : _lastRevision; } set { _lastRevision = value; } }
+        public virtual int lastVersion { get { return (_lastVersion < 0)? (Radios.Max(x => (int?)x.VersionFW) ?? 0): _lastVersion; } set { _lastVersion = value; } }
+        public virtual int lastRevision { get { return (_lastRevision < 0) ? (Radios.Max(x => (int?)x.RevisionFW) ?? 0) : _lastRevision; } set { _lastRevision = value; } }
         public virtual DateTime? ConnectionStartedAt { get; set; }
         public virtual int RandVarPeriodicTest { get { return RandomVariationPeriodicTest; } }        
         public virtual uint Protocol { get; set; }
@@ -186,7 +186,7 @@ namespace Common.Mesh
         public virtual bool isAnyRecentCommunication(uint radioID)
         {
             var radio = Radios.Where(y => y.RadioID == radioID).First();
-            return radio.LastEventReceivedTime < DateTime.Now - new TimeSpan(0, (int)PeriodicTest + RandomVariationPeriodicTest, 0);
+            return radio.LastEventReceivedTime > DateTime.Now - new TimeSpan(0, (int)PeriodicTest + RandomVariationPeriodicTest, 0);
         }
         public virtual bool isLastEvent886or882(uint radioID)
         {

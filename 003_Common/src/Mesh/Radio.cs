@@ -525,39 +525,39 @@ namespace Common.Mesh
 
                     if (VersionHW == 13)
                     {
-                        return ((VersionFW < 6 || RevisionFW < 4) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 14)
                     {
-                        return ((VersionFW < 6 || RevisionFW < 4) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 141)
                     {
-                        return ((VersionFW < 6 || RevisionFW < 27) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 27) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 15)
                     {
-                        return ((VersionFW < 0x14 || (RevisionFW < 0x6)) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 0x14 || VersionFW == 0x14 && RevisionFW < 0x6) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 21)
                     {
-                        return ((VersionFW < 50 || RevisionFW < 25) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 50 || VersionFW == 50 && RevisionFW < 25) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 211)
                     {
-                        return ((VersionFW < 50 || RevisionFW < 29) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 50 || VersionFW == 50 && RevisionFW < 29) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 22)
                     {
-                        return ((VersionFW < 30 || RevisionFW < 0) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 30 || VersionFW == 30 && RevisionFW < 0) ? "1" : "0") + MemoryBankString;
                     }
                     else if (VersionHW == 25)
                     {
-                        return ((VersionFW < 7 || RevisionFW < 3) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 7 || VersionFW == 7 && RevisionFW < 3) ? "1" : "0") + MemoryBankString;
                     }
                     else
                     {
-                        return ((VersionFW < 6 || RevisionFW < 4) ? "1" : "0") + MemoryBankString;
+                        return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? "1" : "0") + MemoryBankString;
                     }
                 }
 
@@ -585,39 +585,39 @@ namespace Common.Mesh
 
                     if (VersionHW == 13)
                     {
-                        return (VersionFW < 6 || RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 14)
                     {
-                        return (VersionFW < 6 || RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 141)
                     {
-                        return (VersionFW < 6 || RevisionFW < 27) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 27) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 15)
                     {
-                        return (VersionFW < 0x14 || (RevisionFW < 0x6)) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 0x14 || VersionFW == 0x14 && RevisionFW < 0x6) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 21)
                     {
-                        return (VersionFW < 50 || RevisionFW < 25) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 50 || VersionFW == 50 && RevisionFW < 25) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 211)
                     {
-                        return (VersionFW < 50 || RevisionFW < 29) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 50 || VersionFW == 50 && RevisionFW < 29) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 22)
                     {
-                        return (VersionFW < 30 || RevisionFW < 0) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 30 || VersionFW == 30 && RevisionFW < 0) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else if (VersionHW == 25)
                     {
-                        return (VersionFW < 7 || RevisionFW < 3) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 7 || VersionFW == 7 && RevisionFW < 3) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                     else
                     {
-                        return (VersionFW < 6 || RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
+                        return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
                 }
 

@@ -420,7 +420,7 @@ namespace Common.MeshDB
         {
             get
             {
-                return RSSI.Count > 0 ? RSSI.Last().RSSIGo : 0;
+                return (RSSI?.Count ?? 0) > 0 ? RSSI.Last().RSSIGo : 0;
             }
         }
 
@@ -428,7 +428,7 @@ namespace Common.MeshDB
         {
             get
             {
-                return RSSI.Count > 0 ? RSSI.Last().RSSIBack : 0;
+                return (RSSI?.Count ?? 0) > 0 ? RSSI.Last().RSSIBack : 0;
             }
         }
 

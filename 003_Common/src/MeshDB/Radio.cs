@@ -469,30 +469,30 @@ namespace Common.MeshDB
                         var lastRevision = MasterRd.Radios.Where(v => v.VersionHW == VersionHW && v.VersionFW == lastVersion).Max(x => x.RevisionFW);
 
                         if (VersionHW == HWVersions.v13)
-                            return (VersionFW >= 6 && RevisionFW >= 4 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v14)
-                            return (VersionFW >= 6 && RevisionFW >= 4 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v141)
-                            return (VersionFW >= 6 && RevisionFW >= 27 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 6 || VersionFW == 6 && RevisionFW >= 27) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v15)
-                            return (VersionFW >= 20 && RevisionFW >= 6 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 20 || VersionFW == 20 && RevisionFW >= 6) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v21)
-                            return (VersionFW >= 50 && RevisionFW >= 25 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 50 || VersionFW == 50 && RevisionFW >= 25) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v211)
-                            return (VersionFW >= 50 && RevisionFW >= 29 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 50 || VersionFW == 50 && RevisionFW >= 29) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v22)
-                            return (VersionFW >= 30 && RevisionFW >= 0 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 30 || VersionFW == 30 && RevisionFW >= 0) ? 0 : 1).ToString() + MemoryBankString;
 
                         if (VersionHW == HWVersions.v25)
-                            return (VersionFW >= 7 && RevisionFW >= 3 ? 0 : 1).ToString() + MemoryBankString;
+                            return ((VersionFW > 7 || VersionFW == 7 && RevisionFW >= 3) ? 0 : 1).ToString() + MemoryBankString;
 
-                        return (VersionFW >= 6 && RevisionFW >= 4 ? 0 : 1).ToString() + MemoryBankString;
+                        return ((VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? 0 : 1).ToString() + MemoryBankString;
                     }
                 }
 
@@ -525,30 +525,30 @@ namespace Common.MeshDB
                     var lastRevision = MasterRd.Radios.Where(v => v.VersionHW == VersionHW && v.VersionFW == lastVersion).Max(x => x.RevisionFW);
 
                     if (VersionHW == HWVersions.v13)
-                        return VersionFW >= 6 && RevisionFW >= 4 ? Common.Properties.Resources.LabelFirmwareStatusOK: Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? Common.Properties.Resources.LabelFirmwareStatusOK: Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v14)
-                        return VersionFW >= 6 && RevisionFW >= 4 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v141)
-                        return VersionFW >= 6 && RevisionFW >= 27 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 6 || VersionFW == 6 && RevisionFW >= 27) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v15)
-                        return VersionFW >= 20 && RevisionFW >= 6 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 20 || VersionFW == 20 && RevisionFW >= 6) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v21)
-                        return VersionFW >= 50 && RevisionFW >= 25 ? Common.Properties.Resources.LabelFirmwareStatusOK :Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 50 || VersionFW == 50 && RevisionFW >= 25) ? Common.Properties.Resources.LabelFirmwareStatusOK :Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v211)
-                        return VersionFW >= 50 && RevisionFW >= 29 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 50 || VersionFW == 50 && RevisionFW >= 29) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v22)
-                        return VersionFW >= 30 && RevisionFW >= 0 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 30 || VersionFW == 30 && RevisionFW >= 0) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
                     if (VersionHW == HWVersions.v25)
-                        return VersionFW >= 7 && RevisionFW >= 3 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                        return (VersionFW > 7 || VersionFW == 7 && RevisionFW >= 3) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
 
-                    return VersionFW>=6 && RevisionFW >= 4 ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
+                    return (VersionFW > 6 || VersionFW == 6 && RevisionFW >= 4) ? Common.Properties.Resources.LabelFirmwareStatusOK : Common.Properties.Resources.LabelFirmwareStatusUpdate;
                 }
             }
 
