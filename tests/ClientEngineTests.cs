@@ -150,6 +150,34 @@ namespace NetManager.Tests
         }
 
         [Fact]
+        public void Lorrevio_zone_read_with_a_five_digit_password_reads_zones_65_to_128()
+        {
+            lock (f.Device.State)
+            {
+                f.Device.State.Find(3).Panel.Zones[101].Enabled = true;
+                f.Device.State.Find(3).Panel.Password = "12345";
+            }
+            try
+            {
+                var com = Client(new BlockingCollection<int>());
+                var mesh = Login(com);
+
+                var radio = Radio(mesh, 3);
+                radio.LorrevioCentral = radio.LorrevioCentral ?? new AlarmCentral();
+                radio.LorrevioCentral.Password = "12345";
+                com.sendMessage(3, UtilsServer.packetLorrevioCommand(0x01, 0x02, "12345"));
+
+                Assert.True(TestConfig.WaitUntil(() => { lock (Utils._locker) return Radio(mesh, 3).LorrevioCentral.Zones[101].Status != ZoneStatus.NotReaded; }));
+                com.Disconnect("test end");
+            }
+            finally
+            {
+                lock (f.Device.State)
+                    f.Device.State.Find(3).Panel.Password = "123456";
+            }
+        }
+
+        [Fact]
         public void Discovery_adds_a_radio_that_answers_the_probe()
         {
             lock (f.Device.State)

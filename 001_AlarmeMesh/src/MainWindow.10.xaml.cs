@@ -12,6 +12,7 @@ using Syncfusion.Windows.Controls.Grid;
 using Syncfusion.Windows.Controls.Grid.Converter;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -144,7 +145,7 @@ namespace AlarmeMesh
                                     if (radioID > 0 && radioID < 1000)//apenas os rdid 001 a 999 sao aceitos, os outros ignora
                                     {
                                         String Account = null;
-                                        if (fields[1].Length <= 4 && fields[1].Length >= 1 && Regex.IsMatch(fields[1], @"[0-9a-fA-F]"))
+                                        if (fields[1].Length <= 4 && fields[1].Length >= 1 && Regex.IsMatch(fields[1], @"^[0-9a-fA-F]+$"))
                                         {
                                             Account = fields[1].ToUpper().PadLeft(4, '0');
                                         }
@@ -156,13 +157,13 @@ namespace AlarmeMesh
                                         {
                                             Radio rdUpd = selectedMasterRadio.Radios.Where(x => x.RadioID == radioID).First();
                                             rdUpd.Name = name;
-                                            rdUpd.Lat = Convert.ToDouble(fields[3].Replace('.', ','));
-                                            rdUpd.Lon = Convert.ToDouble(fields[4].Replace('.', ','));
+                                            rdUpd.Lat = Convert.ToDouble(fields[3].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                            rdUpd.Lon = Convert.ToDouble(fields[4].Replace(',', '.'), CultureInfo.InvariantCulture);
                                             rdUpd.Account = Account;
                                         }
                                         else //senão cria novo registro
                                         {
-                                            selectedMasterRadio.AddRadio((uint)radioID, name, Convert.ToDouble(fields[3].Replace('.', ',')), Convert.ToDouble(fields[4].Replace('.', ',')), Account);
+                                            selectedMasterRadio.AddRadio((uint)radioID, name, Convert.ToDouble(fields[3].Replace(',', '.'), CultureInfo.InvariantCulture), Convert.ToDouble(fields[4].Replace(',', '.'), CultureInfo.InvariantCulture), Account);
                                         }
                                     }
                                 }

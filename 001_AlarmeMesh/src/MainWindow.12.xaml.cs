@@ -311,7 +311,9 @@ namespace AlarmeMesh
                         vbyte = (byte)(10 << 4);
                     else
                         vbyte = (byte)((((byte)txbIntelbrasPassword.Text[j])) << 4);
-                    if (txbIntelbrasPassword.Text[j + 1] == '0')
+                    if (j + 1 == txbIntelbrasPassword.Text.Length)
+                        vbyte |= 0x0f;
+                    else if (txbIntelbrasPassword.Text[j + 1] == '0')
                         vbyte |= 10;
                     else
                         vbyte |= (byte)((((byte)txbIntelbrasPassword.Text[j + 1])) & 0x0f);
@@ -391,7 +393,9 @@ namespace AlarmeMesh
                         vbyte = (byte)(0x0 << 4);
                     else
                         vbyte = (byte)((((byte)txbLorrevioPassword.Text[j])) << 4);
-                    if (txbLorrevioPassword.Text[j + 1] == '0')
+                    if (j + 1 == txbLorrevioPassword.Text.Length)
+                        vbyte |= 0x0f;
+                    else if (txbLorrevioPassword.Text[j + 1] == '0')
                         vbyte |= 0x0;
                     else
                         vbyte |= (byte)((((byte)txbLorrevioPassword.Text[j + 1])) & 0x0f);

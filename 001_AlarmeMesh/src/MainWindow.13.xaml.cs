@@ -64,7 +64,9 @@ namespace AlarmeMesh
                     else
                         b = (byte)(txbLorrevioPassword.Text[i] << 4);
 
-                    if (txbLorrevioPassword.Text[i + 1] == '0')
+                    if (i + 1 == txbLorrevioPassword.Text.Length)
+                        b |= 0x0f;
+                    else if (txbLorrevioPassword.Text[i + 1] == '0')
                         b |= 0;
                     else
                         b |= (byte)(txbLorrevioPassword.Text[i + 1] & 0x0f);
@@ -442,7 +444,9 @@ namespace AlarmeMesh
                     else
                         b = (byte)(txbJFLPassword.Text[i] << 4);
 
-                    if (txbJFLPassword.Text[i + 1] == '0')
+                    if (i + 1 == txbJFLPassword.Text.Length)
+                        b |= 0x0f;
+                    else if (txbJFLPassword.Text[i + 1] == '0')
                         b |= 0;
                     else
                         b |= (byte)(txbJFLPassword.Text[i + 1] & 0x0f);
@@ -490,7 +494,9 @@ namespace AlarmeMesh
                     else
                         b = (byte)(txbJFLPassword.Text[i] << 4);
 
-                    if (txbJFLPassword.Text[i + 1] == '0')
+                    if (i + 1 == txbJFLPassword.Text.Length)
+                        b |= 0x0f;
+                    else if (txbJFLPassword.Text[i + 1] == '0')
                         b |= 0;
                     else
                         b |= (byte)(txbJFLPassword.Text[i + 1] & 0x0f);

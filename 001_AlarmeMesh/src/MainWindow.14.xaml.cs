@@ -85,7 +85,7 @@ namespace AlarmeMesh
             result /= 10.0;
           }
           while (result > max || result < min);
-          (sender as TextBox).Text = result.ToString();
+          (sender as TextBox).Text = result.ToString((IFormatProvider) CultureInfo.InvariantCulture);
           (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
           return;
         }
@@ -309,6 +309,7 @@ namespace AlarmeMesh
             configuraRadioForm.btnAlterar.Enabled = false;
           }
           configuraRadioForm.ShowDialog();
+          configuraRadioForm.Dispose();
           if (configuraRadioForm.cancel)
             return;
           uint novoRadioId = configuraRadioForm.novoRadioID;

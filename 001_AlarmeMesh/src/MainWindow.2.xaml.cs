@@ -164,6 +164,7 @@ namespace AlarmeMesh
                         if (mesh != null)
                         {
                             InitializeComponent();
+                            lvwNetworks.ItemsSource = mesh.MasterRadios;
                             dbOK = true;
                             loadingScreen.Hide();
                         }
@@ -173,7 +174,6 @@ namespace AlarmeMesh
                             MessageBox.Show(AlarmeMesh.Properties.Resources.ErrorDuringConnection, AlarmeMesh.Properties.Resources.CaptionError, MessageBoxButton.OK, MessageBoxImage.Hand);
                         }
                         loadingScreen.Close();
-                        lvwNetworks.ItemsSource = mesh.MasterRadios;
 
                     }
                 }
@@ -212,7 +212,8 @@ namespace AlarmeMesh
                 MessageBox.Show(AlarmeMesh.Properties.Resources.ErrorInApplicationConfiguration, AlarmeMesh.Properties.Resources.CaptionError, MessageBoxButton.OK, MessageBoxImage.Hand);
                 System.Windows.Application.Current.Shutdown();
             }
-            gdcEvents.Model.FilterChanged += gdcEvents_FilterChanged;
+            if (gdcEvents != null)
+                gdcEvents.Model.FilterChanged += gdcEvents_FilterChanged;
 
         }
 
@@ -271,6 +272,7 @@ namespace AlarmeMesh
                 if (com.NMServerVersion != "N.N.N.N")
                 {
                     verifyVersionTimer.Stop();
+                    contVerifyVersionTimeout = 0;
                     Mouse.OverrideCursor = null;
                     if (com.NMServerVersion == AlarmMeshInfoAssembly.getAlarmMeshVersion())
                     {
@@ -573,7 +575,7 @@ namespace AlarmeMesh
                 p.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("06:00").TimeOfDay, DateTime.Parse("12:00").TimeOfDay));
                 p.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("12:01").TimeOfDay, DateTime.Parse("23:59").TimeOfDay));
 
-                com.automation.exceptionList = p;
+                com.automation.exceptionList = com.automation.exceptionList ?? p;
 
                 udAutomSecondsInterMessages.Value = com.automation.InterMessageInterval;
                 chbAutomRSSI.IsChecked = com.automation.RSSI;

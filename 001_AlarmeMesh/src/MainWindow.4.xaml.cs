@@ -152,7 +152,7 @@ namespace AlarmeMesh {
                     radio = selectedMasterRadio.Radios.First(x => x.RadioID == radioID);
                 }
                 RefreshRadiosListBox();
-                if (pendingRSSIRoute && radio.RSSI != null && radio.RSSI.Count > 0 && radio.RSSIReceived - DateTime.Now < new TimeSpan(0, 0, 10)) {
+                if (pendingRSSIRoute && radio.RSSI != null && radio.RSSI.Count > 0 && DateTime.Now - radio.RSSIReceived < new TimeSpan(0, 0, 10)) {
                     ShowRSSIRoute(true, radio, myMap);
                 } else if (pendingTraceRoute && radio.Route != null && radio.Route.Count > 0 && radio.RouteNew) {
                     ShowTraceRoute(true, radio, myMap);

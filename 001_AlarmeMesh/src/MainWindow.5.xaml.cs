@@ -192,7 +192,7 @@ namespace AlarmeMesh
             {
                 if (selectedRadio.CompatecCentral != null)
                 {
-                    if (selectedRadio.CompatecCentral.Partitions.Exists(x => x.Status != PartitionStatus.SetOff))
+                    if (selectedRadio.CompatecCentral.Partitions.Exists(x => x.Status != PartitionStatus.NotRead))
                     {
                         DrawingImage lblSetOff;
                         using (var stream = new FileStream(Path.Combine(iconsPath, "Partition0.svg"), FileMode.Open, FileAccess.Read))

@@ -40,80 +40,69 @@ namespace AlarmeMesh
                 if (this.selectedRadio.LorrevioCentral.Partitions.Exists(x => x.Status != PartitionStatus.NotRead))
                 {
                     DrawingImage imgPartition0 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition0.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition1 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition1.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition2 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition2.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition3 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition3.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition4 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition4.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition5 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition5.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition6 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition7.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition7 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition6.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition8 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition8.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition9 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition9.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
                     DrawingImage imgPartition10 = Svg2Xaml.SvgReader.Load(
-                        new FileStream(
+                        new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition10.svg")
-                            , FileMode.Open, FileAccess.Read
-                        )
+                        ))
                     );
 
 
@@ -188,10 +177,9 @@ namespace AlarmeMesh
                     if (this.selectedRadio != null && this.selectedRadio.LorrevioCentral != null)
                     {
                         DrawingImage imgPartition0 = Svg2Xaml.SvgReader.Load(
-                            new FileStream(
+                            new MemoryStream(File.ReadAllBytes(
                                 Path.Combine(resFilePath, @"Partition0.svg")
-                                , FileMode.Open, FileAccess.Read
-                            )
+                            ))
                         );
 
                         foreach (Object image in grdLorrevioPartitions.Children)
@@ -225,27 +213,27 @@ namespace AlarmeMesh
                 {
 
                     path = Path.Combine(resFilePath, @"Zone2.svg");
-                    DrawingImage EZA = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage EZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"Zone1.svg");
-                    DrawingImage NEZA = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage NEZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneNotRead.svg");
-                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpened.svg");
-                    DrawingImage Openned = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage Openned = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpenedTriggered.svg");
-                    DrawingImage OpennedTriggered = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage OpennedTriggered = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpenedBypassed.svg");
-                    DrawingImage OpennedBypassed = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage OpennedBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpenedTriggByp.svg");
-                    DrawingImage OpennedTriggeredBypassed = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage OpennedTriggeredBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneClosed.svg");
-                    DrawingImage Closed = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage Closed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneClosedTriggered.svg");
-                    DrawingImage ClosedTriggered = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage ClosedTriggered = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneClosedBypassed.svg");
-                    DrawingImage ClosedBypassed = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage ClosedBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneClosedTriggByp.svg");
-                    DrawingImage ClosedTriggeredBypassed = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage ClosedTriggeredBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
 
                     foreach (Object image in grdLorrevioZones.Children)
                     {
@@ -303,7 +291,7 @@ namespace AlarmeMesh
                 } else
                 {
                     path = Path.Combine(resFilePath, @"ZoneNotRead.svg");
-                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new FileStream(path, FileMode.Open, FileAccess.Read));
+                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     foreach (Object image in grdLorrevioZones.Children)
                     {
                         if (image is Image)

@@ -620,7 +620,8 @@ namespace AlarmeMesh
 				List<UserAccount> ua = new List<UserAccount>();
 				ua.AddRange(com.GlobalUsers);
 
-				ua.Remove(lsbUsers.SelectedItem as UserAccount);
+				if (!ua.Remove(lsbUsers.SelectedItem as UserAccount))
+					throw new InvalidOperationException(Properties.Resources.ErrorRemovingUserNoUserSelected);
 
 				com.BroadcastUsers(ua);
 			}

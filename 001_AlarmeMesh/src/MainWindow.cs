@@ -21,17 +21,17 @@ namespace AlarmeMesh
             {
                 if (selectedRadio.JFLCentral.Partitions.Exists(x => x.Status != Common.Mesh.PartitionStatus.NotRead))
                 {
-                    DrawingImage PartitionNotRead = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition0.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionArmed = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition1.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionBypass = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition2.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionTimerExit = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition3.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionNoDelayExit = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition4.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionTimerEntry = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition5.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionNoDelayEntry = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition6.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionTriggered = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition7.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionInvalidPassword = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition8.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionAlarm = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition9.svg"), FileMode.Open, FileAccess.Read));
-                    DrawingImage PartitionVoid = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition10.svg"), FileMode.Open, FileAccess.Read));
+                    DrawingImage PartitionNotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition0.svg"))));
+                    DrawingImage PartitionArmed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition1.svg"))));
+                    DrawingImage PartitionBypass = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition2.svg"))));
+                    DrawingImage PartitionTimerExit = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition3.svg"))));
+                    DrawingImage PartitionNoDelayExit = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition4.svg"))));
+                    DrawingImage PartitionTimerEntry = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition5.svg"))));
+                    DrawingImage PartitionNoDelayEntry = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition6.svg"))));
+                    DrawingImage PartitionTriggered = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition7.svg"))));
+                    DrawingImage PartitionInvalidPassword = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition8.svg"))));
+                    DrawingImage PartitionAlarm = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition9.svg"))));
+                    DrawingImage PartitionVoid = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition10.svg"))));
 
                     foreach (var item in grdJFLPartitions.Children)
                     {
@@ -96,7 +96,7 @@ namespace AlarmeMesh
                 }
                 else
                 {
-                    DrawingImage PartitionNotRead = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition0.svg"), FileMode.Open, FileAccess.Read));
+                    DrawingImage PartitionNotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition0.svg"))));
 
                     foreach (var item in grdJFLPartitions.Children)
                     {
@@ -131,37 +131,37 @@ namespace AlarmeMesh
                 if (selectedRadio.JFLCentral.Zones.Exists(x => x.Status != Common.Mesh.ZoneStatus.NotRead))
                 {
                     ImgJFLFile = Path.Combine(ImgPath, "Zone2.svg");
-                    DrawingImage ZoneOff = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOff = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "Zone1.svg");
-                    DrawingImage ZoneOn = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOn = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-                    DrawingImage ZoneNotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneNotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneOpened.svg");
-                    DrawingImage ZoneOpened = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOpened = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneOpenedTriggered.svg");
-                    DrawingImage ZoneOpenedTriggered = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOpenedTriggered = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneOpenedBypassed.svg");
-                    DrawingImage ZoneOpenedBypassed = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOpenedBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneOpenedTriggByp.svg");
-                    DrawingImage ZoneOpenedTriggByp = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneOpenedTriggByp = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneClosed.svg");
-                    DrawingImage ZoneClosed = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneClosed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneClosedTriggered.svg");
-                    DrawingImage ZoneClosedTriggered = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneClosedTriggered = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneClosedBypassed.svg");
-                    DrawingImage ZoneClosedBypassed = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneClosedBypassed = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneClosedTriggByp.svg");
-                    DrawingImage ZoneClosedTriggByp = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage ZoneClosedTriggByp = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     foreach (var item in grdJFLZones.Children)
                     {
@@ -220,7 +220,7 @@ namespace AlarmeMesh
                 else
                 {
                     ImgJFLFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-                    DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgJFLFile, FileMode.Open, FileAccess.Read));
+                    DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgJFLFile)));
 
                     foreach (var item in grdJFLZones.Children)
                     {
@@ -327,7 +327,7 @@ namespace AlarmeMesh
             string currentPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             string ImgPath = Path.Combine(currentPath, "Icons");
 
-            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(Path.Combine(ImgPath, "Partition0.svg"), FileMode.Open, FileAccess.Read));
+            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(Path.Combine(ImgPath, "Partition0.svg"))));
 
             foreach (var item in grdLorrevioPartitions.Children)
             {
@@ -362,7 +362,7 @@ namespace AlarmeMesh
             string ImgPath = Path.Combine(currentPath, "Icons");
 
             string ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
+            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
 
             foreach (var item in grdLorrevioZones.Children)
             {
@@ -442,7 +442,7 @@ namespace AlarmeMesh
             string ImgPath = Path.Combine(currentPath, "Icons");
 
             string ImgRadinegeFile = Path.Combine(ImgPath, "Partition0.svg");
-            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
+            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
 
             foreach (var item in grdLorrevioPartitions.Children)
             {
@@ -461,7 +461,7 @@ namespace AlarmeMesh
             }
 
             ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-            NotRead = Svg2Xaml.SvgReader.Load(new FileStream(ImgRadinegeFile, FileMode.Open, FileAccess.Read));
+            NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
 
             foreach (var item in grdLorrevioZones.Children)
             {

@@ -98,13 +98,15 @@ namespace Common
             return packetLorrevio(payload);
         }
 
-        // Two digits a byte: "1234" gives 12 34 (a '0' digit gives a 0 nibble).
+        // Two digits a byte: "1234" gives 12 34 (a '0' digit gives a 0 nibble, a last digit alone 5F for "12345").
         private static void addPasswordLorrevio(List<byte> payload, string pwd)
         {
             for (int i = 0; i < pwd.Length; i += 2)
             {
                 byte b = pwd[i] == '0' ? (byte)0x00 : (byte)(pwd[i] << 4);
-                if (pwd[i + 1] != '0')
+                if (i + 1 == pwd.Length)
+                    b |= 0x0F;
+                else if (pwd[i + 1] != '0')
                     b |= (byte)(pwd[i + 1] & 0x0F);
                 payload.Add(b);
             }

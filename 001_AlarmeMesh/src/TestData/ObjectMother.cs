@@ -36,7 +36,7 @@ namespace AlarmeMesh.TestData
                 {
                     // Master radio IDs and names count from 1, giving IDs 1 and 2 and names MR1
                     // and MR2.
-                    mn.AddMasterRadio(i + 1, "MR" + (i + 1), "192.168.0." + (i + 1) + ":100" + (i + 1), -25.4284 + ((i + 1) / 100), -49.2733 + ((i + 1) / 100));
+                    mn.AddMasterRadio(i + 1, "MR" + (i + 1), "192.168.0." + (i + 1) + ":100" + (i + 1), -25.4284 + ((i + 1) / 100.0), -49.2733 + ((i + 1) / 100.0));
                 }
             }
             else

@@ -173,7 +173,8 @@ namespace Common.Communication
                     byte v;
                     if (str[i] == '0') v = 0x00;
                     else v = (byte)(str[i] << 4);
-                    if (str[i + 1] == '0') v |= 0x00;
+                    if (i + 1 == str.Length) v |= 0x0F;
+                    else if (str[i + 1] == '0') v |= 0x00;
                     else v |= (byte)(str[i + 1] & 0xF);
                     cmdlist.Add(v);
                 }
