@@ -54,6 +54,7 @@ namespace NetManager.Tests
         [Fact]
         public void RadioStatusRulesOfBothModels()
         {
+            TestConfig.Open(TestConfig.NewFolder());
             var server = new Common.MeshDB.MeshNetwork();
             server.AddMasterRadio(0, "Master", "127.0.0.1:4001");
             var serverMaster = server.MasterRadios.First();
@@ -93,6 +94,7 @@ namespace NetManager.Tests
         [Fact]
         public void JflZoneReplyOfA99ZonePanelIsDecodedByBothCodecs()
         {
+            TestConfig.Open(TestConfig.NewFolder());
             byte[] Frame(byte command, params byte[] data)
             {
                 var f = new byte[] { 2, 0, LorrevioProtocol.JFL.body[0], 0, (byte)(data.Length + 2), command }.Concat(data).Concat(new byte[3]).ToArray();
