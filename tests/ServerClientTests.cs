@@ -217,8 +217,9 @@ namespace NetManager.Tests
                 Func<byte[], int> queued = m => ClientServerProtocol.IsMessageOfType(m, ClientServerProtocol.TypeQueue) ? ((List<packet>)Payload(m)).Count : -1;
                 for (uint id = 1; id <= 3; id++)
                     f.Com.sendMessage(id, LorrevioProtocol.Noise.Clone());
-                // the first is sent, then the link waits the master's interval (3 s) before the next
-                Assert.NotNull(c.WaitFor(m => queued(m) == 2));
+                // the first is sent at once (before or after the others are queued), then the link
+                // waits the master's interval (3 s) before the next, so a push shows some still queued
+                Assert.NotNull(c.WaitFor(m => queued(m) > 0));
                 c.Send(ClientServerProtocol.ActionCleanupQueueMessage());
 
                 Assert.Equal(0, queued(c.WaitFor(m => queued(m) >= 0)));
