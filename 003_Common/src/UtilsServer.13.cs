@@ -99,7 +99,7 @@ namespace Common
         }
 
         // Two digits a byte: "1234" gives 12 34 (a '0' digit gives a 0 nibble, a last digit alone 5F for "12345").
-        private static void addPasswordLorrevio(List<byte> payload, string pwd)
+        internal static void addPasswordLorrevio(List<byte> payload, string pwd)
         {
             for (int i = 0; i < pwd.Length; i += 2)
             {

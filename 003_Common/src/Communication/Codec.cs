@@ -263,13 +263,7 @@ namespace Common.Communication
                 // character's code become the high nibble and those of the second the low nibble,
                 // so password 1234 yields 0x12 then 0x34. A last character without a partner gets
                 // 0xF as its low nibble, so password 12345 yields 0x12, 0x34, 0x5F.
-                for (int i = 0; i < pwd.Length; i += 2)
-                {
-                    byte tmp;
-                    if (pwd[i] == '0') tmp = 0x00; else tmp = (byte)(pwd[i] << 4);
-                    if (i + 1 == pwd.Length) tmp |= 0x0f; else if (pwd[i + 1] == '0') tmp |= 0x00; else tmp |= (byte)(pwd[i + 1] & 0x0f);
-                    payload.Add(tmp);
-                }
+                UtilsServer.addPasswordLorrevio(payload, pwd);
 
                 // A four-character password fills only two bytes, so 0xFF is appended as a third;
                 // longer passwords get no padding.

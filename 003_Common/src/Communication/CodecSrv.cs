@@ -168,16 +168,7 @@ namespace Common.Communication
                 if (str == "")
                     return;
 
-                for (int i = 0; i < str.Length; i += 2)
-                {
-                    byte v;
-                    if (str[i] == '0') v = 0x00;
-                    else v = (byte)(str[i] << 4);
-                    if (i + 1 == str.Length) v |= 0x0F;
-                    else if (str[i + 1] == '0') v |= 0x00;
-                    else v |= (byte)(str[i + 1] & 0xF);
-                    cmdlist.Add(v);
-                }
+                UtilsServer.addPasswordLorrevio(cmdlist, str);
                 if (str.Length == 4)
                 {
                     cmdlist.Add(0xFF);
