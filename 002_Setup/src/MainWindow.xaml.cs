@@ -105,8 +105,8 @@ namespace Setup
         /// </summary>
         private bool isProgramRunning(string programName)
         {
-            var pname =  Diagnostics.Process.GetProcessesByName(programName);
-            if (pname.Count() > 0)
+            var processes =  Diagnostics.Process.GetProcessesByName(programName);
+            if (processes.Count() > 0)
                 return true;
             else
                 return false;
@@ -135,11 +135,11 @@ namespace Setup
             {
                 // Upper-casing the name makes the match case-insensitive, so "NManagerSite1", the
                 // form the server install creates, is found.
-                var nomesServicos = ServiceController.GetServices().Where(s => s.ServiceName.ToUpper().Contains("NMANAGER"));
+                var servicos = ServiceController.GetServices().Where(s => s.ServiceName.ToUpper().Contains("NMANAGER"));
                 List<string> lista = new List<string>();
-                foreach (ServiceController hWif in nomesServicos)
+                foreach (ServiceController servico in servicos)
                 {
-                    lista.Add(hWif.ServiceName);
+                    lista.Add(servico.ServiceName);
                 }
 
 
@@ -193,7 +193,7 @@ namespace Setup
             {
                 // A failure here is only reported. The service stays installed, and the install
                 // continues to its refresh.
-                ServiceRecoveryProperty.ChangeRecoveryProperty(service, actions, (uint)((60 * 60 * 24) * 4) , @"C:\Windows\System32\cmd.exe /help /fail=%1%", true, "rebooting");
+                ServiceRecoveryProperty.ChangeRecoveryProperty(service, actions, (60 * 60 * 24) * 4 , @"C:\Windows\System32\cmd.exe /help /fail=%1%", true, "rebooting");
             }
             catch (Exception ex)
             {
@@ -213,10 +213,9 @@ namespace Setup
 
             try
             {
-                IEnumerable<string> files = new List<string>();
                 // The whole Program Files tree is walked recursively, so this can take noticeable
                 // time; the wait cursor covers it.
-                files = EnumerateFiles(programFilesFolderX86, exeName, SearchOption.AllDirectories);
+                IEnumerable<string> files = EnumerateFiles(programFilesFolderX86, exeName, SearchOption.AllDirectories);
                 foreach (var file in files)
                 {
                     // Value holds the full executable path. The selection handlers compare it with
@@ -357,16 +356,16 @@ namespace Setup
         /// assigned on every path, including the catch, so the caller's field is reset to null
         /// whenever loading fails.
         /// </summary>
-        private void InstallationSelectionChanged(DataGrid dtgView, DataGrid dtgBox, out SystemConfigSection cfg, PropertyGrid pgrGrid, string configFile, string Category)
+        private void InstallationSelectionChanged(DataGrid dtgView, DataGrid dtgInstallations, out SystemConfigSection cfg, PropertyGrid pgrGrid, string configFile, string Category)
         {
             try
             {
                 // Every condition is needed: this runs during selection changes, while the grid
                 // may be empty or mid-update.
-                if (dtgBox != null && dtgBox.Items.Count>0 && dtgBox.SelectedItem!=null && dtgBox.SelectedIndex > -1)
+                if (dtgInstallations != null && dtgInstallations.Items.Count>0 && dtgInstallations.SelectedItem!=null && dtgInstallations.SelectedIndex > -1)
                 {
                     dtgView.Items.Clear();
-                    string filePath = ((KeyValuePair<string, string>)dtgBox.SelectedItem).Value;
+                    string filePath = ((KeyValuePair<string, string>)dtgInstallations.SelectedItem).Value;
                     Diagnostics.FileVersionInfo myFileVersionInfo = Diagnostics.FileVersionInfo.GetVersionInfo(filePath);
                     dtgView.Items.Add(new FileProp("Nome do produto", myFileVersionInfo.ProductName));
                     dtgView.Items.Add(new FileProp("Versão do produto", myFileVersionInfo.ProductVersion));
@@ -375,7 +374,6 @@ namespace Setup
                     dtgView.Items.Add(new FileProp("Nome da empresa", myFileVersionInfo.CompanyName));
                     dtgView.Items.Add(new FileProp("Versão do arquivo", myFileVersionInfo.FileVersion));
 
-                    cfg = null;
                     // A null return from Open is treated as a failed load, the same as an
                     // exception, and leaves cfg null.
                     cfg = SystemConfigSection.Open(configFile, true);
@@ -400,18 +398,18 @@ namespace Setup
             }
         }
         /// <summary>
-        /// The parameter name shadows the field but is used for both client and server settings.
+        /// Shows client or server settings in grid.
         /// For the client, the server list is copied into an ObservableCollection bound to the
         /// editable dtgClientVisibleServers grid; the save button copies it back. Then every
         /// property whose category is neither Category nor "Both" is hidden.
         /// </summary>
-        private void setupEditor(PropertyGrid grid, SystemConfigSection clientSystemSettings, string Category)
+        private void setupEditor(PropertyGrid grid, SystemConfigSection settings, string Category)
         {
             if (Category == "Client")
             {
                 dtgClientVisibleServers.ItemsSource = null;
                 var lst = new ObservableCollection<ServerInfo>();
-                foreach (var c in clientSystemSettings.ServerInfoCollection)
+                foreach (var c in settings.ServerInfoCollection)
                 {
                     lst.Add(c as ServerInfo);
                 }
@@ -422,8 +420,8 @@ namespace Setup
             // load do not linger. The new hides take effect on RefreshPropertygrid.
             grid.SelectedObject = null;
             grid.HidePropertiesCollection.Clear();
-            grid.SelectedObject = clientSystemSettings;
-            var properties = TypeDescriptor.GetProperties(clientSystemSettings);
+            grid.SelectedObject = settings;
+            var properties = TypeDescriptor.GetProperties(settings);
             foreach (PropertyDescriptor pd in properties)
             {
                 if (pd.Category != Category && pd.Category != "Both")
@@ -473,22 +471,22 @@ namespace Setup
                         Compression.ImprovedExtractToDirectory(remoteZIPFile, txbClientInstallPath.Text, Compression.Overwrite.Always);
                     }
                     //// ICONE DO DESKTOP
-                    string appName = txbClientInstallPath.Text.Trim('\\') + @"\AlarmeMesh.exe";
+                    string appPath = txbClientInstallPath.Text.Trim('\\') + @"\AlarmeMesh.exe";
                     // The executable's presence doubles as the check that unpacking worked;
                     // shortcuts are only made when it exists.
-                    if (File.Exists(appName))
+                    if (File.Exists(appPath))
                     {
-                        if (chbDesktopIcon.IsChecked == true && File.Exists(appName))
+                        if (chbDesktopIcon.IsChecked == true && File.Exists(appPath))
                         {
                             // The shortcut file name is fixed, so installing again, even into
                             // another folder, replaces the existing desktop shortcut.
                             string shortcutLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "NetManager 2.14.lnk");
-                            Shortcut.Create(shortcutLocation, appName, null, txbClientInstallPath.Text.Trim('\\'), "Lorrevio Net Manager 2.14", null, txbClientInstallPath.Text.Trim('\\') + @"\icon_2.ico");
+                            Shortcut.Create(shortcutLocation, appPath, null, txbClientInstallPath.Text.Trim('\\'), "Lorrevio Net Manager 2.14", null, txbClientInstallPath.Text.Trim('\\') + @"\icon_2.ico");
                         }
-                        if (chbStartMenuIcon.IsChecked == true && File.Exists(appName))
+                        if (chbStartMenuIcon.IsChecked == true && File.Exists(appPath))
                         {
                             string shortcutLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu), "NetManager 2.14.lnk");
-                            Shortcut.Create(shortcutLocation, appName, null, txbClientInstallPath.Text.Trim('\\'), "Lorrevio Net Manager 2.14", null, txbClientInstallPath.Text.Trim('\\') + @"\icon_2.ico");
+                            Shortcut.Create(shortcutLocation, appPath, null, txbClientInstallPath.Text.Trim('\\'), "Lorrevio Net Manager 2.14", null, txbClientInstallPath.Text.Trim('\\') + @"\icon_2.ico");
                         }
                     }
                     else
@@ -888,8 +886,7 @@ namespace Setup
             fd.SelectedPath = programFilesFolderX86;
             fd.ShowNewFolderButton = true;
             fd.Description = "Escolha o diretório para a instalação:";
-            System.Windows.Forms.DialogResult result = fd.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (fd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 textBox.Text = fd.SelectedPath + "\\" + folderName;
 
@@ -985,7 +982,7 @@ namespace Setup
             string[] allDrives = Environment.GetLogicalDrives();
 
             // limpa invalidos
-            string regexSearch = Regex.Replace(new string(Path.GetInvalidFileNameChars()), @"[\\/]", "");
+            string invalidChars = Regex.Replace(new string(Path.GetInvalidFileNameChars()), @"[\\/]", "");
 
             // encontra uma base para o drive
             string driveroot = allDrives.FirstOrDefault(d => filePath.ToLower().StartsWith(d.ToLower()));
@@ -995,14 +992,14 @@ namespace Setup
                 string main = filePath.Substring(driveroot.Length);
 
                 // checa se o caminho está vazio e se não possui caracteres inválidos
-                if (0 < main.Length && main.IndexOfAny(regexSearch.ToCharArray()) == -1)
+                if (0 < main.Length && main.IndexOfAny(invalidChars.ToCharArray()) == -1)
                 {
                     // evita a concatenação errada do caminho do arquivo
                     if (Path.Combine(driveroot, main) != driveroot)
                     {
                         // checa se o nome do arquivo não está vazio e se não possui caracteres inválidos
                         string file = Path.GetFileName(filePath);
-                        if (file.Length != 0 && file.IndexOfAny(regexSearch.ToCharArray()) == -1)
+                        if (file.Length != 0 && file.IndexOfAny(invalidChars.ToCharArray()) == -1)
                         {
                             return true;
                         }
@@ -1087,11 +1084,11 @@ namespace Setup
                 clientSystemSettings.ServerInfoCollection.Clear();
                 foreach (var server in dtgClientVisibleServers.ItemsSource)
                 {
-                    var cll = (dtgClientVisibleServers.ItemsSource as ObservableCollection<ServerInfo>);
+                    var servers = dtgClientVisibleServers.ItemsSource as ObservableCollection<ServerInfo>;
                     // A name found more than once gets "_" appended until no other row has it.
                     // For three rows named "A", the first becomes "A_", the second "A__" (since
                     // "A_" is then taken) and the third stays "A".
-                    while (cll.Count(x => x.Name == (server as ServerInfo).Name) > 1) (server as ServerInfo).Name = (server as ServerInfo).Name + "_";
+                    while (servers.Count(x => x.Name == (server as ServerInfo).Name) > 1) (server as ServerInfo).Name = (server as ServerInfo).Name + "_";
                     clientSystemSettings.ServerInfoCollection.Add(server as ServerInfo);
                 }
                 // Refresh shows any renamed entries in the grid.
@@ -1333,7 +1330,7 @@ namespace Setup
         private void RemoveShortCut(string targetFile)
         {
             var desktopFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
-            var programsFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
+            var startMenuFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
             foreach (var f in Directory.GetFiles(desktopFolder, "*.lnk"))
             {
                 if (GetShortcutTargetFile(f) == targetFile)
@@ -1341,7 +1338,7 @@ namespace Setup
                     File.Delete(f);
                 }
             }
-            foreach (var f in Directory.GetFiles(programsFolder, "*.lnk"))
+            foreach (var f in Directory.GetFiles(startMenuFolder, "*.lnk"))
             {
                 if (GetShortcutTargetFile(f) == targetFile)
                 {
