@@ -248,7 +248,7 @@ namespace NMServer
         }
         #endregion
 
-        #region DB Services<
+        #region DB Services
         // Save of mesh Status to File and client connection status update
         private void SaveNetwork(MeshNetwork m)
         {
@@ -361,14 +361,13 @@ namespace NMServer
                     var master = mesh.MasterRadios.First();
                     var cs = systemSettings.ControllerSettings;
                     int portM = 0;
-                    var cfgIp = cs;
-                    address = cfgIp.Address;
-                    port = cfgIp.Port;
-                    if (int.TryParse(cfgIp.Port, out portM))
+                    address = cs.Address;
+                    port = cs.Port;
+                    if (int.TryParse(cs.Port, out portM))
                     {
                         lock (Utils._locker)
                         {
-                            master.IPEndpoint = new System.Net.DnsEndPoint(cfgIp.Address, portM);
+                            master.IPEndpoint = new System.Net.DnsEndPoint(cs.Address, portM);
                         }
                         var comendpoint = newCommunicationEngine();
                         comList.Add(comendpoint);
