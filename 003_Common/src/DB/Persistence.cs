@@ -115,8 +115,7 @@ namespace Common.DB
                             // keep only the last 5 routes.
                             if (r.Routes != null)
                             {
-                                var count = r.Routes.Count();
-                                r.Routes = r.Routes.OrderByDescending(x => x.Received).Take(Math.Min(5, count)).ToList();
+                                r.Routes = r.Routes.OrderByDescending(x => x.Received).Take(Math.Min(5, r.Routes.Count())).ToList();
                             }
                         }
 
@@ -248,8 +247,8 @@ namespace Common.DB
                                                          select noise.Radio.RadioID).Distinct().ToList();
 
                             List<NoiseInfo> noisesMasterToCleanDays = noiseRepository.Find().Where(x => x.Radio.RadioID == 0 && x.Received < DateTime.Now - new TimeSpan(noiseDays, 0, 0, 0)).ToList();
-                            var totalRSSItoCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == 0).Count();
-                            var temp = totalRSSItoCleanMaster - noisesMasterToCleanDays.Count();
+                            var totalNoiseToCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == 0).Count();
+                            var temp = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
                             if (temp < 5)
                                 noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - temp, noisesMasterToCleanDays.Count())).ToList();
 
@@ -258,8 +257,8 @@ namespace Common.DB
                             foreach (UInt32 id in allRadiosIDs)
                             {
                                 noisesMasterToCleanDays = noiseRepository.Find().Where(x => x.Radio.RadioID == id && x.Received < DateTime.Now - new TimeSpan(noiseDays, 0, 0, 0)).ToList();
-                                totalRSSItoCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == id).Count();
-                                temp = totalRSSItoCleanMaster - noisesMasterToCleanDays.Count();
+                                totalNoiseToCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == id).Count();
+                                temp = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
                                 if (temp < 5)
                                     noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - temp, noisesMasterToCleanDays.Count())).ToList();
                                 allNoiseToClean.AddRange(noisesMasterToCleanDays);
@@ -340,7 +339,7 @@ namespace Common.DB
         {
             AppEventSource.Log.LoadingUsers("");
             List<UserAccount> userFromRep = new List<UserAccount>();
-            UserAccountRepository networkRepository = new UserAccountRepository();
+            UserAccountRepository userRepository = new UserAccountRepository();
             lock (Utils._locker)
             {
                 using (new NHibernateSessionContext())
@@ -349,7 +348,7 @@ namespace Common.DB
                     transactionOptions.IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted;
                     using (System.Transactions.TransactionScope trans = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.RequiresNew, transactionOptions))
                     {
-                        userFromRep = networkRepository.Find().ToList();
+                        userFromRep = userRepository.Find().ToList();
                         trans.Complete();
                     }
                 }
@@ -365,7 +364,7 @@ namespace Common.DB
                 {
                     AppEventSource.Log.SavingUsers("");
                     List<UserAccount> userFromRep = new List<UserAccount>();
-                    UserAccountRepository networkRepository = new UserAccountRepository();
+                    UserAccountRepository userRepository = new UserAccountRepository();
                     AppEventSource.Log.SavingMeshNetwork("SaveUsers start");
                     using (new NHibernateSessionContext())
                     {
@@ -373,18 +372,18 @@ namespace Common.DB
                         transactionOptions.IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted;
                         using (System.Transactions.TransactionScope trans = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.RequiresNew, transactionOptions))
                         {
-                            userFromRep = networkRepository.Find().ToList();
+                            userFromRep = userRepository.Find().ToList();
                             var listToDelete = userFromRep.Where(x => !newList.Contains(x)).ToList();
                             if (listToDelete != null && listToDelete.Count() > 0)
                             {
-                                networkRepository.Remove(listToDelete);
+                                userRepository.Remove(listToDelete);
                                 userFromRep = userFromRep.Except(listToDelete).ToList();
                             }
                             var users = newList.Where(x => !userFromRep.Contains(x));
                             if (users != null && users.Count() > 0)
                                 userFromRep.AddRange(users);
 
-                            networkRepository.Save(userFromRep);
+                            userRepository.Save(userFromRep);
                             trans.Complete();
                         }
                     }
@@ -401,7 +400,7 @@ namespace Common.DB
             AppEventSource.Log.RemovingUsers(user.Name);
             lock (Utils._locker)
             {
-                UserAccountRepository networkRepository = new UserAccountRepository();
+                UserAccountRepository userRepository = new UserAccountRepository();
 
                 using (new NHibernateSessionContext())
                 {
@@ -409,7 +408,7 @@ namespace Common.DB
                     transactionOptions.IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted;
                     using (System.Transactions.TransactionScope trans = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.RequiresNew, transactionOptions))
                     {                     
-                        networkRepository.Remove(user);
+                        userRepository.Remove(user);
                         trans.Complete();
                     }
                 }
