@@ -45,7 +45,6 @@ namespace Common.Mesh
                 Received = DateTime.Now;
                 if (message.Length >= 22)
                 {
-                    int len = info.Length;
                     if (info.Substring(0, Definitions.ethernet.Length) == Definitions.ethernet ||
                         info.Substring(0, Definitions.serial.Length) == Definitions.serial)
                     {
@@ -151,8 +150,8 @@ namespace Common.Mesh
                     crc = CRC(ref pBuffer, (uint)pBuffer.Length - 2, 0xC181);
                 else
                     crc = CRC(ref pBuffer, (uint)pBuffer.Length - 2, seed);
-                int crcString = (pBuffer[pBuffer.Length - 2] + (pBuffer[pBuffer.Length - 1] << 8));
-                if (crc == crcString)
+                int receivedCrc = (pBuffer[pBuffer.Length - 2] + (pBuffer[pBuffer.Length - 1] << 8));
+                if (crc == receivedCrc)
                     return true;
                 return false;
             }
