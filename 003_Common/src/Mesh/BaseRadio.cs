@@ -453,8 +453,7 @@ namespace Common.Mesh
         {
             get
             {
-                int res = (RSSI.Count > 0 ? (int)RSSI.Last().GatewayID : 0);
-                return (uint)res;
+                return RSSI.Count > 0 ? RSSI.Last().GatewayID : 0;
             }
         }
 
@@ -462,7 +461,7 @@ namespace Common.Mesh
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseMin * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseMin * -1 : 0;
             }
         }
 
@@ -470,7 +469,7 @@ namespace Common.Mesh
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseMax * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseMax * -1 : 0;
             }
         }
 
@@ -478,7 +477,7 @@ namespace Common.Mesh
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseAvg * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseAvg * -1 : 0;
             }
         }
 

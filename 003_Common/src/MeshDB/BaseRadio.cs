@@ -452,8 +452,7 @@ namespace Common.MeshDB
         {
             get
             {
-                int res = (RSSI.Count > 0 ? (int)RSSI.Last().GatewayID : 0);
-                return (uint)res;
+                return RSSI.Count > 0 ? RSSI.Last().GatewayID : 0;
             }
         }
 
@@ -461,7 +460,7 @@ namespace Common.MeshDB
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseMin * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseMin * -1 : 0;
             }
         }
 
@@ -469,7 +468,7 @@ namespace Common.MeshDB
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseMax * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseMax * -1 : 0;
             }
         }
 
@@ -477,7 +476,7 @@ namespace Common.MeshDB
         {
             get
             {
-                return Noise.Count > 0 ? Noise.Last().NoiseAvg * (int)-1 : 0;
+                return Noise.Count > 0 ? Noise.Last().NoiseAvg * -1 : 0;
             }
         }
 
