@@ -179,15 +179,15 @@ namespace Common.MeshDB
         public virtual bool isLastEvent890(uint radioID)
         {
             var radio = Radios.Where(y => y.RadioID == radioID).First();
-            var eeventReceived = radio.LastEventReceived;
-            return eeventReceived == "E890";
+            var eventReceived = radio.LastEventReceived;
+            return eventReceived == "E890";
         }
         public virtual bool isLastEvent816(uint radioID)
         {
             var radio = Radios.Where(y => y.RadioID == radioID).First();
-            var eeventReceived = radio.LastEventReceived;
-            var radioEeventReceived = radio.LastRadioEventReceived;
-            return eeventReceived == "E816" || radioEeventReceived == "E816";
+            var eventReceived = radio.LastEventReceived;
+            var radioEventReceived = radio.LastRadioEventReceived;
+            return eventReceived == "E816" || radioEventReceived == "E816";
         }
         public virtual bool isAnyRecentCommunication(uint radioID)
         {
@@ -197,8 +197,8 @@ namespace Common.MeshDB
         public virtual bool isLastEvent886or882(uint radioID)
         {
             var radio = Radios.Where(y => y.RadioID == radioID).First();
-            var eeventReceived = radio.LastEventReceived;
-            return eeventReceived == "E886" || eeventReceived =="E882";
+            var eventReceived = radio.LastEventReceived;
+            return eventReceived == "E886" || eventReceived =="E882";
         }
         public virtual bool isAnyE886or882InLastXHours(uint radioID, int hours)
         {
