@@ -523,35 +523,35 @@ namespace Common.Mesh
                     uint lastVersion = MasterRd.Radios.Where(v => v.VersionHW == VersionHW).Max(x => x.VersionFW);
                     uint lastRevision = MasterRd.Radios.Where(v => v.VersionHW == VersionHW && v.VersionFW == lastVersion).Max(x => x.RevisionFW);
 
-                    if (VersionHW == 13)
+                    if (VersionHW == HWVersions.v13)
                     {
                         return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 14)
+                    else if (VersionHW == HWVersions.v14)
                     {
                         return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 141)
+                    else if (VersionHW == HWVersions.v141)
                     {
                         return ((VersionFW < 6 || VersionFW == 6 && RevisionFW < 27) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 15)
+                    else if (VersionHW == HWVersions.v15)
                     {
                         return ((VersionFW < 0x14 || VersionFW == 0x14 && RevisionFW < 0x6) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 21)
+                    else if (VersionHW == HWVersions.v21)
                     {
                         return ((VersionFW < 50 || VersionFW == 50 && RevisionFW < 25) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 211)
+                    else if (VersionHW == HWVersions.v211)
                     {
                         return ((VersionFW < 50 || VersionFW == 50 && RevisionFW < 29) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 22)
+                    else if (VersionHW == HWVersions.v22)
                     {
                         return ((VersionFW < 30 || VersionFW == 30 && RevisionFW < 0) ? "1" : "0") + MemoryBankString;
                     }
-                    else if (VersionHW == 25)
+                    else if (VersionHW == HWVersions.v25)
                     {
                         return ((VersionFW < 7 || VersionFW == 7 && RevisionFW < 3) ? "1" : "0") + MemoryBankString;
                     }
@@ -583,35 +583,35 @@ namespace Common.Mesh
                     uint lastRevision = MasterRd.Radios.Where(v => v.VersionHW == VersionHW && v.VersionFW == lastVersion).Max(x => x.RevisionFW);
 
 
-                    if (VersionHW == 13)
+                    if (VersionHW == HWVersions.v13)
                     {
                         return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 14)
+                    else if (VersionHW == HWVersions.v14)
                     {
                         return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 4) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 141)
+                    else if (VersionHW == HWVersions.v141)
                     {
                         return (VersionFW < 6 || VersionFW == 6 && RevisionFW < 27) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 15)
+                    else if (VersionHW == HWVersions.v15)
                     {
                         return (VersionFW < 0x14 || VersionFW == 0x14 && RevisionFW < 0x6) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 21)
+                    else if (VersionHW == HWVersions.v21)
                     {
                         return (VersionFW < 50 || VersionFW == 50 && RevisionFW < 25) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 211)
+                    else if (VersionHW == HWVersions.v211)
                     {
                         return (VersionFW < 50 || VersionFW == 50 && RevisionFW < 29) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 22)
+                    else if (VersionHW == HWVersions.v22)
                     {
                         return (VersionFW < 30 || VersionFW == 30 && RevisionFW < 0) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
-                    else if (VersionHW == 25)
+                    else if (VersionHW == HWVersions.v25)
                     {
                         return (VersionFW < 7 || VersionFW == 7 && RevisionFW < 3) ? Properties.Resources.LabelFirmwareStatusUpdate : Properties.Resources.LabelFirmwareStatusOK;
                     }
