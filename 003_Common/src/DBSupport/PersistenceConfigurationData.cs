@@ -68,7 +68,7 @@ namespace Common.DBSupport
         private void AddMappingsFromNamespace(Configuration configuration, Assembly assembly, bool? autoimport = null)
         {
             var mapper = new ModelMapper();
-            var mappingClasses = assembly.GetTypes().Where(p => (p.BaseType != null) && (p.BaseType != null) && (p.BaseType.Namespace == typeof(ClassMapping<>).Namespace)).ToList();
+            var mappingClasses = assembly.GetTypes().Where(p => (p.BaseType != null) && (p.BaseType.Namespace == typeof(ClassMapping<>).Namespace)).ToList();
             foreach (var mappingClass in mappingClasses)
             {
                 mapper.AddMapping(mappingClass);

@@ -23,7 +23,7 @@ namespace Common.MappingsDTO
                 cfg.CreateMap<ClientEventCode, MeshDTO.ClientEventCodeDTO>();
                 cfg.CreateMap<AlarmCentral, MeshDTO.AlarmCentralDTO>()
                     .ForAllMembers(opt => 
-                                opt.Condition(context => { DateTime? LastMsgRec = context.LastMessageReceived; return true; } ));
+                                opt.Condition(context => true));
                 cfg.CreateMap<Zone, MeshDTO.ZoneDTO>();
                 cfg.CreateMap<PGM, MeshDTO.PGMDTO>();
                 cfg.CreateMap<Partition, MeshDTO.PartitionDTO>();
@@ -85,7 +85,7 @@ namespace Common.MappingsDTO
                 cfg.CreateMap<ClientEventCode, MeshDB.ClientEventCode>();
                 cfg.CreateMap<AlarmCentral, MeshDB.AlarmCentral>()
                     .ForAllMembers(opt =>
-                                opt.Condition(context => { DateTime? LastMsgRec = context.LastMessageReceived; return true; }));
+                                opt.Condition(context => true));
                 cfg.CreateMap<Zone, MeshDB.Zone>();
                 cfg.CreateMap<PGM, MeshDB.PGM>();
                 cfg.CreateMap<Partition, MeshDB.Partition>();
@@ -141,7 +141,7 @@ namespace Common.MappingsDTO
                 cfg.CreateMap<MeshDB.RouteInfo, RouteInfoDTO>();
                 cfg.CreateMap<MeshDB.RadioPGM, MeshDTO.RadioPGMDTO>();
                 cfg.CreateMap<MeshDB.ClientCodePartition, MeshDTO.ClientCodePartitionDTO>()
-                    .ForAllMembers(opt => opt.Condition(context => context.ClientCode != "")); ;
+                    .ForAllMembers(opt => opt.Condition(context => context.ClientCode != ""));
                 cfg.CreateMap<MeshDB.ClientEventCode, MeshDTO.ClientEventCodeDTO>();
                 cfg.CreateMap<MeshDB.AlarmCentral, MeshDTO.AlarmCentralDTO>()
                     .ForAllMembers(opt => opt.Condition(context => context.LastMessageReceived.HasValue));
