@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Windows;
+using Common.Mesh;
 
 namespace Common.MeshDB
 {
@@ -140,11 +141,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 0).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition0).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 0;
+                var pid = (int)ClientCodePartitionOptions.Partition0;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -156,11 +157,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 1).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition1).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 1;
+                var pid = (int)ClientCodePartitionOptions.Partition1;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -172,11 +173,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 2).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition2).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 2;
+                var pid = (int)ClientCodePartitionOptions.Partition2;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -188,12 +189,12 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 3).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition3).FirstOrDefault()?.ClientCode ?? "";
 
             }
             set
             {
-                var pid = 3;
+                var pid = (int)ClientCodePartitionOptions.Partition3;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -205,11 +206,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 4).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition4).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 4;
+                var pid = (int)ClientCodePartitionOptions.Partition4;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -222,11 +223,11 @@ namespace Common.MeshDB
             get
             {
 
-                return ClientCodePartitions.Where(x => x.PartitionID == 5).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition5).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 5;
+                var pid = (int)ClientCodePartitionOptions.Partition5;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -238,11 +239,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 6).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition6).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 6;
+                var pid = (int)ClientCodePartitionOptions.Partition6;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -254,11 +255,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 7).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition7).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 7;
+                var pid = (int)ClientCodePartitionOptions.Partition7;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
@@ -270,11 +271,11 @@ namespace Common.MeshDB
         {
             get
             {
-                return ClientCodePartitions.Where(x => x.PartitionID == 8).FirstOrDefault()?.ClientCode ?? "";
+                return ClientCodePartitions.Where(x => x.PartitionID == (int)ClientCodePartitionOptions.Partition8).FirstOrDefault()?.ClientCode ?? "";
             }
             set
             {
-                var pid = 8;
+                var pid = (int)ClientCodePartitionOptions.Partition8;
                 if (ClientCodePartitions.Where(x => x.PartitionID == pid).Count() > 0)
                     ClientCodePartitions.Where(x => x.PartitionID == pid).First().ClientCode = value;
                 else
