@@ -217,9 +217,9 @@ namespace Common.DB
 
                             List<RSSIInfo> rssisMasterToCleanDays = rssiRepository.Find().Where(x => x.Radio.RadioID == 0 && x.Received < DateTime.Now - new TimeSpan(RSSIDays, 0, 0, 0)).ToList();
                             var totalRSSItoCleanMaster = rssiRepository.Find().Where(x => x.Radio.RadioID == 0).Count();
-                            var temp = totalRSSItoCleanMaster - rssisMasterToCleanDays.Count();
-                            if (temp < 5)
-                                rssisMasterToCleanDays = rssisMasterToCleanDays.OrderBy(p => p.Received).Take(rssisMasterToCleanDays.Count() - Math.Min(5 - temp, rssisMasterToCleanDays.Count())).ToList();
+                            var remaining = totalRSSItoCleanMaster - rssisMasterToCleanDays.Count();
+                            if (remaining < 5)
+                                rssisMasterToCleanDays = rssisMasterToCleanDays.OrderBy(p => p.Received).Take(rssisMasterToCleanDays.Count() - Math.Min(5 - remaining, rssisMasterToCleanDays.Count())).ToList();
 
                             allRSSIToClean.AddRange(rssisMasterToCleanDays);
 
@@ -227,9 +227,9 @@ namespace Common.DB
                             {
                                 rssisMasterToCleanDays = rssiRepository.Find().Where(x => x.Radio.RadioID == id && x.Received < DateTime.Now - new TimeSpan(RSSIDays, 0, 0, 0)).ToList();
                                 totalRSSItoCleanMaster = rssiRepository.Find().Where(x => x.Radio.RadioID == id).Count();
-                                temp = totalRSSItoCleanMaster - rssisMasterToCleanDays.Count();
-                                if (temp < 5)
-                                    rssisMasterToCleanDays = rssisMasterToCleanDays.OrderBy(p => p.Received).Take(rssisMasterToCleanDays.Count() - Math.Min(5 - temp, rssisMasterToCleanDays.Count())).ToList();
+                                remaining = totalRSSItoCleanMaster - rssisMasterToCleanDays.Count();
+                                if (remaining < 5)
+                                    rssisMasterToCleanDays = rssisMasterToCleanDays.OrderBy(p => p.Received).Take(rssisMasterToCleanDays.Count() - Math.Min(5 - remaining, rssisMasterToCleanDays.Count())).ToList();
                                 allRSSIToClean.AddRange(rssisMasterToCleanDays);
                             }
                             rssiRepository.Remove(allRSSIToClean);
@@ -248,9 +248,9 @@ namespace Common.DB
 
                             List<NoiseInfo> noisesMasterToCleanDays = noiseRepository.Find().Where(x => x.Radio.RadioID == 0 && x.Received < DateTime.Now - new TimeSpan(noiseDays, 0, 0, 0)).ToList();
                             var totalNoiseToCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == 0).Count();
-                            var temp = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
-                            if (temp < 5)
-                                noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - temp, noisesMasterToCleanDays.Count())).ToList();
+                            var remaining = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
+                            if (remaining < 5)
+                                noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - remaining, noisesMasterToCleanDays.Count())).ToList();
 
                             allNoiseToClean.AddRange(noisesMasterToCleanDays);
 
@@ -258,9 +258,9 @@ namespace Common.DB
                             {
                                 noisesMasterToCleanDays = noiseRepository.Find().Where(x => x.Radio.RadioID == id && x.Received < DateTime.Now - new TimeSpan(noiseDays, 0, 0, 0)).ToList();
                                 totalNoiseToCleanMaster = noiseRepository.Find().Where(x => x.Radio.RadioID == id).Count();
-                                temp = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
-                                if (temp < 5)
-                                    noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - temp, noisesMasterToCleanDays.Count())).ToList();
+                                remaining = totalNoiseToCleanMaster - noisesMasterToCleanDays.Count();
+                                if (remaining < 5)
+                                    noisesMasterToCleanDays = noisesMasterToCleanDays.OrderBy(p => p.Received).Take(noisesMasterToCleanDays.Count() - Math.Min(5 - remaining, noisesMasterToCleanDays.Count())).ToList();
                                 allNoiseToClean.AddRange(noisesMasterToCleanDays);
                             }
                             noiseRepository.Remove(allNoiseToClean);
