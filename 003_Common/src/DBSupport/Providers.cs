@@ -42,9 +42,9 @@ namespace Common.DBSupport
                 throw new ArgumentNullException("name");
             }
 
-            var configurationInfo = Factories.FirstOrDefault(x => x.Key == name).Value;
-            if (configurationInfo != null)
-                return configurationInfo.Value;
+            var lazyFactory = Factories.FirstOrDefault(x => x.Key == name).Value;
+            if (lazyFactory != null)
+                return lazyFactory.Value;
             else return null;
         }
 
