@@ -1,6 +1,5 @@
 using Common.Mesh;
 using AutoMapper;
-using System;
 
 namespace Common.MappingsDTO
 {

@@ -10,7 +10,7 @@ namespace Common.MeshDB
         {
             get
             {
-                System.Windows.Media.SolidColorBrush color =
+                return
                         Status == ZoneStatus.NotRead ? System.Windows.Media.Brushes.Gray :
                         Status == ZoneStatus.Opened ? System.Windows.Media.Brushes.Goldenrod :
                         Status == ZoneStatus.OpenedTriggered ? System.Windows.Media.Brushes.Red :
@@ -23,8 +23,6 @@ namespace Common.MeshDB
                         Status == ZoneStatus.LedOn ? System.Windows.Media.Brushes.Red :
                         Status == ZoneStatus.LedOff ? System.Windows.Media.Brushes.Green :
                         Status == ZoneStatus.Closed ? System.Windows.Media.Brushes.Green : System.Windows.Media.Brushes.Red;
-
-                return color;
             }
         }
 
@@ -32,7 +30,7 @@ namespace Common.MeshDB
         {
             get
             {
-                string Hint =
+                return
                         Status == ZoneStatus.NotRead ? Resources.HintNotReaded :
                         Status == ZoneStatus.Opened ? Resources.HintZoneOpen :
                         Status == ZoneStatus.Closed ? Resources.HintZoneClosed :
@@ -50,9 +48,6 @@ namespace Common.MeshDB
                         Status == ZoneStatus.LedNotRead ? Resources.HintNotReaded :
                         Status == ZoneStatus.LedOn ? Resources.HintLedOn :
                         Status == ZoneStatus.LedOff ? Resources.HintLedOff : Resources.HintZoneTriggered;
-
-
-                return Hint;
             }
         }
     }
