@@ -37,12 +37,12 @@ namespace AlarmeMesh
       }
       string text = (sender as TextBox).Text;
       double result = -1000.0;
-      if (double.TryParse(text, NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result) && result >= min && result <= max)
+      if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out result) && result >= min && result <= max)
       {
         text = Regex.Replace(text, "[^0-9\\-.]+", "");
-        int num = text.IndexOf('.');
-        if (text.Length - num > 9)
-          text = text.Substring(0, num + 9);
+        int dotIndex = text.IndexOf('.');
+        if (text.Length - dotIndex > 9)
+          text = text.Substring(0, dotIndex + 9);
         int index = (sender as TextBox).CaretIndex;
         (sender as TextBox).Text = text;
         (sender as TextBox).CaretIndex = Math.Min(index, text.Length);
@@ -52,44 +52,44 @@ namespace AlarmeMesh
         if (text == "-")
           return;
         
-        if (text.Count<char>((Func<char, bool>) (x => x == '.')) > 1)
+        if (text.Count(x => x == '.') > 1)
         {
-          string str = new string(Enumerable.ToArray<char>(((IEnumerable<char>) text.ToCharArray()).Reverse<char>()));
+          string reversed = new string(text.Reverse().ToArray());
           do
           {
-            int startIndex = str.IndexOf(".");
-            str = str.Substring(0, startIndex) + str.Substring(startIndex + 1);
+            int startIndex = reversed.IndexOf(".");
+            reversed = reversed.Substring(0, startIndex) + reversed.Substring(startIndex + 1);
           }
-          while (str.Count<char>((Func<char, bool>) (x => x == '.')) > 1);
-          (sender as TextBox).Text = new string(Enumerable.ToArray<char>(((IEnumerable<char>) str.ToCharArray()).Reverse<char>()));
+          while (reversed.Count(x => x == '.') > 1);
+          (sender as TextBox).Text = new string(reversed.Reverse().ToArray());
           (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
           return;
         }
-        if (double.TryParse(text.Trim('.'), NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result) && result >= min && result <= max)
+        if (double.TryParse(text.Trim('.'), NumberStyles.Any, CultureInfo.InvariantCulture, out result) && result >= min && result <= max)
           return;
         
-        if (!double.TryParse(text, NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result))
+        if (!double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
         {
           text = Regex.Replace(text, "[^0-9\\-.]+", "");
-          if (double.TryParse(text, NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result))
+          if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
           {
             (sender as TextBox).Text = text;
             (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
             return;
           }
         }
-        if (double.TryParse(text, NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result) && (result > max || result < min))
+        if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out result) && (result > max || result < min))
         {
           do
           {
             result /= 10.0;
           }
           while (result > max || result < min);
-          (sender as TextBox).Text = result.ToString((IFormatProvider) CultureInfo.InvariantCulture);
+          (sender as TextBox).Text = result.ToString(CultureInfo.InvariantCulture);
           (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
           return;
         }
-        if (double.TryParse(text, NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out result))
+        if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
         {
           (sender as TextBox).Text = result.ToString();
           (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
@@ -129,10 +129,10 @@ namespace AlarmeMesh
 
     private void ExecutaCmdReadRemote(object sender, SelectionChangedEventArgs e, uint radioID)
     {
-      if (((List<Radio>) this.gdcRadios.ItemsSource).Find((Predicate<Radio>) (x => x.RadioID == radioID)) == null)
+      if (((List<Radio>) this.gdcRadios.ItemsSource).Find(x => x.RadioID == radioID) == null)
         return;
-      this.lsbRadios.SelectedItem = (object) Enumerable.First<Radio>(Enumerable.Cast<Radio>((IEnumerable) this.lsbRadios.Items), (Func<Radio, bool>) (x => x.RadioID == radioID));
-      this.btnReadRemote_Click(sender, (RoutedEventArgs) e);
+      this.lsbRadios.SelectedItem = this.lsbRadios.Items.Cast<Radio>().First(x => x.RadioID == radioID);
+      this.btnReadRemote_Click(sender, e);
     }
 
     private void LsbIdRadiosRep_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -173,25 +173,20 @@ namespace AlarmeMesh
           selectedItemText = this.lsbUniqueIDRep.SelectedItem.ToString();
         if (selectedItemText == "")
           return;
-        string str1 = selectedItemText.Substring(0, 5).Trim();
-        if (!int.TryParse(str1, out result))
+        string idText = selectedItemText.Substring(0, 5).Trim();
+        if (!int.TryParse(idText, out result))
           return;
-        uint clicked = Convert.ToUInt32(str1);
+        uint clicked = Convert.ToUInt32(idText);
         foreach (Radio radio in (List<Radio>) this.gdcRadios.ItemsSource)
         {
-          if ((int) radio.RadioID == (int) clicked)
+          if (radio.RadioID == clicked)
           {
             double? lat = radio.Lat;
             double? lon = radio.Lon;
             if (!lat.HasValue || !lon.HasValue || this.tabControl == null || this.myMap == null)
               break;
-            this.tabControl.SelectedValue = (object) this.tabMain;
-            Map local1 = this.myMap;
-            double num1 = lat.HasValue ? lat.GetValueOrDefault() : 0.0;
-            double num2 = lon.HasValue ? lon.GetValueOrDefault() : 0.0;
-            Location center = new Location(num1, num2);
-            double zoomLevel = 18.0;
-            ((MapCore) local1).SetView(center, zoomLevel);
+            this.tabControl.SelectedValue = this.tabMain;
+            this.myMap.SetView(new Location(lat ?? 0.0, lon ?? 0.0), 18.0);
             break;
           }
         }
@@ -215,19 +210,19 @@ namespace AlarmeMesh
           selectedItemText = this.lsbUniqueIDRep.SelectedItem.ToString();
         if (selectedItemText == "")
           return;
-        string str = selectedItemText.Substring(0, 5).Trim();
-        if (!int.TryParse(str, out result))
+        string idText = selectedItemText.Substring(0, 5).Trim();
+        if (!int.TryParse(idText, out result))
           return;
-        uint clicked = Convert.ToUInt32(str);
+        uint clicked = Convert.ToUInt32(idText);
         foreach (Radio radio in (List<Radio>) this.gdcRadios.ItemsSource)
         {
-          if ((int) radio.RadioID == (int) clicked)
+          if (radio.RadioID == clicked)
           {
-            this.tabControl.SelectedValue = (object) this.tabMeshNet;
-            this.tabControlMesh.SelectedValue = (object) this.tabMeshDetails;
+            this.tabControl.SelectedValue = this.tabMeshNet;
+            this.tabControlMesh.SelectedValue = this.tabMeshDetails;
             this.txbRadiosSearch.Text = "";
-            this.txbRadiosSearch_TextChanged((object) this, (TextChangedEventArgs) null);
-            this.lsbRadios.SelectedItem = (object) Enumerable.First<Radio>(Enumerable.Cast<Radio>((IEnumerable) this.lsbRadios.Items), (Func<Radio, bool>) (x => (int) x.RadioID == (int) clicked));
+            this.txbRadiosSearch_TextChanged(this, null);
+            this.lsbRadios.SelectedItem = this.lsbRadios.Items.Cast<Radio>().First(x => x.RadioID == clicked);
             break;
           }
         }
@@ -239,19 +234,19 @@ namespace AlarmeMesh
 
     private List<uint> RetornalArrayIDLivres(List<Radio> listRadios)
     {
-      List<uint> uintList = new List<uint>();
-      int num = 0;
+      List<uint> freeIDs = new List<uint>();
+      int count = 0;
       for (uint index = 1; index < 1000U; ++index)
       {
-        if (!listRadios.Exists((Predicate<Radio>) (x => (int) x.RadioID == (int) index)))
+        if (!listRadios.Exists(x => x.RadioID == index))
         {
-          ++num;
-          if (num > 30)
+          ++count;
+          if (count > 30)
             break;
-          uintList.Add(index);
+          freeIDs.Add(index);
         }
       }
-      return uintList;
+      return freeIDs;
     }
 
     private void BtnIDRadioRepChange_Click(object sender, RoutedEventArgs e)
@@ -268,13 +263,13 @@ namespace AlarmeMesh
           selectedItemText = this.lsbUniqueIDRep.SelectedItem.ToString();
         if (selectedItemText == "")
           return;
-        string str = selectedItemText.Substring(0, 5).Trim();
-        if (!int.TryParse(str, out result))
+        string idText = selectedItemText.Substring(0, 5).Trim();
+        if (!int.TryParse(idText, out result))
           return;
-        uint IdSel = Convert.ToUInt32(str);
+        uint IdSel = Convert.ToUInt32(idText);
         List<Radio> radioList = (List<Radio>) this.gdcRadios.ItemsSource;
         ConfiguraRadioForm configuraRadioForm = new ConfiguraRadioForm();
-        Radio radio = radioList.Find((Predicate<Radio>) (x => (int) x.RadioID == (int) IdSel));
+        Radio radio = radioList.Find(x => x.RadioID == IdSel);
         if (radio != null)
         {
           configuraRadioForm.txbRadioID.Text = IdSel.ToString();
@@ -298,14 +293,14 @@ namespace AlarmeMesh
             configuraRadioForm.btnAlterar.Enabled = false;
           else
             configuraRadioForm.btnAlterar.Enabled = true;
-          List<uint> uintList = this.RetornalArrayIDLivres(radioList);
-          if (uintList.Count > 0)
+          List<uint> freeIDs = this.RetornalArrayIDLivres(radioList);
+          if (freeIDs.Count > 0)
           {
-            configuraRadioForm.cbxNovoRadioID.DataSource = (object) uintList;
+            configuraRadioForm.cbxNovoRadioID.DataSource = freeIDs;
           }
           else
           {
-            configuraRadioForm.cbxNovoRadioID.Items.Add((object) "Não existe ID livre");
+            configuraRadioForm.cbxNovoRadioID.Items.Add("Não existe ID livre");
             configuraRadioForm.btnAlterar.Enabled = false;
           }
           configuraRadioForm.ShowDialog();
@@ -318,8 +313,8 @@ namespace AlarmeMesh
           packetType.body[4] = radio.byteSerialNumber1;
           packetType.body[5] = radio.byteSerialNumber2;
           packetType.body[6] = radio.byteSerialNumber3;
-          packetType.body[7] = (byte) 1;
-          packetType.body[9] = (byte) 1;
+          packetType.body[7] = 1;
+          packetType.body[9] = 1;
           this.sendCommandChangeID(packetType, novoRadioId);
           this.com.BroadcastRadioRemoved((int) IdSel, "NULL", "");
           MessageBox.Show("Comando de alteração de ID enviado para a controladora. O cadastro do novo ID no NetManager pode levar alguns minutos, verifique posteriormente.", "Alteração de ID do rádio.", MessageBoxButton.OK, MessageBoxImage.Asterisk);
