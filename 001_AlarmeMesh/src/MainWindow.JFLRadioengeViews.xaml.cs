@@ -361,8 +361,8 @@ namespace AlarmeMesh
             string currentPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             string ImgPath = Path.Combine(currentPath, "Icons");
 
-            string ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
+            string ImgRadioengeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
+            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadioengeFile)));
 
             foreach (var item in grdLorrevioZones.Children)
             {
@@ -375,7 +375,7 @@ namespace AlarmeMesh
                     }
                     catch (Exception ex)
                     {
-                        Common.Logs.AppEventSource.Log.ErrorLoadingImage("Error loading Radioenge images " + ImgRadinegeFile + " " + ex.Message);
+                        Common.Logs.AppEventSource.Log.ErrorLoadingImage("Error loading Radioenge images " + ImgRadioengeFile + " " + ex.Message);
                     }
                 }
             }
@@ -441,8 +441,8 @@ namespace AlarmeMesh
             string currentPath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             string ImgPath = Path.Combine(currentPath, "Icons");
 
-            string ImgRadinegeFile = Path.Combine(ImgPath, "Partition0.svg");
-            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
+            string ImgRadioengeFile = Path.Combine(ImgPath, "Partition0.svg");
+            DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadioengeFile)));
 
             foreach (var item in grdLorrevioPartitions.Children)
             {
@@ -460,8 +460,8 @@ namespace AlarmeMesh
                 }
             }
 
-            ImgRadinegeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
-            NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadinegeFile)));
+            ImgRadioengeFile = Path.Combine(ImgPath, "ZoneNotRead.svg");
+            NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(ImgRadioengeFile)));
 
             foreach (var item in grdLorrevioZones.Children)
             {
@@ -474,7 +474,7 @@ namespace AlarmeMesh
                     }
                     catch (Exception ex)
                     {
-                        Common.Logs.AppEventSource.Log.ErrorLoadingImage("Error loading Radioenge images " + ImgRadinegeFile + " " + ex.Message);
+                        Common.Logs.AppEventSource.Log.ErrorLoadingImage("Error loading Radioenge images " + ImgRadioengeFile + " " + ex.Message);
                     }
                 }
             }

@@ -75,13 +75,13 @@ namespace AlarmeMesh
                         ))
                     );
 
-                    DrawingImage imgPartition6 = Svg2Xaml.SvgReader.Load(
+                    DrawingImage imgPartition7 = Svg2Xaml.SvgReader.Load(
                         new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition7.svg")
                         ))
                     );
 
-                    DrawingImage imgPartition7 = Svg2Xaml.SvgReader.Load(
+                    DrawingImage imgPartition6 = Svg2Xaml.SvgReader.Load(
                         new MemoryStream(File.ReadAllBytes(
                             Path.Combine(resFilePath, @"Partition6.svg")
                         ))
@@ -141,11 +141,11 @@ namespace AlarmeMesh
                                 }
                                 else if (partition.Status == PartitionStatus.SabotagemSirene)
                                 {
-                                    (image as Image).Source = imgPartition6;
+                                    (image as Image).Source = imgPartition7;
                                 }
                                 else if (partition.Status == PartitionStatus.Disparada)
                                 {
-                                    (image as Image).Source = imgPartition7;
+                                    (image as Image).Source = imgPartition6;
                                 }
                                 else if (partition.Status == PartitionStatus.Fogo)
                                 {
@@ -213,11 +213,11 @@ namespace AlarmeMesh
                 {
 
                     path = Path.Combine(resFilePath, @"Zone2.svg");
-                    DrawingImage EZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
+                    DrawingImage ZoneOff = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"Zone1.svg");
-                    DrawingImage NEZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
+                    DrawingImage ZoneOn = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneNotRead.svg");
-                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
+                    DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpened.svg");
                     DrawingImage Openned = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     path = Path.Combine(resFilePath, @"ZoneOpenedTriggered.svg");
@@ -278,7 +278,7 @@ namespace AlarmeMesh
                                 }
                                 else
                                 {
-                                    (image as Image).Source = NREZA;
+                                    (image as Image).Source = NotRead;
                                 }
                             }
                             catch (Exception exc)
@@ -291,7 +291,7 @@ namespace AlarmeMesh
                 } else
                 {
                     path = Path.Combine(resFilePath, @"ZoneNotRead.svg");
-                    DrawingImage NREZA = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
+                    DrawingImage NotRead = Svg2Xaml.SvgReader.Load(new MemoryStream(File.ReadAllBytes(path)));
                     foreach (Object image in grdLorrevioZones.Children)
                     {
                         if (image is Image)
@@ -299,7 +299,7 @@ namespace AlarmeMesh
                             try
                             {
                                 (image as Image).ToolTip = Properties.Resources.HintNotReaded;
-                                (image as Image).Source = NREZA;
+                                (image as Image).Source = NotRead;
                             }
                             catch (Exception exc)
                             {
