@@ -22,10 +22,10 @@ namespace AlarmeMesh
 
             if (selectedRadio.JFLCentral.JFLModelo != null)
             {
-                sendJFLCommand_Set(199, 0, (byte?)ContextMenuItemNumber);
+                sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.PGMSwitch, 0, (byte?)ContextMenuItemNumber);
                 Thread.Sleep(1500);
                 if (selectedRadio.JFLCentral.LastMessage == Properties.Resources.JFLReturnMessageACK)
-                    sendJFLCommand_Get(198);
+                    sendJFLCommand_Get((byte)Common.Mesh.BaseRadio.JFLCommand.PGMStatus);
             }
         }
 

@@ -440,7 +440,7 @@ namespace AlarmeMesh
 
 			if (selectedRadio.JFLCentral.JFLModelo != null)
 			{
-				sendJFLCommand_Get(194);
+				sendJFLCommand_Get((byte)Common.Mesh.BaseRadio.JFLCommand.PartitionStatus);
 			}
 			else
 			{
@@ -489,10 +489,10 @@ namespace AlarmeMesh
 				cmdJFLModeloGet();
 			}
 
-			sendJFLCommand_Set(193, 1, part);
+			sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, 1, part);
 			System.Threading.Thread.Sleep(1500);
 			if (selectedRadio.JFLCentral.LastMessage == AlarmeMesh.Properties.Resources.JFLReturnMessageACK)
-				sendJFLCommand_Get(194);
+				sendJFLCommand_Get((byte)Common.Mesh.BaseRadio.JFLCommand.PartitionStatus);
 
 
 		}
@@ -536,10 +536,10 @@ namespace AlarmeMesh
 				cmdJFLModeloGet();
 			}
 
-			sendJFLCommand_Set(193, 0, part);
+			sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, 0, part);
 			System.Threading.Thread.Sleep(1500);
 			if (selectedRadio.JFLCentral.LastMessage == AlarmeMesh.Properties.Resources.JFLReturnMessageACK)
-				sendJFLCommand_Get(194);
+				sendJFLCommand_Get((byte)Common.Mesh.BaseRadio.JFLCommand.PartitionStatus);
 		}
 
 		private void btnJFLRefreshZone_Click(object sender, RoutedEventArgs e)
@@ -587,7 +587,7 @@ namespace AlarmeMesh
 
 			if (selectedRadio.JFLCentral.JFLModelo != null)
 			{
-				sendJFLCommand_Get(198);
+				sendJFLCommand_Get((byte)Common.Mesh.BaseRadio.JFLCommand.PGMStatus);
 			}
 			else
 			{

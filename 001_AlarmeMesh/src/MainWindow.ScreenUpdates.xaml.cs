@@ -29,7 +29,7 @@ namespace AlarmeMesh {
                     Dispatcher.Invoke(new UpdateScreenCallback(UpdateAutomation), ((RadioIDEvent)args).RadioID);
                     return;
                 }
-                if (((RadioIDEvent)args).RadioID == -1540) {
+                if (((RadioIDEvent)args).RadioID == ClientServerProtocol.NewNMServerRadiosRepetReceived) {
                     Dispatcher.Invoke(new UpdateScreenCallback(UpdateRadiosRepetidos), ((RadioIDEvent)args).RadioID);
                     return;
                 }
