@@ -35,7 +35,7 @@ namespace AlarmeMesh
 
 				try
 				{
-					BaseRadio hoverRadio = radioID == 0 ? (BaseRadio)rootMaster : selectedMasterRadio.Radios.First(x => (long)x.RadioID == radioID);
+					BaseRadio hoverRadio = radioID == 0 ? (BaseRadio)rootMaster : selectedMasterRadio.Radios.First(x => x.RadioID == radioID);
 					lblFLTWNDRadioID.Content = radioID.ToString(); lblFLTWNDRadioID.Content += " - " + hoverRadio.Name;
 
 					radioTime = (radioID > 0) ? (hoverRadio as Radio).LastEventReceivedTime : ((hoverRadio as MasterRadio).LastEventReceivedTime);
@@ -543,8 +543,8 @@ namespace AlarmeMesh
 		{
 			try
 			{
-				systemSettings.MapSettings.MapCenterLat = System.Convert.ToDouble(myMap.Center.Latitude);
-				systemSettings.MapSettings.MapCenterLon = System.Convert.ToDouble(myMap.Center.Longitude);
+				systemSettings.MapSettings.MapCenterLat = myMap.Center.Latitude;
+				systemSettings.MapSettings.MapCenterLon = myMap.Center.Longitude;
 
 				systemSettings.MapSettings.MapZoom = myMap.ZoomLevel;
 				systemSettings.MapSettings.MapMode = Utils.StringToMapMode(cbxMapMode.SelectedItem.ToString());

@@ -61,8 +61,7 @@ namespace AlarmeMesh
                 headerInsert += column.HeaderText;
             }
             var lines = File.ReadLines(file).ToList();
-            int index = 0;
-            lines.Insert(index, headerInsert);
+            lines.Insert(0, headerInsert);
             File.WriteAllLines(file, lines, Encoding.UTF8);
         }
 

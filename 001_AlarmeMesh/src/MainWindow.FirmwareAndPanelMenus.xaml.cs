@@ -22,7 +22,7 @@ namespace AlarmeMesh
             {
                 int clicked = lastRightClicked ?? 0;
                 if (clicked == 0) return;
-                if (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareCancel.ToString()))
+                if (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareCancel))
                 {
                     lock (Utils._locker)
                     {
@@ -43,7 +43,7 @@ namespace AlarmeMesh
                     }
                     return;
                 }
-                if (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareCheck.ToString()))
+                if (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareCheck))
                 {
                     lock (Utils._locker)
                     {
@@ -67,8 +67,8 @@ namespace AlarmeMesh
                 //
                 // Inverting the sender and receiver.
                 //
-                if ((String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareReceive.ToString())) ||
-                    (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareSend.ToString())))
+                if ((String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareReceive)) ||
+                    (String.Equals((sender as MenuItem).Header.ToString(), Properties.Resources.MapContextMenuFirmwareSend)))
                 {
                     int? rdID = lastRightClicked;
                     lock (Utils._locker)
@@ -138,7 +138,7 @@ namespace AlarmeMesh
                 if (clicked != 0)
                 {
                     Radio activeRadio = null;
-                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareCancel.ToString())
+                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareCancel)
                     {
                         lock (Utils._locker)
                         {
@@ -157,7 +157,7 @@ namespace AlarmeMesh
                         }
                         return;
                     }
-                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareCheck.ToString())
+                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareCheck)
                     {
                         lock (Utils._locker)
                         {
@@ -176,7 +176,7 @@ namespace AlarmeMesh
                         }
                         return;
                     }
-                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareReceive.ToString())
+                    if ((ctxFirmwareUpdate.Header as string) == Properties.Resources.MapContextMenuFirmwareReceive)
                     {
                         int? rdID = lastRightClicked;
                         lock (Utils._locker)
@@ -443,7 +443,7 @@ namespace AlarmeMesh
             if (selectedRadio.JFLCentral.JFLModelo != null)
             {
                 selectJFLPartition(partition);
-                sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, (byte)1, partition);
+                sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, 1, partition);
                 System.Threading.Thread.Sleep(1500);
                 if (selectedRadio.JFLCentral.LastMessage == Properties.Resources.JFLReturnMessageACK)
                 {
@@ -468,7 +468,7 @@ namespace AlarmeMesh
             if (selectedRadio.JFLCentral.JFLModelo != null)
             {
                 selectJFLPartition(partition);
-                sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, (byte)0, partition);
+                sendJFLCommand_Set((byte)Common.Mesh.BaseRadio.JFLCommand.ActivatePartition, 0, partition);
                 System.Threading.Thread.Sleep(1500);
                 if (selectedRadio.JFLCentral.LastMessage == Properties.Resources.JFLReturnMessageACK)
                 {

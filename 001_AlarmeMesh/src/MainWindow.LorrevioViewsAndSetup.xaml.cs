@@ -450,7 +450,7 @@ namespace AlarmeMesh
 
                 cbxUserType.ItemsSource = Common.Communication.Definitions.UserTypes;
 
-                ((TextBox)txbConfigChannel).IsReadOnly = true;
+                txbConfigChannel.IsReadOnly = true;
 
                 #endregion
 

@@ -296,7 +296,7 @@ namespace AlarmeMesh
         {
             byte partition = (byte)(((this.chbIntelPart0.IsChecked == true ? 1 : 0) << 0) | ((this.chbIntelPart1.IsChecked == true ? 1 : 0) << 1) | ((this.chbIntelPart2.IsChecked == true ? 1 : 0) << 2) | ((this.chbIntelPart3.IsChecked == true ? 1 : 0) << 3));
 
-            this.sendIntelbrasCommand((byte)1, partition);
+            this.sendIntelbrasCommand(1, partition);
         }
 
         void btnLorrevioEnablePartition_Click(object sender, RoutedEventArgs e)
@@ -357,7 +357,7 @@ namespace AlarmeMesh
         {
             byte partition = (byte)(((this.chbIntelPart0.IsChecked == true ? 1 : 0) << 0) | ((this.chbIntelPart1.IsChecked == true ? 1 : 0) << 1) | ((this.chbIntelPart2.IsChecked == true ? 1 : 0) << 2) | ((this.chbIntelPart3.IsChecked == true ? 1 : 0) << 3));
 
-            this.sendIntelbrasCommand((byte)2, partition);
+            this.sendIntelbrasCommand(2, partition);
         }
         void btnRefreshOpenZone_Click(object sender, RoutedEventArgs e)
         {

@@ -46,13 +46,13 @@ namespace AlarmeMesh
                 if ((ContextMenuItemNumber > 0) && (ContextMenuItemNumber < 7))
                 {
                     int setor = (1 << (ContextMenuItemNumber - 1));
-                    sendCompatecCommand_Set(0x42, (byte?)0x08, (byte?)0x08, (byte?)setor);
+                    sendCompatecCommand_Set(0x42, 0x08, 0x08, (byte?)setor);
                     selectCompatecSector(ContextMenuItemNumber);
                 }
                 else
                 {
                     int setor = (1 << (ContextMenuItemNumber - 36 - 1));
-                    sendCompatecCommand_Set(0x42, (byte?)0x80, (byte?)0x80, (byte?)setor);
+                    sendCompatecCommand_Set(0x42, 0x80, 0x80, (byte?)setor);
                     selectCompatecSector(ContextMenuItemNumber-36);
                 }
                 Thread.Sleep(1500);
@@ -67,13 +67,13 @@ namespace AlarmeMesh
                 if ((ContextMenuItemNumber > 0) && (ContextMenuItemNumber < 7))
                 {
                     int setor = (1 << (ContextMenuItemNumber - 1));
-                    sendCompatecCommand_Set(0x42, (byte?)0x08, (byte?)0x00, (byte?)setor);
+                    sendCompatecCommand_Set(0x42, 0x08, 0x00, (byte?)setor);
                     selectCompatecSector(ContextMenuItemNumber);
                 }
                 else
                 {
                     int setor = (1 << (ContextMenuItemNumber - 36 - 1));
-                    sendCompatecCommand_Set(0x42, (byte?)0x80, (byte?)0x00, (byte?)setor);
+                    sendCompatecCommand_Set(0x42, 0x80, 0x00, (byte?)setor);
                     selectCompatecSector(ContextMenuItemNumber - 36);
                 }
                 Thread.Sleep(1500);
@@ -103,7 +103,7 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x02, param0);
+            sendLorrevioCommandSet(0x02, 0x07, 0x02, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -126,7 +126,7 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x03, param0);
+            sendLorrevioCommandSet(0x02, 0x07, 0x03, param0);
 
             Thread.Sleep(1500);
             if (selectedRadio.LorrevioCentral.LastMessage == "Último comando bem sucedido")
@@ -154,7 +154,7 @@ namespace AlarmeMesh
                   (chbRadPart5.IsChecked ?? false ? 32 : 0) |
                   (chbRadPart6.IsChecked ?? false ? 64 : 0) |
                   (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x04, param0);
+            sendLorrevioCommandSet(0x02, 0x07, 0x04, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -190,7 +190,7 @@ namespace AlarmeMesh
             (chbRadPart5.IsChecked ?? false ? 32 : 0) |
             (chbRadPart6.IsChecked ?? false ? 64 : 0) |
             (chbRadPart7.IsChecked ?? false ? 128 : 0));
-            sendLorrevioCommandSet(0x02, 0x07, (byte?)0x05, param0);
+            sendLorrevioCommandSet(0x02, 0x07, 0x05, param0);
 
             Thread.Sleep(1500);
             sendRadioengeCommand(0x02, 0x00);
@@ -239,11 +239,11 @@ namespace AlarmeMesh
 
         private void ctxIntelPGMOn_Click(object sender, RoutedEventArgs e)
         {
-            sendIntelbrasCommand(0x09, (byte?)0x01, (byte?)ContextMenuItemNumber);
+            sendIntelbrasCommand(0x09, 0x01, (byte?)ContextMenuItemNumber);
         }
         private void ctxIntelPGMOff_Click(object sender, RoutedEventArgs e)
         {
-            sendIntelbrasCommand(0x09, (byte?)0x00, (byte?)ContextMenuItemNumber);
+            sendIntelbrasCommand(0x09, 0x00, (byte?)ContextMenuItemNumber);
         }
         private void btnRadioengeReadPGM_Click(object sender, RoutedEventArgs e)
         {
@@ -256,13 +256,13 @@ namespace AlarmeMesh
         {
             if (!lorrevioVerificaSenha())
                 return;
-            sendLorrevioCommandSet(0x0A, 0x01, (byte?)0x01, (byte?)ContextMenuItemNumber);
+            sendLorrevioCommandSet(0x0A, 0x01, 0x01, (byte?)ContextMenuItemNumber);
         }
         private void ctxRadioengePGMOff_Click(object sender, RoutedEventArgs e)
         {
             if (!lorrevioVerificaSenha())
                 return;
-            sendLorrevioCommandSet(0x0A, 0x01, (byte?)0x00, (byte?)ContextMenuItemNumber);
+            sendLorrevioCommandSet(0x0A, 0x01, 0x00, (byte?)ContextMenuItemNumber);
         }
         private void ctxParadoxPGMOn_Click(object sender, RoutedEventArgs e)
         {
@@ -350,8 +350,8 @@ namespace AlarmeMesh
         public static byte[] CmdCabecalhoRadioenge(int tampayload)
         {
             byte[] vbuf = new byte[tampayload + 2];
-            vbuf[0] = (byte)0xE4;
-            vbuf[1] = (byte)4;
+            vbuf[0] = 0xE4;
+            vbuf[1] = 4;
             return vbuf;
         }
 
@@ -364,7 +364,7 @@ namespace AlarmeMesh
 
             for (j = 0; j < tam; j++)
             {
-                crc ^= (int)(inbuf[j] & 0xff);
+                crc ^= inbuf[j] & 0xff;
                 for (i = 0; i < 8; i++)
                 {
                     carry = crc;
@@ -417,7 +417,7 @@ namespace AlarmeMesh
 
                 LAWBuffer = new byte[msgBody.Count + 2];
                 LAWBuffer[0] = 0xE4;
-                LAWBuffer[1] = (byte)4;
+                LAWBuffer[1] = 4;
 
                 LAWBuffer = CmdCabecalhoRadioenge(msgBody.Count);
                 Array.Copy(msgBody.ToArray(), 0, LAWBuffer, 2, msgBody.Count);

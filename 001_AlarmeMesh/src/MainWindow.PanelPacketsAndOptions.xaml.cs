@@ -83,11 +83,11 @@ namespace AlarmeMesh
                 {
                     int n = ((param1 ?? 0) - 1);
                     if (param1 != null) list.Add((byte)n);
-                    if (param0 != null) list.Add((byte)(param0 ?? 0));
+                    if (param0 != null) list.Add(param0 ?? 0);
                     if ((param0 ?? 0) == 1)
                     {
-                        list.Add((byte)0);
-                        list.Add((byte)0);
+                        list.Add(0);
+                        list.Add(0);
                     }
                 }
 

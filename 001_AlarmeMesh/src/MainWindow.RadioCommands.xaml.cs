@@ -63,13 +63,13 @@ namespace AlarmeMesh
 
 			exclusionInterval.Add(
 				new Tuple<TimeSpan, TimeSpan>(
-				DateTime.Parse(tpAutomExclTime11.Text.ToString()).TimeOfDay,
-				DateTime.Parse(tpAutomExclTime12.Text.ToString()).TimeOfDay));
+				DateTime.Parse(tpAutomExclTime11.Text).TimeOfDay,
+				DateTime.Parse(tpAutomExclTime12.Text).TimeOfDay));
 
 			exclusionInterval.Add(
 				new Tuple<TimeSpan, TimeSpan>(
-				DateTime.Parse(tpAutomExclTime21.Text.ToString()).TimeOfDay,
-				DateTime.Parse(tpAutomExclTime22.Text.ToString()).TimeOfDay));
+				DateTime.Parse(tpAutomExclTime21.Text).TimeOfDay,
+				DateTime.Parse(tpAutomExclTime22.Text).TimeOfDay));
 
 			com.AutomationSetup(
 				(int)udAutomSecondsInterMessages.Value,
@@ -256,14 +256,14 @@ namespace AlarmeMesh
 				((selectedMasterRadio.E812Enabled ?? false)? 4:0)
 			);
 			pt.body[pos++] = switch1;
-			pt.body[pos++] = (byte)0; // este byte representa os switches que estão restantes. por enquanto estão todos off de fabrica
+			pt.body[pos++] = 0; // este byte representa os switches que estão restantes. por enquanto estão todos off de fabrica
 			pt.body[pos++] = selectedMasterRadio.byteSerialNumber0;
 			pt.body[pos++] = selectedMasterRadio.byteSerialNumber1;
 			pt.body[pos++] = selectedMasterRadio.byteSerialNumber2;
 			pt.body[pos++] = selectedMasterRadio.byteSerialNumber3;
 			pt.body[pos++] = (byte)selectedMasterRadio.Protocol;
 			pt.body[pos++] = (byte)selectedMasterRadio.KeepAliveVersion;
-			pt.body[pos++] = (byte)(3 - (ushort)(cbxSerialSpeed.SelectedIndex));
+			pt.body[pos++] = (byte)(3 - cbxSerialSpeed.SelectedIndex);
 			pt.body[pos++] = (byte)(cbxBaudRate.SelectedIndex);
 			//controle de aceleração
 			pt.body[pos++] = 0;

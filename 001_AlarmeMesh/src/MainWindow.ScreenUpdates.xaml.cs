@@ -145,7 +145,7 @@ namespace AlarmeMesh {
 
         void UpdateScreen(int radioID) {
             if (radioID == 0) {
-                updateMasterRadioInfo(((MasterRadio)selectedMasterRadio));
+                updateMasterRadioInfo(selectedMasterRadio);
             } else {
                 Radio radio;
                 lock (Utils._locker) {

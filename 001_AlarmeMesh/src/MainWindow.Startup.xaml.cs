@@ -128,7 +128,7 @@ namespace AlarmeMesh
                         2048, "yyyy", RollFileExistsBehavior.Increment, RollInterval.Month, new CSVFormatter(), 48, true);
 
                     var OSEL1 = new ObservableEventListener();
-                    OSEL1.EnableEvents(AppEventSource.Log, EventLevel.Warning, (EventKeywords)1);
+                    OSEL1.EnableEvents(AppEventSource.Log, EventLevel.Warning, AppEventSource.Keywords.Communication);
 
 
                     var rollingFlatFile = RollingFlatFileLog.LogToRollingFlatFile(OSEL1, systemSettings.LogFileSettingsCli.LogFileNameMesh,
@@ -151,7 +151,7 @@ namespace AlarmeMesh
                     LoginForm.cbxServer.ItemsSource = systemSettings.ServerInfoCollection;
                     dialogResult = LoginForm.ShowDialog();
 
-                    smallMesh = (LoginForm.chbSmallMesh.IsChecked == true) ? true : false;
+                    smallMesh = LoginForm.chbSmallMesh.IsChecked == true;
 
                     while (!dbOK && dialogResult != false)
                     {
