@@ -339,10 +339,9 @@ namespace AlarmeMesh
         
         private static byte RetornaByteSenhaRadioenge(int nbyte, string senha)
         {
-            String vstr = senha;
-            int vpos = (nbyte) * 2;
-            if (vstr.Length >= vpos)
-                return Convert.ToByte(vstr.Substring(vpos - 2, 2), 16);
+            int vpos = nbyte * 2;
+            if (senha.Length >= vpos)
+                return Convert.ToByte(senha.Substring(vpos - 2, 2), 16);
             return 0;
         }
         
@@ -382,7 +381,6 @@ namespace AlarmeMesh
                 selectedRadio.LorrevioCentral.Password = txbLorrevioPassword.Text; // Codec reads zones 65-128 with it
                 byte[] LAWBuffer;
                 List<byte> msgBody = new List<byte>();
-                byte[] buf = new byte[0];
                 msgBody.Add(command);
                 msgBody.Add(subcommand);
                 msgBody.Add(0x00);

@@ -39,7 +39,6 @@ namespace AlarmeMesh
                 selectedRadio.LorrevioCentral.Password = txbLorrevioPassword.Text; // Codec reads zones 65-128 with it
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
                 list.Add(command);
                 list.Add(subcommand);
@@ -193,7 +192,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
                 list.Add(0x5f);
                 list.Add(0x20);
@@ -242,7 +240,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
 
                 list.Add(0x50);
@@ -278,7 +275,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
                 list.Add(0x40);
                 list.Add(0x00);
@@ -320,7 +316,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
 
                 list.Add(0x02);
@@ -346,7 +341,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
 
                 list.Add(0x00); //Tamanho a ser atualizado
@@ -358,11 +352,10 @@ namespace AlarmeMesh
                         list.Add(0x00);
                     list[0] = 26; //tamanho
 
-                    byte a = param2 ?? 0;
-                    int b = a;
+                    byte sectors = param2 ?? 0;
                     for (int i = 0; i < 6; i++)
                     {
-                        if ((b & (1 << i)) != 0)
+                        if ((sectors & (1 << i)) != 0)
                         {
                             list[3 + (i * 2)] = (byte)(param1 ?? 0);
                             list[15 + (i * 2)] = (byte)(param0 ?? 0);
@@ -430,7 +423,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
 
                 list.Add(0x05);
@@ -481,7 +473,6 @@ namespace AlarmeMesh
             {
                 byte[] command_pkt;
                 List<byte> list = new List<byte>();
-                byte[] parameters = new byte[0];
 
                 list.Add(0x07); //Tamanho a ser atualizado
                 list.Add(command);   // Qualquer Comando SET
@@ -568,20 +559,20 @@ namespace AlarmeMesh
                     if (item == tabMeshNet)
                     {
 
-                        foreach (object item2 in tabControlMesh.Items)
+                        foreach (object meshItem in tabControlMesh.Items)
                         {
-                            if (item2 is TabItem && ((TabItem)item2).IsSelected)
+                            if (meshItem is TabItem && ((TabItem)meshItem).IsSelected)
                             {
-                                if (item2 == tabMeshDetails) { url = "#tabMeshDetails"; continue; }
-                                if (item2 == tabDiagnostic) { url = "#tabDiagnostic"; continue; }
-                                if (item2 == tabHistory) { url = "#tabHistory"; continue; }
-                                if (item2 == tabIntelbras) { url = "#tabIntelbras"; continue; }
-                                if (item2 == tabParadox) { url = "#tabParadox"; continue; }
-                                if (item2 == tabJFL) { url = "#tabJFL"; continue; }
-                                if (item2 == tabCompatec) { url = "#tabCompatec"; continue; }
-                                if (item2 == tabLorrevio) { url = "#tabLorrevio"; continue; }
-                                if (item2 == tabPartition) { url = "#tabPartition"; continue; }
-                                if (item2 == tabPGM) { url = "#tabPGM"; continue; }
+                                if (meshItem == tabMeshDetails) { url = "#tabMeshDetails"; continue; }
+                                if (meshItem == tabDiagnostic) { url = "#tabDiagnostic"; continue; }
+                                if (meshItem == tabHistory) { url = "#tabHistory"; continue; }
+                                if (meshItem == tabIntelbras) { url = "#tabIntelbras"; continue; }
+                                if (meshItem == tabParadox) { url = "#tabParadox"; continue; }
+                                if (meshItem == tabJFL) { url = "#tabJFL"; continue; }
+                                if (meshItem == tabCompatec) { url = "#tabCompatec"; continue; }
+                                if (meshItem == tabLorrevio) { url = "#tabLorrevio"; continue; }
+                                if (meshItem == tabPartition) { url = "#tabPartition"; continue; }
+                                if (meshItem == tabPGM) { url = "#tabPGM"; continue; }
 
                             }
                         }
@@ -708,9 +699,9 @@ namespace AlarmeMesh
                     bool commit = false;
                     if (Math.Abs(r.Lat ?? 0) > 1000)
                     {
-                        var r1 = Math.Abs(r.Lat ?? 0);
+                        var absLat = Math.Abs(r.Lat ?? 0);
                         double i = 10;
-                        while ((r1 / i) > 1)
+                        while ((absLat / i) > 1)
                         {
                             i *= 10;
                         }
@@ -719,9 +710,9 @@ namespace AlarmeMesh
                     }
                     if (Math.Abs(r.Lon ?? 0) > 1000)
                     {
-                        var r1 = Math.Abs(r.Lon ?? 0);
+                        var absLon = Math.Abs(r.Lon ?? 0);
                         double i = 10;
-                        while ((r1 / i) > 1)
+                        while ((absLon / i) > 1)
                         {
                             i *= 10;
                         }

@@ -120,18 +120,18 @@ namespace AlarmeMesh
 
                 try
                 {
-                    var OSEL = new ObservableEventListener();
-                    OSEL.EnableEvents(AppEventSource.Log, EventLevel.Warning, (EventKeywords)126);
+                    var appListener = new ObservableEventListener();
+                    appListener.EnableEvents(AppEventSource.Log, EventLevel.Warning, (EventKeywords)126);
 
 
-                    var rollingFlat = RollingFlatFileLog.LogToRollingFlatFile(OSEL, systemSettings.LogFileSettingsCli.LogFileNameApp,
+                    var rollingFlat = RollingFlatFileLog.LogToRollingFlatFile(appListener, systemSettings.LogFileSettingsCli.LogFileNameApp,
                         2048, "yyyy", RollFileExistsBehavior.Increment, RollInterval.Month, new CSVFormatter(), 48, true);
 
-                    var OSEL1 = new ObservableEventListener();
-                    OSEL1.EnableEvents(AppEventSource.Log, EventLevel.Warning, AppEventSource.Keywords.Communication);
+                    var meshListener = new ObservableEventListener();
+                    meshListener.EnableEvents(AppEventSource.Log, EventLevel.Warning, AppEventSource.Keywords.Communication);
 
 
-                    var rollingFlatFile = RollingFlatFileLog.LogToRollingFlatFile(OSEL1, systemSettings.LogFileSettingsCli.LogFileNameMesh,
+                    var rollingFlatFile = RollingFlatFileLog.LogToRollingFlatFile(meshListener, systemSettings.LogFileSettingsCli.LogFileNameMesh,
                         1024 * 1024, "yyyy", RollFileExistsBehavior.Increment, RollInterval.Week, new MeshFormatter(), 0, true);
 
                 }
@@ -571,11 +571,11 @@ namespace AlarmeMesh
                 if (com.automation.InterMessageInterval < 45000)
                     com.automation.InterMessageInterval = 45000;
 
-                List<Tuple<TimeSpan, TimeSpan>> p = new List<Tuple<TimeSpan, TimeSpan>>();
-                p.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("06:00").TimeOfDay, DateTime.Parse("12:00").TimeOfDay));
-                p.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("12:01").TimeOfDay, DateTime.Parse("23:59").TimeOfDay));
+                List<Tuple<TimeSpan, TimeSpan>> defaultExceptions = new List<Tuple<TimeSpan, TimeSpan>>();
+                defaultExceptions.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("06:00").TimeOfDay, DateTime.Parse("12:00").TimeOfDay));
+                defaultExceptions.Add(new Tuple<TimeSpan, TimeSpan>(DateTime.Parse("12:01").TimeOfDay, DateTime.Parse("23:59").TimeOfDay));
 
-                com.automation.exceptionList = com.automation.exceptionList ?? p;
+                com.automation.exceptionList = com.automation.exceptionList ?? defaultExceptions;
 
                 udAutomSecondsInterMessages.Value = com.automation.InterMessageInterval;
                 chbAutomRSSI.IsChecked = com.automation.RSSI;
