@@ -419,7 +419,7 @@ namespace AlarmeMesh
                     }
                     else
                     {
-                        statusBar[12] = AlarmeMesh.Properties.Resources.StatusBarReconnectIn + (int)(30 - (DateTime.Now - com.disconnectedSince).TotalSeconds) + "s";
+                        statusBar[12] = AlarmeMesh.Properties.Resources.StatusBarReconnectIn + (int)(disconnectedTimeBeforeTryingToReconnect - (DateTime.Now - com.disconnectedSince).TotalSeconds) + "s";
                     }
 
                 }
