@@ -1,6 +1,0 @@
-namespace Common.CommunicationEngServerCloud
-{
-    public partial class ConnectionCloud
-    {
-    }
-}
