@@ -205,7 +205,7 @@ namespace Common
         }
 
         /// <summary>Signs in to the cloud: POSTs e-mail and password as JSON to CloudTokenUrl and returns the answer (JSON with idToken).</summary>
-        public static string GetFireseTokenApi(string email, string password)
+        public static string GetFirebaseTokenApi(string email, string password)
         {
             var body = new JObject { ["email"] = email, ["password"] = password, ["returnSecureToken"] = true };
             using (var client = new HttpClient())

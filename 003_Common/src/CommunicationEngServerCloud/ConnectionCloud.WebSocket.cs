@@ -44,7 +44,7 @@ namespace Common.CommunicationEngServerCloud
                 AppEventSource.Log.ServerCommunication("CommunicationEngineServerCloud - StartClient() email: "+email);
                 if (numDelayGetToken > 1)
                 {
-                    String _rawJson = UtilsServer.GetFireseTokenApi(email, password);
+                    String _rawJson = UtilsServer.GetFirebaseTokenApi(email, password);
                     dynamic _tokObj = JObject.Parse(_rawJson);
                     idtoken = (string)_tokObj.idToken;
                 }
