@@ -161,9 +161,7 @@ namespace Common.Communication
 
                 byte ch2 = packet[40];
 
-                bool sumoucheckSumresult = checkSum == ch2;
-
-                return sumoucheckSumresult;
+                return checkSum == ch2;
             }
             catch
             {
@@ -600,14 +598,14 @@ namespace Common.Communication
                         // unknown zones are ignored.
                         if (newEvent.EventCode == "E886")
                         {
-                            Radio r = master.Radios.FirstOrDefault(x => (int)x.RadioID == (int)newEvent.Zone);
+                            Radio r = master.Radios.FirstOrDefault(x => (int)x.RadioID == newEvent.Zone);
                             if (r != null)
                                 r.lastE886 = DateTime.Now;
                         }
 
                         if (newEvent.EventCode == "E882")
                         {
-                            Radio r = master.Radios.FirstOrDefault(x => (int)x.RadioID == (int)newEvent.Zone);
+                            Radio r = master.Radios.FirstOrDefault(x => (int)x.RadioID == newEvent.Zone);
                             if (r != null)
                                 r.lastE882 = DateTime.Now;
                         }
@@ -744,7 +742,7 @@ namespace Common.Communication
                             rssi.RSSIGo = msg[5];
                             rssi.RSSIBack = msg[6];
                             if(msg.Length > 15)
-                                rssi.ResponseTime = new TimeSpan(0, 0, 0, 0, Convert.ToInt32((msg[14] << 0 | msg[13] << 8)));
+                                rssi.ResponseTime = new TimeSpan(0, 0, 0, 0, (msg[14] << 0 | msg[13] << 8));
                             rssi.Received = DateTime.Now;
                             // Each reading is appended, so baseRadio.RSSI keeps a history rather
                             // than only the last value.
@@ -1045,7 +1043,7 @@ namespace Common.Communication
                                 ((MasterRadio)baseRadio).PeriodicTest = (uint)getIntFromBytesRev(ref msg, 20);
                                 if (((MasterRadio)baseRadio).PeriodicTest > 999)
                                     ((MasterRadio)baseRadio).PeriodicTest = 999;
-                                ((MasterRadio)baseRadio).CommandEvent = (uint)msg[13];
+                                ((MasterRadio)baseRadio).CommandEvent = msg[13];
                                 if (((MasterRadio)baseRadio).CommandEvent > 2)
                                     ((MasterRadio)baseRadio).CommandEvent = 2;
                                 // KeepAliveVersion depends on the firmware byte. For 0x6B it is
@@ -1101,7 +1099,7 @@ namespace Common.Communication
                             baseRadio.byteSerialNumber1 = msg[6];
                             baseRadio.byteSerialNumber2 = msg[7];
                             baseRadio.byteSerialNumber3 = msg[8];
-                            baseRadio.MemoryBank = (UInt32)msg[18];
+                            baseRadio.MemoryBank = msg[18];
                             baseRadio.LastRead = DateTime.Now;
 
                             // Master read results are logged as one semicolon-separated line.
@@ -1564,10 +1562,10 @@ namespace Common.Communication
                             {
                                 // Zone status reply: four flags per zone are collected first, then
                                 // turned into statuses in a second loop.
-                                bool[] triggered = new bool[128];
-                                bool[] on = new bool[128];
-                                bool[] status1 = new bool[128];
-                                bool[] status0 = new bool[128];
+                                bool[] zonesBypassed = new bool[128];
+                                bool[] zonesOpen = new bool[128];
+                                bool[] zonesActivated = new bool[128];
+                                bool[] zonesTriggered = new bool[128];
 
                                 string name = "";
 
@@ -1638,8 +1636,8 @@ namespace Common.Communication
                                 }
 
                                 // Each data byte holds two zones: bits 0 to 3 belong to zone
-                                // 2i+offset and bits 4 to 7 to the next one, in the order status0,
-                                // triggered, on, status1. Zones at or past numzones are skipped.
+                                // 2i+offset and bits 4 to 7 to the next one, in the order triggered,
+                                // bypassed, open, activated. Zones at or past numzones are skipped.
                                 for (int i = 0; i < numreceived; i++)
                                 {
                                     int cur = 9 + i;
@@ -1651,10 +1649,10 @@ namespace Common.Communication
                                             break;
                                         if ((tmpVar & (1 << j)) != 0)
                                         {
-                                            if(j == 0) status0[(i * 2) + offset] = true;
-                                            if(j == 1) triggered[(i * 2) + offset] = true;
-                                            if(j == 2) on[(i * 2) + offset] = true;
-                                            if(j == 3) status1[(i * 2) + offset] = true;
+                                            if(j == 0) zonesTriggered[(i * 2) + offset] = true;
+                                            if(j == 1) zonesBypassed[(i * 2) + offset] = true;
+                                            if(j == 2) zonesOpen[(i * 2) + offset] = true;
+                                            if(j == 3) zonesActivated[(i * 2) + offset] = true;
                                         }
                                     }
                                     for (int j = 4; j < 8; j++)
@@ -1663,34 +1661,34 @@ namespace Common.Communication
                                             break;
                                         if ((tmpVar & (1 << j)) != 0)
                                         {
-                                            if (j == 4) status0[(i * 2) + offset + 1] = true;
-                                            if (j == 5) triggered[(i * 2) + offset + 1] = true;
-                                            if (j == 6) on[(i * 2) + offset + 1] = true;
-                                            if (j == 7) status1[(i * 2) + offset + 1] = true;
+                                            if (j == 4) zonesTriggered[(i * 2) + offset + 1] = true;
+                                            if (j == 5) zonesBypassed[(i * 2) + offset + 1] = true;
+                                            if (j == 6) zonesOpen[(i * 2) + offset + 1] = true;
+                                            if (j == 7) zonesActivated[(i * 2) + offset + 1] = true;
                                         }
                                     }
                                 }
 
-                                // status1 clear means NotReaded. Otherwise on picks the Opened or
-                                // Closed family: status0 alone gives Triggered, the triggered flag
+                                // activated clear means NotReaded. Otherwise open picks the Opened or
+                                // Closed family: triggered alone gives Triggered, bypassed
                                 // alone gives Bypassed, and both give TriggByp. Example: byte 0x9D
                                 // at i = 0 makes zone 0 OpenedTriggered (bits 0, 2, 3) and zone 1
                                 // ClosedTriggered (bits 4, 7).
                                 for(int i = offset; i < numzones; i++)
                                 {
-                                    if(status1[i] == true)
+                                    if(zonesActivated[i] == true)
                                     {
-                                        if (on[i] == true)
+                                        if (zonesOpen[i] == true)
                                         {
-                                            if (status0[i] == true && triggered[i] == false)
+                                            if (zonesTriggered[i] == true && zonesBypassed[i] == false)
                                             {
                                                 radio.LorrevioCentral.Zones[i].Status = ZoneStatus.OpenedTriggered;
                                             }
-                                            else if (triggered[i] == true && status0[i] == false)
+                                            else if (zonesBypassed[i] == true && zonesTriggered[i] == false)
                                             {
                                                 radio.LorrevioCentral.Zones[i].Status = ZoneStatus.OpenedBypassed; 
                                             }
-                                            else if (triggered[i] == true && status0[i] == true)
+                                            else if (zonesBypassed[i] == true && zonesTriggered[i] == true)
                                             {
                                                 radio.LorrevioCentral.Zones[i].Status = ZoneStatus.OpenedTriggByp; 
                                             }
@@ -1701,15 +1699,15 @@ namespace Common.Communication
                                         }
                                         else
                                         {
-                                            if (status0[i] == true && triggered[i] == false)
+                                            if (zonesTriggered[i] == true && zonesBypassed[i] == false)
                                             {
                                                  radio.LorrevioCentral.Zones[i].Status = ZoneStatus.ClosedTriggered;
                                             }
-                                            else if (triggered[i] == true && status0[i] == false)
+                                            else if (zonesBypassed[i] == true && zonesTriggered[i] == false)
                                             {
                                                 radio.LorrevioCentral.Zones[i].Status = ZoneStatus.ClosedBypassed;
                                             }
-                                            else if (triggered[i] == true && status0[i] == true)
+                                            else if (zonesBypassed[i] == true && zonesTriggered[i] == true)
                                             {
                                                 radio.LorrevioCentral.Zones[i].Status = ZoneStatus.ClosedTriggByp;
                                             }
@@ -1833,54 +1831,54 @@ namespace Common.Communication
                                 // status gives OnSleep, bit 2 OnStay, and neither gives On. Bit 4
                                 // selects the Triggered variant, also for Off. Example: status
                                 // 0x05 with companion 0 gives OnStay.
-                                byte b1 = msg[21];
-                                byte ba1 = msg[22];
+                                byte status1 = msg[21];
+                                byte companion1 = msg[22];
 
-                                byte b2 = msg[25];
-                                byte ba2 = msg[26];
+                                byte status2 = msg[25];
+                                byte companion2 = msg[26];
 
                                 for (int i = 0; i < 2; i++)
                                 {
-                                    byte tmp;
-                                    byte tmpa;
+                                    byte status;
+                                    byte companion;
                                     if (i == 0)
                                     {
-                                        tmp = b1;
-                                        tmpa = ba1;
+                                        status = status1;
+                                        companion = companion1;
                                     }
                                     else
                                     {
-                                        tmp = b2;
-                                        tmpa = ba2;
+                                        status = status2;
+                                        companion = companion2;
                                     }
 
-                                    if ((tmp & 0x01) != 0)
+                                    if ((status & 0x01) != 0)
                                     {
-                                        if ((tmpa & 0x01) == 1)
+                                        if ((companion & 0x01) == 1)
                                         {
-                                            if ((tmp & 0x10) == 0)
+                                            if ((status & 0x10) == 0)
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnWaitExit;
                                             else
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnWaitExitTriggered;
 
                                         }
-                                        else if ((tmp & 0x02) != 0)
+                                        else if ((status & 0x02) != 0)
                                         {
-                                            if ((tmp & 0x10) == 0)
+                                            if ((status & 0x10) == 0)
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnSleep;
                                             else
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnSleepTriggered;
                                         }
-                                        else if ((tmp & 0x04) != 0)
+                                        else if ((status & 0x04) != 0)
                                         {
-                                            if ((tmp & 0x10) == 0)
+                                            if ((status & 0x10) == 0)
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnStay;
                                             else
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnStayTriggered;
                                         }
                                         else
                                         {
-                                            if ((tmp & 0x10) == 0)
+                                            if ((status & 0x10) == 0)
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.On;
                                             else
                                                 radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OnTriggered;
@@ -1888,7 +1886,7 @@ namespace Common.Communication
                                     }
                                     else
                                     {
-                                        if ((tmp & 0x10) == 0)
+                                        if ((status & 0x10) == 0)
                                             radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.Off;
                                         else
                                             radio.ParadoxCentral.Partitions[i].Status = PartitionStatus.OffTriggered;
@@ -2150,8 +2148,8 @@ namespace Common.Communication
                                 // and those at or beyond model byte 2 become NotReaded. Partition
                                 // 16 is read from bit 0 of byte 8 only when model byte 5 is
                                 // nonzero.
-                                int numpartitiones = (int)radio.JFLCentral.JFLModelo[2];
-                                int numparticoestecladorlcd = (int)radio.JFLCentral.JFLModelo[5];
+                                int numpartitiones = radio.JFLCentral.JFLModelo[2];
+                                int numparticoestecladorlcd = radio.JFLCentral.JFLModelo[5];
 
                                 for (int i = 0; i < 8; i++)
                                 {
@@ -2192,13 +2190,13 @@ namespace Common.Communication
                                 // exceeded.
                                 radio.JFLCentral.LastMessage = Resources.JFLReturnZonasAbertasGet;
 
-                                int num = (int)radio.JFLCentral.JFLModelo[4];
+                                int num = radio.JFLCentral.JFLModelo[4];
 
                                 radio.JFLCentral.JFLZonesOpen = new bool[99];
 
 
                                 //NUMERO DE NOS RECEBIDOS * 8 
-                                for(int i = (int)msg[4], h = 0; h < i; h++)
+                                for(int i = msg[4], h = 0; h < i; h++)
                                 {
                                     for(int k = 0; k < 8; k++)
                                     {
@@ -2235,7 +2233,7 @@ namespace Common.Communication
                             {
                                 radio.JFLCentral.LastMessage = Resources.JFLReturnZonasGet;
 
-                                int num = (int)radio.JFLCentral.JFLModelo[4];
+                                int num = radio.JFLCentral.JFLModelo[4];
 
                                 // Zone status: msg[4] - 3 bitmap bytes from byte 6 hold triggered
                                 // flags. Zones at or past model byte 4 are NotReaded; the others
@@ -2244,7 +2242,7 @@ namespace Common.Communication
                                 bool[] triggered = new bool[99];
                                 
                                 //NUM - ACK - OPEN
-                                for (int i = (int)msg[4], h = 0; h < i - 3; h++)
+                                for (int i = msg[4], h = 0; h < i - 3; h++)
                                 {
                                     for (int k = 0; k < 8; k++)
                                     {
@@ -2295,7 +2293,7 @@ namespace Common.Communication
 
                                 // PGMs: bytes 6 and 7 give PGMs 0 to 15, one bit each, and those
                                 // at or beyond model byte 3 become NotReaded.
-                                int numpgm = (int)radio.JFLCentral.JFLModelo[3];
+                                int numpgm = radio.JFLCentral.JFLModelo[3];
                                 radio.JFLCentral.LastMessage = Resources.JFLReturnPgmGet;
 
                                 for (int i = 0; i < 8; i++)
@@ -2488,7 +2486,7 @@ namespace Common.Communication
                                 radio.CompatecCentral.LastMessage = Resources.CompatecReturnInfoGet;
                                 // The version text pads each number to two digits, so bytes 7 and
                                 // 3 give FW-07 and HW-03.
-                                radio.CompatecCentral.CompatecHwFwInfo = " Versão:  FW-" + string.Format("{0:00}", (int)msg[6]) + "  -  HW-" +  string.Format("{0:00}", (int)msg[7]);
+                                radio.CompatecCentral.CompatecHwFwInfo = " Versão:  FW-" + string.Format("{0:00}", msg[6]) + "  -  HW-" +  string.Format("{0:00}", msg[7]);
 
                                 return (Int32)radioID;
                             }                                            
@@ -2544,12 +2542,12 @@ namespace Common.Communication
                                 // = 3 with bytes 0x03 0x00 0x05 0x01 XOR to 0x07, so byte 8 must
                                 // be 0xF8.
                                 byte checksum = 0x00;
-                                byte checksum_received = (byte)msg[5 + msg[4]];
+                                byte checksum_received = msg[5 + msg[4]];
                                 byte count = msg[4];
 
                                 for (int i = 0; i <= count; i++)
                                 {
-                                    checksum ^= (byte)msg[i + 4];
+                                    checksum ^= msg[i + 4];
                                 }
 
                                 checksum = (byte)(0xff - checksum);
@@ -2569,7 +2567,7 @@ namespace Common.Communication
                                         
                                         for (int i = 0; i < 4; i++)
                                         {
-                                            if ((byte)((msg[7] >> i) & 0x01) > 0)
+                                            if (((msg[7] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.Partitions[i].Status = PartitionStatus.On;
                                             }
@@ -2590,7 +2588,7 @@ namespace Common.Communication
                                         {
                                             for (int j = 7; j < 15; j++)
                                             {
-                                                if ((byte)((msg[j] >> i) & 0x01) > 0)
+                                                if (((msg[j] >> i) & 0x01) > 0)
                                                 {
                                                     radio.IntelbrasCentral.Zones[i + ((j-7) * 8)].Status = ZoneStatus.Triggered;
                                                 }
@@ -2610,7 +2608,7 @@ namespace Common.Communication
                                         {
                                             for (int j = 7; j < 15; j++)
                                             {
-                                                if ((byte)((msg[j] >> i) & 0x01) > 0)
+                                                if (((msg[j] >> i) & 0x01) > 0)
                                                 {
                                                     radio.IntelbrasCentral.Zones[i + ((j - 7) * 8)].Status = ZoneStatus.Opened;
                                                 }
@@ -2632,7 +2630,7 @@ namespace Common.Communication
                                         {
                                             if (msg[7] < 8 && i < 3)
                                             {
-                                                if ((byte)((msg[7] >> i) & 0x01) > 0)
+                                                if (((msg[7] >> i) & 0x01) > 0)
                                                 {
                                                     radio.IntelbrasCentral.PGMs[i].Status = PGMStatus.On;
                                                 }
@@ -2641,7 +2639,7 @@ namespace Common.Communication
                                                     radio.IntelbrasCentral.PGMs[i].Status = PGMStatus.Off;
                                                 }
                                             }
-                                            if ((byte)((msg[8] >> i) & 0x01) > 0)
+                                            if (((msg[8] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.PGMs[i + 3].Status = PGMStatus.On;
                                             }
@@ -2649,7 +2647,7 @@ namespace Common.Communication
                                             {
                                                 radio.IntelbrasCentral.PGMs[i + 3].Status = PGMStatus.Off;
                                             }
-                                            if ((byte)((msg[9] >> i) & 0x01) > 0)
+                                            if (((msg[9] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.PGMs[i + 11].Status = PGMStatus.On;
                                             }

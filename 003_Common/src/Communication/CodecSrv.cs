@@ -94,9 +94,7 @@ namespace Common.Communication
 
                 byte paradoxPacketChecksum = packet[40];
 
-                bool isOk = calculatedChecksum == paradoxPacketChecksum;
-
-                return isOk;
+                return calculatedChecksum == paradoxPacketChecksum;
             }
             catch
             {
@@ -149,7 +147,6 @@ namespace Common.Communication
             {
                 byte[] radio_cmd;
                 List<byte> cmdlist = new List<byte>();
-                byte[] crcArr = new byte[0];
 
                 cmdlist.Add(command);
                 cmdlist.Add(subcommand);
@@ -189,10 +186,6 @@ namespace Common.Communication
                 cmdlist.Add((byte)(crcret & 0xFF));
                 cmdlist.Add((byte)((crcret >> 8) & 0xFF));
 
-                radio_cmd = new byte[cmdlist.Count + 2];
-                radio_cmd[0] = (byte)228;
-                radio_cmd[1] = (byte)4;
-
                 radio_cmd = CmdCabecalhoLorrevio(cmdlist.Count);
 
                 Array.Copy(cmdlist.ToArray(), 0, radio_cmd, 2, cmdlist.Count);
@@ -218,7 +211,6 @@ namespace Common.Communication
             {
                 byte[] radio_cmd;
                 List<byte> cmdlist = new List<byte>();
-                byte[] crcArr = new byte[0];
 
                 cmdlist.Add(134);
                 cmdlist.Add(1);
@@ -242,10 +234,6 @@ namespace Common.Communication
                 crcret = CalculaLorrevioCRC(cmdlist.ToArray(), cmdlist.Count);
                 cmdlist.Add((byte)(crcret & 0xFF));
                 cmdlist.Add((byte)((crcret >> 8) & 0xFF));
-
-                radio_cmd = new byte[cmdlist.Count + 2];
-                radio_cmd[0] = (byte)228;
-                radio_cmd[1] = (byte)4;
 
                 radio_cmd = CmdCabecalhoLorrevio(cmdlist.Count);
 
@@ -342,7 +330,7 @@ namespace Common.Communication
                 else if ((subarray.Length >= 5) && ((subarray[2] == LorrevioProtocol.HavePGM.body[0]) || (subarray[2] == LorrevioProtocol.ResetPGM.body[0]) || (subarray[2] == LorrevioProtocol.ReadAllInput.body[0])
                           || (subarray[2] == LorrevioProtocol.ReadAllRelay.body[0]) || (subarray[2] == LorrevioProtocol.InputStatus.body[0]) || (subarray[2] == LorrevioProtocol.RelayStatus.body[0]) || (subarray[2] == LorrevioProtocol.WriteAllInput.body[0]) || (subarray[2] == LorrevioProtocol.WriteAllRelay.body[0])))
                 {
-                    if ((ulong)LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0x81C3) == (ulong)(subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8)))
+                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0x81C3) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
                     {
                         start += subarray.Length;
 
@@ -355,7 +343,7 @@ namespace Common.Communication
                 }
                 else if (subarray.Length >= 5)
                 {
-                    if ((ulong)LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0xC181) == (ulong)(subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8)))
+                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0xC181) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
                     {
                         start += subarray.Length;
 
@@ -427,7 +415,7 @@ namespace Common.Communication
                         Event newEvent = new Event(msg, master);
                         decodedMessage = newEvent.ToString();
 
-                        if (newEvent.IsLorrevioEvent && master.Radios.Count(x => (long)x.RadioID == newEvent.Zone) == 0)
+                        if (newEvent.IsLorrevioEvent && master.Radios.Count(x => x.RadioID == newEvent.Zone) == 0)
                         {
                             if ( newEvent.Zone != 0 && newEvent.Zone < 1000)
                             {
@@ -452,14 +440,14 @@ namespace Common.Communication
                                 }                                
                             }
                         }
-                        if (newEvent.IsLorrevioEvent && master.Radios.Count(x => (long)x.RadioID == newEvent.Zone) > 0)
+                        if (newEvent.IsLorrevioEvent && master.Radios.Count(x => x.RadioID == newEvent.Zone) > 0)
                         {
-                            master.Radios.Where(x => (long)x.RadioID == newEvent.Zone).First().Account = newEvent.Account;
+                            master.Radios.Where(x => x.RadioID == newEvent.Zone).First().Account = newEvent.Account;
                         }
 
                         if (newEvent.IsLorrevioEvent)
                         {
-                            Radio foundRadio = master.Radios.FirstOrDefault(x => (long)x.RadioID == newEvent.Zone);
+                            Radio foundRadio = master.Radios.FirstOrDefault(x => x.RadioID == newEvent.Zone);
                             if (foundRadio != null)
                             {
                                 foundRadio.LastEventReceivedTime = System.DateTime.Now;
@@ -622,7 +610,7 @@ namespace Common.Communication
                         rssi.RSSIGo = msg[5];
                         rssi.RSSIBack = msg[6];
                         if (msg.Length > 15) // new mesh
-                            rssi.ResponseTime = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(msg[14] | msg[13] << 8));
+                            rssi.ResponseTime = new TimeSpan(0, 0, 0, 0, msg[14] | msg[13] << 8);
                         rssi.Received = DateTime.Now;
                         baseRadio.RSSI.Add(rssi);
                     }
@@ -646,7 +634,7 @@ namespace Common.Communication
                         {
                             var foundRadio = getIntFromBytes(ref msg, k);
                             baseRadio.Route.Add(foundRadio);
-                            if (master.Radios.Count(x => (long)x.RadioID == foundRadio) == 0 && foundRadio != 0)
+                            if (master.Radios.Count(x => x.RadioID == foundRadio) == 0 && foundRadio != 0)
                             {
                                 // Trata roteadores não cadastrados
                                 if (foundRadio > 1023)
@@ -851,7 +839,7 @@ namespace Common.Communication
                         }
 
                         
-                        baseRadio.SuspendWithLowVoltage = Convert.ToBoolean((msg[21] & 1) > 0 ? 1 : 0);        // Log
+                        baseRadio.SuspendWithLowVoltage = (msg[21] & 1) > 0;        // Log
                         baseRadio.Channel = msg[12];
                         if (radioID == 0)
                         {
@@ -1020,7 +1008,7 @@ namespace Common.Communication
                         packageIn = LorrevioProtocol.Lorrevio.name;
                         {
                             if (radio.LorrevioCentral == null) radio.LorrevioCentral = new AlarmCentral();
-                            radio.LorrevioCentral.LastMessageReceived = new DateTime?(DateTime.Now);
+                            radio.LorrevioCentral.LastMessageReceived = DateTime.Now;
                             // Erro de comando
                             if (msg[8] != 0 && msg[5] == 2 && msg[6] == 0)
                             {
@@ -1057,7 +1045,7 @@ namespace Common.Communication
                                 {
                                     radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnParticaoFalhaIndefinida;
                                 }
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             else if (msg[5] == 2 && msg[6] == 7) // Arme / Desarme de partições automático
                             {
@@ -1100,7 +1088,7 @@ namespace Common.Communication
 
                                 UtilsServer.enviaRespPartSetCloud(radio, msg[8], msgRed);
                                 radio.LorrevioCentral.LastMessage = msgRed;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             else if ((msg[8] != 0x00 && msg[5] == 0x01 && (msg[6] == 0x02 || msg[6] == 0x03 || msg[6] == 0x00)) || (msg[5] == 0x01 && msg[6] == 0x04))    // Réplica Desbit
                             {
@@ -1148,7 +1136,7 @@ namespace Common.Communication
                                     radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnZonaFalhaIndefinida;
                                 }
                                 UtilsServer.enviaRespBypassSetCloud(radio, msg, radio.LorrevioCentral.LastMessage);
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             else if ((msg[8] != 0x00 && msg[5] == 0x0A) || (msg[8] == 0x00 && msg[5] == 0x0A && msg[6] == 0x01))    // PGM On / Off
                             {
@@ -1178,7 +1166,7 @@ namespace Common.Communication
                                     radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnPgmFalhaIndefinida;
                                 }
                                 UtilsServer.enviaRespPGMsSetCloud(radio, msg, radio.LorrevioCentral.LastMessage);
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             int size = 3 + msg[7];
                             byte[] checkbyte = new byte[size];
@@ -1194,20 +1182,20 @@ namespace Common.Communication
                             if (crcCalcLow != msg[msg.Length - 4] || crcCalcHigh != msg[msg.Length - 3])
                             {
                                 radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnMessageCrcError;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
 
                             if (msg[5] == 0x02 && msg[6] == 0x00)       // Get All Partitions
                             {
                                 radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnParticaoGetAll;
                                 int numPart = msg[7]; // Número de bytes seguintes
-                                int paniq = 2; // 2 ou 8, dependendo da central
+                                int numPartitions = 2; // 2 ou 8, dependendo da central
 
                                 if (numPart > 5)
-                                    paniq = 8;
+                                    numPartitions = 8;
                                 for (int i = 0; i < 8; i++)
                                 {
-                                    if (i >= paniq)
+                                    if (i >= numPartitions)
                                     {
                                         radio.LorrevioCentral.Partitions[i].Status = PartitionStatus.NotReaded;
                                     }
@@ -1263,7 +1251,7 @@ namespace Common.Communication
                                         }
                                     }
                                 }
-                                UtilsServer.enviaRespPartitionsCloud(radio, paniq);
+                                UtilsServer.enviaRespPartitionsCloud(radio, numPartitions);
 
                             }
                             else if (msg[5] == 0x01 && (msg[6] == 0x02 || msg[6] == 0x03 || msg[6] == 0x00))    // Get All Zones Status
@@ -1430,10 +1418,10 @@ namespace Common.Communication
                                 radio.LorrevioCentral.LastMessage = Resources.LorrevioReturnPGMStatus;
 
                                 int quant = msg[7]; // Número de bytes seguintes
-                                int paniq = 1; // 1 ou 4, dependendo da central
+                                int numPGMs = 1; // 1 ou 4, dependendo da central
                                 if (quant >= 5)
-                                    paniq = 4;
-                                for (int i = 0; i < paniq; i++)
+                                    numPGMs = 4;
+                                for (int i = 0; i < numPGMs; i++)
                                 {
                                     if (msg[9 + i] != 0xFF)
                                     {
@@ -1447,7 +1435,7 @@ namespace Common.Communication
                                         radio.LorrevioCentral.PGMs[i].Status = PGMStatus.NotReaded;
                                     }
                                 }
-                                UtilsServer.enviaRespPGMsCloud(radio, paniq);
+                                UtilsServer.enviaRespPGMsCloud(radio, numPGMs);
                             }
                             else if ((msg[5] == 0x02 && msg[6] == 0x01)) // Arme Stay
                             {
@@ -1484,7 +1472,7 @@ namespace Common.Communication
                         packageIn = LorrevioProtocol.Paradox.name;
 
                         if (radio.ParadoxCentral == null) radio.ParadoxCentral = new AlarmCentral();
-                        radio.ParadoxCentral.LastMessageReceived = new DateTime?(DateTime.Now);
+                        radio.ParadoxCentral.LastMessageReceived = DateTime.Now;
 
                         // SERIAL_LOGIN_OK
                         if (msg[4] == 0x10)
@@ -1498,7 +1486,7 @@ namespace Common.Communication
                             if (!VerifyChecksumParadox(msg))
                             {
                                 radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnFalhaCheckSum;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnPartitionGet;
                             byte val0p = msg[21];
@@ -1566,7 +1554,7 @@ namespace Common.Communication
                             if (!VerifyChecksumParadox(msg))
                             {
                                 radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnFalhaCheckSum;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             radio.ParadoxCentral.ParadoxZonesOpen = new bool[32];
                             for (int i = 0; i < 4; i++)
@@ -1586,7 +1574,7 @@ namespace Common.Communication
                             if (!VerifyChecksumParadox(msg))
                             {
                                 radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnFalhaCheckSum;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnZonasGet;
                             bool[] zonesBypassed = new bool[32];
@@ -1662,7 +1650,7 @@ namespace Common.Communication
                             if (!VerifyChecksumParadox(msg))
                             {
                                 radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnFalhaCheckSum;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             radio.ParadoxCentral.LastMessage = Resources.ParadoxReturnMessageACK;
                             if (msg[6] == 0x04)  // Arm
@@ -1729,13 +1717,13 @@ namespace Common.Communication
                         packageIn = LorrevioProtocol.JFL.name;
 
                         if (radio.JFLCentral == null) radio.JFLCentral = new AlarmCentral();
-                        radio.JFLCentral.LastMessageReceived = new DateTime?(DateTime.Now);
+                        radio.JFLCentral.LastMessageReceived = DateTime.Now;
 
                         
                         if (!VerifyCheckSumJFL(msg))
                         {
                             radio.JFLCentral.LastMessage = Resources.JFLReturnFalhaCheckSum;
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
 
                         if (msg[5] == 0xC0)     // Ack ou erro
@@ -1749,7 +1737,7 @@ namespace Common.Communication
                             else if (msg[6] == 0xAB) radio.JFLCentral.LastMessage = Resources.JFLReturnFuncInexiste;
                             else radio.JFLCentral.LastMessage = Resources.JFLReturnComandoInvalido;
 
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0xCA)    // Get Serial e Modelo
                         {
@@ -1765,13 +1753,13 @@ namespace Common.Communication
                                 radio.JFLCentral.JFLModeloStr = Definitions.JFLModelos[radio.JFLCentral.JFLModelo[0]];
                             else
                                 radio.JFLCentral.JFLModeloStr = Definitions.JFLModelos[0];
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0xC2)    // Get Particoes
                         {
                             radio.JFLCentral.LastMessage = Resources.JFLReturnPartitionGet;        
                             int part = radio.JFLCentral.JFLModelo[2];
-                            int parsar = radio.JFLCentral.JFLModelo[5];
+                            int numparticoestecladorlcd = radio.JFLCentral.JFLModelo[5];
 
                             for (int i = 0; i < 8; i++)
                             {
@@ -1789,7 +1777,7 @@ namespace Common.Communication
                             {
                                 radio.JFLCentral.Partitions[i].Status = PartitionStatus.NotReaded;
                             }
-                            if (parsar > 0)
+                            if (numparticoestecladorlcd > 0)
                             {
                                 if ((msg[8] & 1) > 0)
                                     radio.JFLCentral.Partitions[16].Status = PartitionStatus.On;
@@ -1801,7 +1789,7 @@ namespace Common.Communication
                                 radio.JFLCentral.Partitions[16].Status = PartitionStatus.NotReaded;
                             }
 
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0xC4)    // Get Zonas Abertas
                         {
@@ -1826,7 +1814,7 @@ namespace Common.Communication
                                 }
                             }
 
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0xC5)    // Get Zonas
                         {
@@ -1879,7 +1867,7 @@ namespace Common.Communication
                                     }
                                 }
                             }
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0xC6)    // Get PGM Status
                         {
@@ -1907,7 +1895,7 @@ namespace Common.Communication
                                 radio.JFLCentral.PGMs[i].Status = PGMStatus.NotReaded;                            
                             }
 
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                     }
                     else if (dataType == LorrevioProtocol.Compatec.body[0] && (((msg[5] == 0x41) || (msg[5] == 0x42) || (msg[5] == 0x47) || (msg[5] == 0x48) || (msg[5] == 0x50))))     // Tipo de dado Compatec
@@ -1916,7 +1904,7 @@ namespace Common.Communication
                         packageIn = LorrevioProtocol.Compatec.name;
 
                         if (radio.CompatecCentral == null) radio.CompatecCentral = new AlarmCentral();
-                        radio.CompatecCentral.LastMessageReceived = new DateTime?(DateTime.Now);
+                        radio.CompatecCentral.LastMessageReceived = DateTime.Now;
 
                         if (msg[5] == 0x42)     // Get Zonas
                         {
@@ -2006,25 +1994,25 @@ namespace Common.Communication
                                     else
                                         radio.CompatecCentral.Zones[i + 42].Status = ZoneStatus.LedOff;
                                 }
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                             else
                             {
                                 radio.CompatecCentral.LastMessage = Resources.CompatecReturnMessageACK;
-                                return int.Parse(radioID + "");
+                                return (int)radioID;
                             }
                         }
                         else if (msg[5] == 0x47 && msg[4] == 0x01)  // Arme / Desarme
                         {
                             radio.CompatecCentral.LastMessage = Resources.CompatecReturnMessageACK;
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0x48)  // Get Info
                         {
                             radio.CompatecCentral.LastMessage = Resources.CompatecReturnInfoGet;
-                            radio.CompatecCentral.CompatecHwFwInfo = " Versão:  FW-" + String.Format("{0:00}", (int)msg[6]) + "  -  HW-" + String.Format("{0:00}", (int)msg[7]);
+                            radio.CompatecCentral.CompatecHwFwInfo = " Versão:  FW-" + String.Format("{0:00}", msg[6]) + "  -  HW-" + String.Format("{0:00}", msg[7]);
                             
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                         else if (msg[5] == 0x41)  // Get Partições
                         {
@@ -2059,7 +2047,7 @@ namespace Common.Communication
                                         radio.CompatecCentral.Partitions[i].Status = PartitionStatus.LedOff;
                                 }
                             }
-                            return int.Parse(radioID + "");
+                            return (int)radioID;
                         }
                     }
                     else if (dataType == LorrevioProtocol.Intelbras.body[0] && (msg[3] == 0x01))     // Tipo de dado Intelbras
@@ -2067,7 +2055,7 @@ namespace Common.Communication
                         packageIn = LorrevioProtocol.Intelbras.name;
 
                         if (radio.IntelbrasCentral == null) radio.IntelbrasCentral = new AlarmCentral();
-                        radio.IntelbrasCentral.LastMessageReceived = new DateTime?(DateTime.Now);
+                        radio.IntelbrasCentral.LastMessageReceived = DateTime.Now;
 
                         // Verifica se a mensagem é valida.
                         if (msg[4] == 0xFE)
@@ -2139,7 +2127,7 @@ namespace Common.Communication
                                     radio.IntelbrasCentral.LastMessage = Resources.IntelbrasReturnActivePartitions;
                                     for (int i = 0; i < 4; i++)
                                     {
-                                        if (((byte)(msg[7] >> i) & 0x01) > 0)
+                                        if (((msg[7] >> i) & 0x01) > 0)
                                         {
                                             radio.IntelbrasCentral.Partitions[i].Status = PartitionStatus.On;
                                         }
@@ -2158,7 +2146,7 @@ namespace Common.Communication
                                     {
                                         for (int j = 7; j < 15; j++)
                                         {
-                                            if (((byte)(msg[j] >> i) & 0x01) > 0)
+                                            if (((msg[j] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.Zones[i + ((j - 7) * 8)].Status = ZoneStatus.Triggered;
                                             }
@@ -2178,7 +2166,7 @@ namespace Common.Communication
                                     {
                                         for (int j = 7; j < 15; j++)
                                         {
-                                            if (((byte)(msg[j] >> i) & 0x01) > 0)
+                                            if (((msg[j] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.Zones[i + ((j - 7) * 8)].Status = ZoneStatus.Opened;
                                             }
@@ -2198,7 +2186,7 @@ namespace Common.Communication
                                     {
                                         if (msg[7] < 8 && i < 3)
                                         {
-                                            if (((byte)(msg[7] >> i) & 0x01) > 0)
+                                            if (((msg[7] >> i) & 0x01) > 0)
                                             {
                                                 radio.IntelbrasCentral.PGMs[i].Status = PGMStatus.On;
                                             }
@@ -2207,7 +2195,7 @@ namespace Common.Communication
                                                 radio.IntelbrasCentral.PGMs[i].Status = PGMStatus.Off;
                                             }
                                         }
-                                        if (((byte)(msg[8] >> i) & 0x01) > 0)
+                                        if (((msg[8] >> i) & 0x01) > 0)
                                         {
                                             radio.IntelbrasCentral.PGMs[i + 3].Status = PGMStatus.On;
                                         }
@@ -2215,7 +2203,7 @@ namespace Common.Communication
                                         {
                                             radio.IntelbrasCentral.PGMs[i + 3].Status = PGMStatus.Off;
                                         }
-                                        if (((byte)(msg[9] >> i) & 0x01) > 0)
+                                        if (((msg[9] >> i) & 0x01) > 0)
                                         {
                                             radio.IntelbrasCentral.PGMs[i + 11].Status = PGMStatus.On;
                                         }
@@ -2235,7 +2223,7 @@ namespace Common.Communication
                     }
                     #endregion
                     #endregion
-                    return int.Parse(radioID + "");
+                    return (int)radioID;
                 }
             }
             catch (Exception ex)
