@@ -92,7 +92,7 @@ namespace Common.CommunicationEngServerCloud
                                 (byte)CMD_4Bytes.CMD_SILENT_NOTTIFY,
                                 (byte)INST_4Bytes._4BYTES_SET_PARTITIONS,
                                 (string)rcvJson.password,
-                                (byte)opt,
+                                opt,
                                 arm,
                                 inst_byte
                                 );
@@ -181,7 +181,7 @@ namespace Common.CommunicationEngServerCloud
                                                                             (byte)CMD_4Bytes.CMD_SILENT_NOTTIFY,
                                                                             (byte)INST_4Bytes._4BYTES_SET_PARTITIONS,
                                                                             (string)rcvJson.password,
-                                                                            (byte)opt,
+                                                                            opt,
                                                                             mk,
                                                                             inst_byte
                                                                            );
@@ -219,7 +219,7 @@ namespace Common.CommunicationEngServerCloud
                                 (byte)CMD_4Bytes.CMD_ZONES,
                                 (byte)INST_4Bytes._4BYTES_SET_ZONE_BYPASS,
                                  (string)rcvJson.password,
-                                (byte)zona
+                                zona
                                 );
 
                           com.sendMessage((uint)rcvJson.radioId, pkt);
@@ -275,8 +275,8 @@ namespace Common.CommunicationEngServerCloud
                             byte    inst= (byte)INST_PARTITION.PARTITIONS;
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                                    (byte)cmd, 
-                                                                    (byte)inst,
+                                                                    cmd, 
+                                                                    inst,
                                                                     (string)rcvJson.password
                                                                     );
 
@@ -291,8 +291,8 @@ namespace Common.CommunicationEngServerCloud
                             string  pass = rcvJson.password;
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd,
-                                                    (byte)inst,
+                                                    cmd,
+                                                    inst,
                                                     pass,
                                                     (byte)(rcvJson.id - 1)
                                                     );
@@ -311,8 +311,8 @@ namespace Common.CommunicationEngServerCloud
                                 byte   inst = (byte)INST_ZONE.ZONES;
 
                                 pkt = UtilsServer.packetLorrevioCommand(
-                                    (byte)cmd,
-                                    (byte)inst,
+                                    cmd,
+                                    inst,
                                     (string)rcvJson.password
                                     );
                             }
@@ -322,8 +322,8 @@ namespace Common.CommunicationEngServerCloud
                                 byte   inst = 2;
 
                                 pkt = UtilsServer.packetLorrevioCommand(
-                                    (byte)cmd,
-                                    (byte)inst,
+                                    cmd,
+                                    inst,
                                     (string)rcvJson.password
                                     );
 
@@ -358,8 +358,8 @@ namespace Common.CommunicationEngServerCloud
                             string  password = (string)rcvJson.password;                            
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password,
                                                     (byte)(rcvJson.id_zona - 1)
                                                     );
@@ -395,8 +395,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password
                                                     );
                               
@@ -415,8 +415,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                                 pkt = UtilsServer.packetLorrevioCommand(
-                                                            (byte)cmd,
-                                                            (byte)inst,
+                                                            cmd,
+                                                            inst,
                                                             password
                                                             );
 
@@ -433,8 +433,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password                                                   
                                                     );
 
@@ -450,8 +450,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                           pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password                                                    
                                                     );
 
@@ -468,8 +468,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password                                                   
                                                     );
 
@@ -487,8 +487,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)cmd, 
-                                                    (byte)inst,
+                                                    cmd, 
+                                                    inst,
                                                     password                                                    
                                                     );
 
@@ -505,8 +505,8 @@ namespace Common.CommunicationEngServerCloud
 
 
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                    (byte)CMD.CMD_OUTPUT,
-                                                    (byte)inst,
+                                                    cmd,
+                                                    inst,
                                                     password,
                                                     type
                                                     );
@@ -529,8 +529,8 @@ namespace Common.CommunicationEngServerCloud
                             string  password = (string)rcvJson.password;                            
                             
                             pkt = UtilsServer.packetLorrevioCommand(
-                                                   (byte)cmd,
-                                                   (byte)inst,
+                                                   cmd,
+                                                   inst,
                                                    password,
                                                    (byte)rcvJson.id,
                                                    output
