@@ -69,13 +69,13 @@ namespace Common
                     }
                     jsonPacket.contas = contas;
                 }
-                dynamic jsonPacket1 = new JObject();
-                jsonPacket1.cmd = "respNM";
-                jsonPacket1.mac_addr = conexCloud.macControladora;
-                jsonPacket1.radioID = radio.RadioID;
-                jsonPacket1.resultNM = jsonPacket;
+                dynamic respNM = new JObject();
+                respNM.cmd = "respNM";
+                respNM.mac_addr = conexCloud.macControladora;
+                respNM.radioID = radio.RadioID;
+                respNM.resultNM = jsonPacket;
                 string jsonString;
-                jsonString = JsonConvert.SerializeObject(jsonPacket1);
+                jsonString = JsonConvert.SerializeObject(respNM);
                 comCloud.SendCloud(jsonString);
             }
             catch

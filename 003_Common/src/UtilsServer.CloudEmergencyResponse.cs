@@ -40,13 +40,13 @@ namespace Common
                         else if (data[6] == 3)
                             resp.cmd = "medic";
                     }
-                    dynamic respNetworkMact = new JObject();
-                    respNetworkMact.cmd = "respNM";
-                    respNetworkMact.mac_addr = stateConnectCloud.macControladora;
-                    respNetworkMact.radioID = radio.RadioID;
-                    respNetworkMact.resultNM = resp;
-                    string assasRespEmer = JsonConvert.SerializeObject(respNetworkMact);
-                    comCloud.SendCloud(assasRespEmer);
+                    dynamic respNM = new JObject();
+                    respNM.cmd = "respNM";
+                    respNM.mac_addr = stateConnectCloud.macControladora;
+                    respNM.radioID = radio.RadioID;
+                    respNM.resultNM = resp;
+                    string jsonResp = JsonConvert.SerializeObject(respNM);
+                    comCloud.SendCloud(jsonResp);
                 }
             }
             catch

@@ -15,8 +15,8 @@ namespace Common
         {
             try
             {
-                int pgm = (int)data[9] + 1;
-                bool ativada = (int)data[10] == 1;
+                int pgm = data[9] + 1;
+                bool ativada = data[10] == 1;
                 if (comCloud == null)
                     return;
                 dynamic connectionInfo = comCloud.GetConnectCloud();

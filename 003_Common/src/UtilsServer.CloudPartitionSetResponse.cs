@@ -33,7 +33,7 @@ namespace Common
                 dynamic obj = comCloud.GetConnectCloud();
                 if (obj.state != "connected")
                     return;
-                UtilsServer.RadioCmd radioCmd = RadiosCmdPart.Find((Predicate<UtilsServer.RadioCmd>)(x => x.radioID == (int)radio.RadioID));
+                UtilsServer.RadioCmd radioCmd = RadiosCmdPart.Find(x => x.radioID == (int)radio.RadioID);
                 if (radioCmd.radioID == 0)
                     return;
                 dynamic jobject = new JObject();

@@ -25,11 +25,11 @@ namespace Common
 
                 int index = 8;
                 //status
-                int activeNetwork = ArrayToIntReverse(data, index);
+                int supervisionBits = ArrayToIntReverse(data, index);
                 index += 4;
-                int failureNetwork = ArrayToIntReverse(data, index);
+                int lowBatteryBits = ArrayToIntReverse(data, index);
                 index += 4;
-                int bellActive = ArrayToIntReverse(data, index);
+                int tamperBits = ArrayToIntReverse(data, index);
                 index += 4;
                 int batteryFailure = (data[index] & 0xF0) >> 4;
                 int monitorProblem = (data[index] & 0x0F);
@@ -47,15 +47,15 @@ namespace Common
                 //Converter os bit em valores
                 for (int i = 0; i < 32; i++)
                 {
-                    if ((activeNetwork >> i & 1) == 1)
+                    if ((supervisionBits >> i & 1) == 1)
                     {
                         zonesSupervision.Add(i+1);
                     }
-                    if ((failureNetwork >> i & 1) == 1)
+                    if ((lowBatteryBits >> i & 1) == 1)
                     {
                         zonesBattery.Add(i+1);
                     }
-                    if ((bellActive >> i & 1) == 1)
+                    if ((tamperBits >> i & 1) == 1)
                     {
                         zonesTamper.Add(i+1);
                     }

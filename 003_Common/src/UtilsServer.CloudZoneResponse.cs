@@ -38,10 +38,10 @@ namespace Common
                 }
                 else  // Sem erro
                 {
-                    string tamper_stt = System.Text.Encoding.ASCII.GetString(data, askByte + 0x09, 16).Trim('\0');
-                    decimal barBattery = data[askByte + 0x07] < data[askByte + 0x08] ? data[askByte + 0x08] : data[askByte + 0x07];
-                    barBattery = (120 - barBattery) * 10 / 6;
-                    barBattery = barBattery > 100 ? 100 : Math.Ceiling(barBattery);
+                    string name = System.Text.Encoding.ASCII.GetString(data, askByte + 0x09, 16).Trim('\0');
+                    decimal rssiLevel = data[askByte + 0x07] < data[askByte + 0x08] ? data[askByte + 0x08] : data[askByte + 0x07];
+                    rssiLevel = (120 - rssiLevel) * 10 / 6;
+                    rssiLevel = rssiLevel > 100 ? 100 : Math.Ceiling(rssiLevel);
                     json.cmd = "get_zona";
                     json.zona = data[askByte + 0x01] + 1;
                     json.tipo = ZONE_TIPO_ARRAY[data[askByte + 0x02]];
@@ -56,10 +56,10 @@ namespace Common
                     json.enabled = (data[askByte + 0x04] & 0x080) == 0x080;
                     json.dispositivo = DISP_TIPO_ARRAY[data[askByte + 0x05]];
                     json.bat = data[askByte + 0x06];
-                    json.rssi = (uint)barBattery;
+                    json.rssi = (uint)rssiLevel;
                     json.rssiTx = -data[askByte + 0x07];
                     json.rssiRx = -data[askByte + 0x08];
-                    json.name = tamper_stt;
+                    json.name = name;
                 }
 
                 dynamic content = new Newtonsoft.Json.Linq.JObject();
