@@ -17,7 +17,7 @@ namespace Common
 
         public override string ToString()
         {
-            return Name + " " + Address + ":" + Port.ToString();
+            return Name + " " + Address + ":" + Port;
         }
 
         public ServerInfo()

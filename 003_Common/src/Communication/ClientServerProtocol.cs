@@ -140,8 +140,7 @@ namespace Common.Communication
 
         public static int GetInterMessageIntervalTypeMessage(Byte[] msg)
         {
-            var time = BitConverter.ToInt32(msg, OverheadSize);
-            return time;
+            return BitConverter.ToInt32(msg, OverheadSize);
         }
 
         public static byte[] NewTypeInfoDBLastSave(DateTime dt)
@@ -214,8 +213,7 @@ namespace Common.Communication
             if (IsClientServerMessage(msg))
                 if (IsMessageOfClass(msg, TypeSimpleMessage))
             {
-                string mesg = Encoding.UTF8.GetString(msg, OverheadSize, msg.Length - OverheadSize).TrimEnd('\0');
-                return mesg;
+                return Encoding.UTF8.GetString(msg, OverheadSize, msg.Length - OverheadSize).TrimEnd('\0');
                 }
             return "";
         }
