@@ -48,7 +48,7 @@ namespace NetManager.Tests
             var cloud = new SystemConfigSection().NetManagerCloudSettings;
             cloud.SenhaCloud = "abcdef";
             cloud.SenhaCloud = "●●●x●●●";
-            Assert.Equal("abcxdef", UtilsServer.DecryptPlainText(cloud.SenhaClodCrypto));
+            Assert.Equal("abcxdef", UtilsServer.DecryptPlainText(cloud.SenhaCloudCrypto));
         }
 
         [Fact]

@@ -605,7 +605,7 @@ namespace Common
     
         [DisplayName(" ")]
         [ReadOnly(true)]
-        public string SenhaClodCrypto
+        public string SenhaCloudCrypto
         {
             get { return ((string)(this["SenhaCloud"])); }
         }

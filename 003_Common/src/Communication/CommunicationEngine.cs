@@ -63,7 +63,7 @@ namespace Common.Communication
                 return;
             UtilsServer.CloudTokenUrl = cloud.UrlTokenCloud;
             UtilsServer.CloudUrl = cloud.UrlCloud;
-            UtilsServer.comCloud = new ConnectionCloud(cloud.EmailCloud, UtilsServer.DecryptPlainText(cloud.SenhaClodCrypto), cloud.MacControladora);
+            UtilsServer.comCloud = new ConnectionCloud(cloud.EmailCloud, UtilsServer.DecryptPlainText(cloud.SenhaCloudCrypto), cloud.MacControladora);
             UtilsServer.comCloud.StartConnection();
         }
 
