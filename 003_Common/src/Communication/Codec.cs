@@ -383,7 +383,7 @@ namespace Common.Communication
                     // Frames whose third byte is a PGM command code use CRC seed 0x81C3; the CRC
                     // over all but the last two bytes must equal those two bytes read low byte
                     // first, e.g. a trailer of 0x34 0x12 means 0x1234.
-                    if (LorrevioMessage.CRC(ref sub, (uint)(sub.Length-2), 0x81C3) == sub[sub.Length - 2] + (sub[sub.Length - 1] << 8))
+                    if (LorrevioMessage.CRC(ref sub, (uint)(sub.Length-2), LorrevioMessage.PGMSeed) == sub[sub.Length - 2] + (sub[sub.Length - 1] << 8))
                     {
                         sum += sub.Length;
                         messageEnd = (sub.Length - 1);
@@ -394,7 +394,7 @@ namespace Common.Communication
                 {                    
                     // All other remainders of five or more bytes are checked the same way with
                     // seed 0xC181, again over the entire remainder.
-                    if (LorrevioMessage.CRC(ref sub, (uint)(sub.Length - 2), 0xC181) == sub[sub.Length - 2] + (sub[sub.Length - 1] << 8))
+                    if (LorrevioMessage.CRC(ref sub, (uint)(sub.Length - 2), LorrevioMessage.DefaultSeed) == sub[sub.Length - 2] + (sub[sub.Length - 1] << 8))
                     {
                         sum += sub.Length;
                         messageEnd = (sub.Length - 1);
@@ -627,7 +627,7 @@ namespace Common.Communication
                         {
                             // PGM replies use CRC seed 0x81C3, as in messageBreaker; a mismatch is
                             // logged with the frame as ASCII and returns -10.
-                            if (!LorrevioMessage.checkCRC(ref msg, 0x81C3))
+                            if (!LorrevioMessage.checkCRC(ref msg, LorrevioMessage.PGMSeed))
                             {
                                 AppEventSource.Log.CommunicationError(Resources.ErrorMessageWithCRCError + " (PGM) " + Encoding.ASCII.GetString(msg, 0, msg.Count()));
                                 return -10;

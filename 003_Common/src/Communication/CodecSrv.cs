@@ -330,7 +330,7 @@ namespace Common.Communication
                 else if ((subarray.Length >= 5) && ((subarray[2] == LorrevioProtocol.HavePGM.body[0]) || (subarray[2] == LorrevioProtocol.ResetPGM.body[0]) || (subarray[2] == LorrevioProtocol.ReadAllInput.body[0])
                           || (subarray[2] == LorrevioProtocol.ReadAllRelay.body[0]) || (subarray[2] == LorrevioProtocol.InputStatus.body[0]) || (subarray[2] == LorrevioProtocol.RelayStatus.body[0]) || (subarray[2] == LorrevioProtocol.WriteAllInput.body[0]) || (subarray[2] == LorrevioProtocol.WriteAllRelay.body[0])))
                 {
-                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0x81C3) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
+                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), LorrevioMessage.PGMSeed) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
                     {
                         start += subarray.Length;
 
@@ -343,7 +343,7 @@ namespace Common.Communication
                 }
                 else if (subarray.Length >= 5)
                 {
-                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), 0xC181) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
+                    if (LorrevioMessage.CRC(ref subarray, (uint)(subarray.Length - 2), LorrevioMessage.DefaultSeed) == subarray[subarray.Length - 2] + (subarray[subarray.Length - 1] << 8))
                     {
                         start += subarray.Length;
 
@@ -508,7 +508,7 @@ namespace Common.Communication
                           || (info == LorrevioProtocol.ReadAllRelay.body[0]) || (info == LorrevioProtocol.InputStatus.body[0]) || (info == LorrevioProtocol.RelayStatus.body[0]) 
                           || (info == LorrevioProtocol.WriteAllInput.body[0]) || (info == LorrevioProtocol.WriteAllRelay.body[0]))
                     {
-                        if (!LorrevioMessage.checkCRC(ref msg, 0x81C3))
+                        if (!LorrevioMessage.checkCRC(ref msg, LorrevioMessage.PGMSeed))
                         {                            
                             AppEventSource.Log.CommunicationError(Resources.ErrorMessageWithCRCError + " (PGM) " + System.Text.Encoding.ASCII.GetString(msg, 0, msg.Count()));
                             return -10;
