@@ -999,19 +999,19 @@ namespace Common.Communication
                             // replaced by 0x8D and 0xD3 when byte 30 is 0x01.
                             baseRadio.VersionHW = msg[9];
 
-                            if (baseRadio.VersionHW == 0x0E)
+                            if (baseRadio.VersionHW == HWVersions.v14)
                             {
                                 if (msg[30] == 0x01)
                                 {
-                                    baseRadio.VersionHW = 0x8D;
+                                    baseRadio.VersionHW = HWVersions.v141;
                                 }
                             }
 
-                            if (baseRadio.VersionHW == 0x15)
+                            if (baseRadio.VersionHW == HWVersions.v21)
                             {
                                 if (msg[30] == 0x01)
                                 {
-                                    baseRadio.VersionHW = 0xD3;
+                                    baseRadio.VersionHW = HWVersions.v211;
                                 }
                             }
                             

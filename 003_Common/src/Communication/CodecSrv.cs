@@ -811,18 +811,18 @@ namespace Common.Communication
                     {
                         packageIn = ((dataType == LorrevioProtocol.LocalRead.body[0]) ? LorrevioProtocol.LocalRead.name : LorrevioProtocol.RemoteRead.name);
                         baseRadio.VersionHW = msg[9];
-                        if (baseRadio.VersionHW == 14)
+                        if (baseRadio.VersionHW == HWVersions.v14)
                         {
                             if (msg[30] == 1)
                             {
-                                baseRadio.VersionHW = 141;
+                                baseRadio.VersionHW = HWVersions.v141;
                             }
                         }
-                        if (baseRadio.VersionHW == 21)
+                        if (baseRadio.VersionHW == HWVersions.v21)
                         {
                             if (msg[30] == 1)
                             {
-                                baseRadio.VersionHW = 211;
+                                baseRadio.VersionHW = HWVersions.v211;
                             }
                         }
                         baseRadio.VersionFW = msg[17];
