@@ -323,17 +323,13 @@ namespace Common.Communication
         {
             List<byte[]> ret = new List<byte[]>();
             int sum = 0;
-            int lastMessateSize = 0;
             int messageEnd = 0;
-            bool isPartitionMessage = false;
 
             // Example: an 8-byte 0xFA 0xFF frame of type 1 followed by a 10-byte radio frame. The
             // first pass sets sum to 8. The second checks the CRC over bytes 8 to 15 against bytes
             // 16 and 17 and sets sum to 18, and the loop ends with two frames.
             while (sum < fullBuffer.Length)
             {
-                isPartitionMessage = false;
-
                 // The remainder is copied on every pass so each test below can index from 0.
                 byte[] sub = new byte[fullBuffer.Length - sum];
                 Buffer.BlockCopy(fullBuffer, sum, sub, 0, (fullBuffer.Length - sum));
@@ -354,8 +350,6 @@ namespace Common.Communication
                             sum += (i + 1);
                             messageEnd = i;
                             found = true;
-
-                            isPartitionMessage = true;
                             break;
                         }
                     }
@@ -428,7 +422,6 @@ namespace Common.Communication
                         // returned frames do not share storage with fullBuffer.
                         byte[] lastMessage = new byte[messageEnd + 1];
                         Buffer.BlockCopy(sub, 0, lastMessage, 0, messageEnd + 1);
-                        lastMessateSize = sum;
                         ret.Add(lastMessage);
                     }
                     catch (Exception)

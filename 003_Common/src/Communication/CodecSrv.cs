@@ -263,8 +263,6 @@ namespace Common.Communication
 
             int start = 0;
 
-            int lastend = 0;
-
             int end = 0;
 
             bool messageFound= false;
@@ -276,8 +274,6 @@ namespace Common.Communication
                 byte[] subarray = new byte[fullBuffer.Length - start];
 
                 Buffer.BlockCopy(fullBuffer, start, subarray, 0, fullBuffer.Length - start);
-
-                bool messageFoundT = false;
                 
                 // Interpreta mensagens contact id
                 if ((subarray.Length >= 21) && (subarray[0] == '5' || subarray[0] == '6') && subarray[1] == '0' && subarray[2] == '0' && subarray[3] == '0')
@@ -290,8 +286,6 @@ namespace Common.Communication
                             start += t + 1;
                             
                             end = t;
-
-                            messageFoundT = true;
 
                             messageFound = true;
 
@@ -312,8 +306,6 @@ namespace Common.Communication
                         end = 7;
 
                         messageFound = true;
-
-                        messageFoundT = true;
                     }
                     else if ((subarray[3] == 0x02) && (subarray.Length >= 24))
                     {
@@ -322,8 +314,6 @@ namespace Common.Communication
                         end = 23;
 
                         messageFound = true;
-
-                        messageFoundT = true;
                     }
                 }
                 // Interpreta mensagens de comando lorrevio
@@ -337,8 +327,6 @@ namespace Common.Communication
                         end = subarray.Length - 1;
 
                         messageFound = true;
-
-                        messageFoundT = true;
                     }
                 }
                 else if (subarray.Length >= 5)
@@ -350,8 +338,6 @@ namespace Common.Communication
                         end = subarray.Length - 1;
 
                         messageFound = true;
-
-                        messageFoundT = true;
                     }
                 }
                 else
@@ -372,7 +358,6 @@ namespace Common.Communication
                     {
                         byte[] msg = new byte[end + 1];
                         Buffer.BlockCopy(subarray, 0, msg, 0, end + 1);
-                        lastend = start;
                         ret.Add(msg);
                     }
                     catch (Exception)
