@@ -23,21 +23,21 @@ namespace AlarmeMesh
                 lsbContasRep.Items.Clear();
                 lsbUniqueIDRep.Items.Clear();
 
-                dynamic stuff = JsonConvert.DeserializeObject(com.JsonStrRadiosRepeditos);
+                dynamic repeated = JsonConvert.DeserializeObject(com.JsonStrRadiosRepeditos);
 
-                foreach (var ConMat in stuff["idradio"])
+                foreach (var entry in repeated["idradio"])
                 {
-                    lsbIdRadiosRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                    lsbIdRadiosRep.Items.Add("  " + entry["IDRadio"] + "    -    " + entry["Account"] + "    -    " + Convert.ToUInt64(entry["Partition"]).ToString() + "      -    " + Convert.ToUInt64(entry["UniqueID"]).ToString("000\\.000\\.000\\.000"));
                 }
 
-                foreach (var ConMat in stuff["account"])
+                foreach (var entry in repeated["account"])
                 {
-                    lsbContasRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                    lsbContasRep.Items.Add("  " + entry["IDRadio"] + "    -    " + entry["Account"] + "    -    " + Convert.ToUInt64(entry["Partition"]).ToString() + "      -    " + Convert.ToUInt64(entry["UniqueID"]).ToString("000\\.000\\.000\\.000"));
                 }
 
-                foreach (var ConMat in stuff["uniqueid"])
+                foreach (var entry in repeated["uniqueid"])
                 {
-                    lsbUniqueIDRep.Items.Add("  " + ConMat["IDRadio"] + "    -    " + ConMat["Account"] + "    -    " + Convert.ToUInt64(ConMat["Partition"]).ToString() + "      -    " + Convert.ToUInt64(ConMat["UniqueID"]).ToString("000\\.000\\.000\\.000"));
+                    lsbUniqueIDRep.Items.Add("  " + entry["IDRadio"] + "    -    " + entry["Account"] + "    -    " + Convert.ToUInt64(entry["Partition"]).ToString() + "      -    " + Convert.ToUInt64(entry["UniqueID"]).ToString("000\\.000\\.000\\.000"));
                 }
 
                 if (lsbIdRadiosRep.Items.Count == 0)
