@@ -15,9 +15,9 @@ namespace Common
 
                 if (comCloud == null)
                     return;
-                dynamic cns = comCloud.GetConnectCloud();
+                dynamic status = comCloud.GetConnectCloud();
 
-                if (cns.state != "connected")
+                if (status.state != "connected")
                     return;
 
                 dynamic result = new JObject();
@@ -118,7 +118,7 @@ namespace Common
                 result.powerSupply = power;
                 dynamic frame = new JObject();
                 frame.cmd = "respNM";
-                frame.mac_addr = cns.macControladora;
+                frame.mac_addr = status.macControladora;
                 frame.radioID = radio.RadioID;
                 frame.resultNM = result;
 

@@ -109,7 +109,7 @@ namespace Common.Communication
                 int checksum;
                 int tam;
                 byte calculatedChecksum;
-                byte bdaChecksum;
+                byte receivedChecksum;
 
                 checksum = 0;
                 tam = data[4];
@@ -119,9 +119,9 @@ namespace Common.Communication
 
                 calculatedChecksum = (byte)(0xFF - checksum);
 
-                bdaChecksum = data[4 + tam];
+                receivedChecksum = data[4 + tam];
 
-                if (bdaChecksum == calculatedChecksum)
+                if (receivedChecksum == calculatedChecksum)
                     return true;
 
                 return false;
